@@ -1,0 +1,248 @@
+using GTA;
+using System.Collections.Generic;
+using CruelMasterMC.Common.CMath;
+using CruelMasterMC.Common.CEntity;
+using CruelMasterMC.Common.CControl;
+using CruelMasterMC.Common.CGame;
+using CruelMasterMC.Common.CStreaming;
+using CruelMasterMC.Common.CVehicle;
+using CruelMasterMC.Common.CPed;
+using CruelMasterMC.Common.CDecision;
+using CruelMasterMC.Common.CVisuals;
+using CruelMasterMC.Common.CCut;
+using CruelMasterMC.Common.CAudio;
+using GTA.Native;
+using CruelMasterMC.Common.CWeapon;
+using CruelMasterMC.Common.CCam;
+using CruelMasterMC.Common.CTask;
+using GTA.Math;
+using CruelMasterMC.Common.CExt;
+using CruelMasterMC.Common.CControl.enums;
+using System.Windows.Forms;
+using CruelMasterMC.Common.CRope;
+using CruelMasterMC.Common.CMisc;
+using CruelMasterMC.Common.CSound;
+using CruelMasterMC.Common.CDEBUG;
+
+namespace TheGoochGarage.GarageHeist.Missions
+{
+    public partial class HeistMission104 : Mission
+    {
+        public Blip missionBlip;
+        public Ped Vivian, Yeti, Gooch, Cruel, GroupPed01, GroupPed02, GroupPed03;
+        public Prop Crate, accessCard;
+        public Vehicle PostOpVan, DR1;
+        public Camera CutsceneCam,CutsceneCam2;
+        public unsafe int* RappelRope,RappelRope2, RappelRope3, RappelRope4;
+
+        /// <summary>
+        /// Disposes every non-null guard before emptying the list, so no guard is left behind once
+        /// the list forgets it. An empty list is left untouched.
+        /// </summary>
+        public unsafe void ClearGuardsList()
+        {
+            if (Guards.Count > 0)
+            {
+                foreach(var guard in Guards)
+                {
+                    if (guard != null)
+                    {
+                        guard.Dispose();
+                    }
+                }
+                Guards.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Every call adds a new guard, so calling twice with the same arguments makes two guards.
+        /// </summary>
+        public unsafe void AddGuardToList(PedHash pedModel, Vector4 pos, float seeingRange, float hearingRange, float peripheralRange, bool isHighlyPerceptive, int relationGroup)
+        {
+            StealthPed guard = new StealthPed(pedModel, pos, seeingRange, hearingRange, peripheralRange, isHighlyPerceptive, relationGroup);
+            this.Guards.Add(guard);
+        }
+
+        /// <summary>
+        /// Meant to be called every tick. It does nothing unless both peds exist and Yeti is alive,
+        /// and the reset flags only last for the frame they are set in.
+        /// </summary>
+        public unsafe void YetiController()
+        {
+            if (Yeti != null && Gooch != null)
+            {
+                if (!Yeti.IsDead)
+                {
+                    // Reset flags clear themselves each frame, which is why all four are set again
+                    // on every call.
+                    Peds.SetPedResetFlag((Entity)Yeti, 155, true);
+                    Peds.SetPedResetFlag((Entity)Yeti, 438, true);
+                    Peds.SetPedResetFlag((Entity)Yeti, 187, true);
+                    Peds.SetPedResetFlag((Entity)Yeti, 63, true);
+                    Audios.DisablePedPainAudio((Entity)Yeti, true);
+                    Audios.StopPedSpeaking((Entity)Yeti, true);
+                    Peds.SetPedUsingActionMode((Entity)Yeti, false, -1, 0);
+                    // This is reset on every call while Yeti is alive, so the health loss below
+                    // always applies even if something else made Gooch invincible.
+                    Gooch.IsInvincible = false;
+
+                    // && binds tighter than ||, so the first damage check fires at any distance
+                    // and only the unarmed check needs Yeti within 5 units.
+                    if (Weapons.HasEntityBeenDamagedByWeapon((Entity)Gooch, 0, 1)
+                        || (Weapons.HasEntityBeenDamagedByWeapon((Entity)Gooch, GTA5DEBUG.joaat("WEAPON_UNARMED"), 0)
+                        && GetDistanceBetweenYeti(Yeti, Gooch, true) < 5f))
+                    {
+                        Entities.IsEntityDead((Entity)Gooch, false);
+                        float num101 = 50f;
+
+                        Vector3 num101_a = Peds.GetPedBoneCoords(Yeti, 57005, 0f, 0f, 0f);
+                        Vector3 num101_b = Peds.GetPedBoneCoords(Yeti, 28252, 0f, 0f, 0f);
+
+                        Vector3 num101_c = Vector3.Multiply(YetiFistPosition(num101_a - num101_b), Maths.FtoV(num101 / 2f));
+
+                        OutputArgument num101_d = new OutputArgument();
+                        Weapons.GetPedLastWeaponImpactCoord((Ped)Gooch, num101_d);
+
+                        Peds.SetPedToRagdoll((Ped)Gooch, 0, 2000, 2, false, false, false);
+                        // The force vector is fixed, so Gooch is always thrown along the same axis
+                        // whatever direction the punch came from.
+                        Entities.ApplyForceToEntity((Entity)Gooch, 3, new Vector3(300f, 0f, 100f), new Vector3(0f, 0f, 0f), 0, false, false, true, false, true);
+                        Audios.PlayPain((Ped)Gooch, (Audios.AudDamageReason)8, 0f, false);
+
+                        // Clears the recorded attacker before the health change so the same hit
+                        // should not trigger this block again on the next call.
+                        Entities.ClearEntityLastDamageEntity((Entity)Gooch);
+                        int num101_e = Entities.GetEntityHealth((Entity)Gooch);
+                        // Each qualifying hit costs 25 health, floored at 0. For example, 130
+                        // becomes 105, and 20 becomes 0 instead of -5.
+                        num101_e = num101_e - (int)25;
+                        if (num101_e < 0)
+                        {
+                            num101_e = 0;
+                        }
+                        Entities.SetEntityHealth((Entity)Gooch, num101_e, 0);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Takes the distance between two entities, dead or alive. bParam2 is passed straight
+        /// through to the distance call.
+        /// </summary>
+        public unsafe float GetDistanceBetweenYeti(Entity iParam0, Entity iParam1, bool bParam2)
+        {
+            Vector3 val;
+            // The second argument to GetEntityCoords depends on whether each entity is dead, so
+            // both branches are needed.
+            if (!Entities.IsEntityDead(iParam0, false))
+            {
+                val = Entities.GetEntityCoords(iParam0, true);
+            }
+            else
+            {
+                val = Entities.GetEntityCoords(iParam0, false);
+            }
+            Vector3 val2;
+            if (!Entities.IsEntityDead(iParam1, false))
+            {
+                val2 = Entities.GetEntityCoords(iParam1, true);
+            }
+            else
+            {
+                val2 = Entities.GetEntityCoords(iParam1, false);
+            }
+            return Miscs.GetDistanceBetweenCoords(val.X, val.Y, val.Z, val2.X, val2.Y, val2.Z, bParam2);
+        }
+
+        /// <summary>
+        /// Returns the unit vector of Param0. For example, (3, 0, 4) has magnitude 5 and becomes
+        /// (0.6, 0, 0.8).
+        /// </summary>
+        private unsafe Vector3 YetiFistPosition(Vector3 Param0)
+        {
+            float num = Maths.VMag(Param0);
+            // A zero-length input returns the zero vector instead of dividing by zero.
+            if (num != 0f)
+            {
+                float num2 = 1f / num;
+                Param0 = Vector3.Multiply(Param0, new Vector3(num2, num2, num2));
+            }
+            else
+            {
+                Param0.X = 0f;
+                Param0.Y = 0f;
+                Param0.Z = 0f;
+            }
+            return Param0;
+        }
+
+        /// <summary>
+        /// Only the two model hashes below get the outfit. Any other ped, or null, is left as it
+        /// is.
+        /// </summary>
+        public unsafe void GetGoochGear(Ped NonCutscene)
+        {
+            if (NonCutscene != null)
+            {
+                if (NonCutscene.Model == 1885233650 || NonCutscene.Model == -1667301416)
+                {
+                    PedOutfit outfit = new PedOutfit
+                    {
+                        Components = new List<PedOutfit.OutfitComponent>(),
+                        Props = new List<PedOutfit.OutfitProp>()
+                    };
+
+                    // Gender 0 takes the first set of drawables and mask 218. Every other value
+                    // takes the second set and mask 219.
+                    if (NonCutscene.Gender == 0)
+                    {
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Arms, DrawableId = 4, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Legs, DrawableId = 58, TextureId = 13, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Bags, DrawableId = 0, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Shoes, DrawableId = 17, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Accessory, DrawableId = 0, TextureId = 0, PaletteId = 0 });
+                        // -1 drawable and texture values are kept as given for the undershirt, hat
+                        // and glasses.
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Undershirt, DrawableId = -1, TextureId = -1, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Armor, DrawableId = 0, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Decals, DrawableId = 0, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Top, DrawableId = 326, TextureId = 0, PaletteId = 0 });
+                        outfit.Props.Add(new PedOutfit.OutfitProp { ComponentId = PedOutfit.PedPropsData.Hat, DrawableId = -1, TextureId = -1 });
+                        outfit.Props.Add(new PedOutfit.OutfitProp { ComponentId = PedOutfit.PedPropsData.Glasses, DrawableId = -1, TextureId = -1 });
+                        outfit.Props.Add(new PedOutfit.OutfitProp { ComponentId = PedOutfit.PedPropsData.Ear, DrawableId = 0, TextureId = 0 });
+                        outfit.Props.Add(new PedOutfit.OutfitProp { ComponentId = PedOutfit.PedPropsData.Unknown, DrawableId = 0, TextureId = 0 });
+
+                        // The outfit is equipped before the native call and the mask, so the mask
+                        // goes on top of the finished outfit.
+                        outfit.Equip(NonCutscene);
+                        Function.Call(unchecked((Hash)(-3635964867217379578L)), new InputArgument[] { NonCutscene, (InputArgument)0 });
+                        PedOutfit.MaskON(NonCutscene, 218, 0);
+                    }
+                    else
+                    {
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Arms, DrawableId = 1, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Legs, DrawableId = 60, TextureId = 13, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Bags, DrawableId = 0, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Shoes, DrawableId = 17, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Accessory, DrawableId = 0, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Undershirt, DrawableId = -1, TextureId = -1, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Armor, DrawableId = 0, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Decals, DrawableId = 0, TextureId = 0, PaletteId = 0 });
+                        outfit.Components.Add(new PedOutfit.OutfitComponent { ComponentId = PedOutfit.PedVarComp.Top, DrawableId = 341, TextureId = 0, PaletteId = 0 });
+                        outfit.Props.Add(new PedOutfit.OutfitProp { ComponentId = PedOutfit.PedPropsData.Hat, DrawableId = -1, TextureId = -1 });
+                        outfit.Props.Add(new PedOutfit.OutfitProp { ComponentId = PedOutfit.PedPropsData.Glasses, DrawableId = -1, TextureId = -1 });
+                        outfit.Props.Add(new PedOutfit.OutfitProp { ComponentId = PedOutfit.PedPropsData.Ear, DrawableId = 0, TextureId = 0 });
+                        outfit.Props.Add(new PedOutfit.OutfitProp { ComponentId = PedOutfit.PedPropsData.Unknown, DrawableId = 0, TextureId = 0 });
+
+                        // Same order as the gender 0 branch: equip first, then the native call,
+                        // then the mask.
+                        outfit.Equip(NonCutscene);
+                        Function.Call(unchecked((Hash)(-3635964867217379578L)), new InputArgument[] { NonCutscene, (InputArgument)0 });
+                        PedOutfit.MaskON(NonCutscene, 219, 0);
+                    }
+                }
+            }
+        }
+    }
+}
