@@ -1,5 +1,5 @@
 using System.IO;
-using TelvaNix.Common.XmlClasses;
+using CruelMasterMC.Common.XmlClasses;
 using System.Collections.Generic;
 
 namespace TheGoochGarage
@@ -24,17 +24,17 @@ namespace TheGoochGarage
     {
         public static void Save(DataSaver newsavadata, string folderName, string fileName)
         {
-            string path = "scripts\\" + folderName + "\\" + fileName + ".xml";
+            string path = Path.Combine("scripts", folderName, fileName + ".xml");
             XMLSerializer.SaveToXML(newsavadata, path);
         }
         public static void Save(DataSaver newsavadata, string fileName)
         {
-            string path = "scripts\\" + fileName + ".xml";
+            string path = Path.Combine("scripts", fileName + ".xml");
             XMLSerializer.SaveToXML(newsavadata, path);
         }
         public static DataSaver GetMainSaveData(string folderName, string fileName)
         {
-            string path = "scripts\\" + folderName + "\\" + fileName + ".xml";
+            string path = Path.Combine("scripts", folderName, fileName + ".xml");
             // A missing file yields null rather than an empty container, so callers must check for
             // null.
             if (System.IO.File.Exists(path))
@@ -49,7 +49,7 @@ namespace TheGoochGarage
         }
         public static DataSaver GetMainSaveData(string fileName)
         {
-            string path = "scripts\\" + fileName + ".xml";
+            string path = Path.Combine("scripts", fileName + ".xml");
             if (System.IO.File.Exists(path))
             {
                 var data = XMLSerializer.DeserializeXML<DataSaver>(path);
@@ -62,7 +62,7 @@ namespace TheGoochGarage
         }
         public static DataSaver CreateFreshSaveData(string folderName, string fileName)
         {
-            string path = "scripts\\" + folderName + "\\" + fileName + ".xml";
+            string path = Path.Combine("scripts", folderName, fileName + ".xml");
             // Any existing file is removed first. The new container is only returned, not written,
             // so nothing is on disk until Save is called.
             if (System.IO.File.Exists(path))
@@ -77,7 +77,7 @@ namespace TheGoochGarage
         }
         public static DataSaver CreateFreshSaveData(string fileName)
         {
-            string path = "scripts\\" + fileName + ".xml";
+            string path = Path.Combine("scripts", fileName + ".xml");
             if (System.IO.File.Exists(path))
             {
                 System.IO.File.Delete(path);

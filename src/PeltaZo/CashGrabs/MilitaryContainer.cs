@@ -14,10 +14,9 @@ using static CruelMasterMC.Common.CPlayer.Players;
 using static CruelMasterMC.Common.CTask.Tasks;
 using GTA.Native;
 using static System.Net.Mime.MediaTypeNames;
-using static CruelMasterMC.Common.COverride.Override;
 using CruelMasterMC.Common.CPed;
 
-namespace PeltaZo.CashGrabs
+namespace TheGoochGarage.CashGrabs
 {
     public class MilitaryContainer
     {

@@ -12,8 +12,9 @@ using CruelMasterMC.Common.CWeapon;
 using GTA;
 using GTA.Math;
 using GTA.Native;
+using CWeapon = CruelMasterMC.Common.CWeapon;
 
-namespace PeltaZo.CashGrabs
+namespace TheGoochGarage.CashGrabs
 {
     public class TrashBag
     {

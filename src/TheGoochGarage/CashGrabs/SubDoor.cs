@@ -1,21 +1,20 @@
 namespace TheGoochGarage.CashGrabs
 {
-    using TelvaNix.Common.CMath;
+    using CruelMasterMC.Common.CMath;
     using GTA;
     using GTA.Math;
     using GTA.Native;
     using System.Drawing;
-    using TelvaNix.Common.CAudio;
-    using TelvaNix.Common.CGraphic;
-    using TelvaNix.Common.CPed;
-    using TelvaNix.Common.CTask;
-    using TelvaNix.Common.CDEBUG;
-    using TelvaNix.Common.CStreaming;
-    using TelvaNix.Common.CEntity;
-    using TelvaNix.Common.CPlayer;
-    using TelvaNix.Common.CVehicle;
-    using TelvaNix.Common.CWeapon;
-    using static TelvaNix.Common.CFunction.Functions;
+    using CruelMasterMC.Common.CAudio;
+    using CruelMasterMC.Common.CGraphic;
+    using CruelMasterMC.Common.CPed;
+    using CruelMasterMC.Common.CTask;
+    using CruelMasterMC.Common.CDEBUG;
+    using CruelMasterMC.Common.CStreaming;
+    using CruelMasterMC.Common.CEntity;
+    using CruelMasterMC.Common.CPlayer;
+    using CruelMasterMC.Common.CVehicle;
+    using CruelMasterMC.Common.CWeapon;
 
     /// <summary>
     /// Places a sealed hatch prop and runs a one-time blowtorch cut-open scene when the player

@@ -1,20 +1,18 @@
 namespace TheGoochGarage.CashGrabs
 {
-    using TelvaNix.Common.CMath;
+    using CruelMasterMC.Common.CMath;
     using GTA;
     using GTA.Math;
     using GTA.Native;
-    using TelvaNix.Common.CAudio;
-    using TelvaNix.Common.CDEBUG;
-    using TelvaNix.Common.CEntity;
-    using TelvaNix.Common.CGraphic;
-    using TelvaNix.Common.CPed;
-    using TelvaNix.Common.CPlayer;
-    using TelvaNix.Common.CTask;
-    using TelvaNix.Common.CVehicle;
-    using TelvaNix.Common.CWeapon;
-    using static TelvaNix.Common.LocalFunction.LocalFunctions;
-    using static TelvaNix.Common.CFunction.Functions;
+    using CruelMasterMC.Common.CAudio;
+    using CruelMasterMC.Common.CDEBUG;
+    using CruelMasterMC.Common.CEntity;
+    using CruelMasterMC.Common.CGraphic;
+    using CruelMasterMC.Common.CPed;
+    using CruelMasterMC.Common.CPlayer;
+    using CruelMasterMC.Common.CTask;
+    using CruelMasterMC.Common.CVehicle;
+    using CruelMasterMC.Common.CWeapon;
 
     /// <summary>
     /// A locked riot van that the player can search once. CorrectVan chooses the positive or

@@ -8,16 +8,16 @@ using LemonUI.Scaleform;
 using LemonUI.Menus;
 using LemonUI.Elements;
 using System.Drawing;
-using static TelvaNix.Common.CDEBUG.GTA5DEBUG;
-using static TelvaNix.Common.CCamera.Cameras;
-using static TelvaNix.Common.CEntity.Entities;
-using static TelvaNix.Common.CAudio.Audios;
-using static TelvaNix.Common.CGraphic.HudHandler;
-using static TelvaNix.Common.CInterior.Interiors;
-using static TelvaNix.Common.CMath.Maths;
-using static TelvaNix.Common.CPed.Peds;
-using static TelvaNix.Common.CPlayer.Players;
-using static TelvaNix.Common.CTask.Tasks;
+using static CruelMasterMC.Common.CDEBUG.GTA5DEBUG;
+using static CruelMasterMC.Common.CCamera.Cameras;
+using static CruelMasterMC.Common.CEntity.Entities;
+using static CruelMasterMC.Common.CAudio.Audios;
+using static CruelMasterMC.Common.CGraphic.HudHandler;
+using static CruelMasterMC.Common.CInterior.Interiors;
+using static CruelMasterMC.Common.CMath.Maths;
+using static CruelMasterMC.Common.CPed.Peds;
+using static CruelMasterMC.Common.CPlayer.Players;
+using static CruelMasterMC.Common.CTask.Tasks;
 using GTA.UI;
 
 namespace TheGoochGarage.GarageBusiness

@@ -11,6 +11,7 @@ using LemonUI;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Screen = GTA.UI.Screen;
 using CruelMasterMC.Common.CDEBUG;
 
 namespace TheGoochGarage.GarageBusiness

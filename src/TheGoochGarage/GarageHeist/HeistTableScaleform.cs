@@ -8,11 +8,7 @@ using CruelMasterMC.Common;
 using CruelMasterMC.Common.CGraphic;
 using System.Windows;
 using static CruelMasterMC.Common.CGraphic.Scaleforms;
-using static CruelMasterMC.Common.CGraphic.Drawing;
-using static TheGoochGarage.PluginVariables;
 using CruelMasterMC.Common.CPad;
-using CruelMasterMC.Common.CShapeTest;
-using CruelMasterMC.Common.CVeh;
 using CruelMasterMC.Common.CInterior;
 
 namespace TheGoochGarage.GarageHeist

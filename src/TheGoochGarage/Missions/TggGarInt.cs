@@ -5,15 +5,16 @@ using GTA.UI;
 using GTA.Native;
 using GTA.NaturalMotion;
 using System.CodeDom;
-using TelvaNix.Common.CAudio;
-using TelvaNix.Common.CGraphic;
-using TelvaNix.Common.CMath;
-using static TelvaNix.Common.CGraphic.HudHandler;
-using static TelvaNix.Common.CPlayer.Players;
-using static TelvaNix.Common.CPed.Peds;
-using static TelvaNix.Common.CVehicle.Vehicles;
-using static TelvaNix.Common.CAudio.Audios;
+using CruelMasterMC.Common.CAudio;
+using CruelMasterMC.Common.CGraphic;
+using CruelMasterMC.Common.CMath;
+using static CruelMasterMC.Common.CGraphic.HudHandler;
+using static CruelMasterMC.Common.CPlayer.Players;
+using static CruelMasterMC.Common.CPed.Peds;
+using static CruelMasterMC.Common.CVehicle.Vehicles;
+using static CruelMasterMC.Common.CAudio.Audios;
 using static GTA.World;
+using TheGoochGarage.GarageBusiness;
 
 namespace TheGoochGarage.Missions
 {

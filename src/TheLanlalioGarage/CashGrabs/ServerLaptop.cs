@@ -8,21 +8,14 @@ using GTA.Native;
 using GTA.UI;
 
 using CruelMasterMC.Common.CAudio;
-using CruelMasterMC.Common.CBlip;
-using CruelMasterMC.Common.CCam;
-using CruelMasterMC.Common.CControl;
 using CruelMasterMC.Common.CDEBUG;
 using static CruelMasterMC.Common.CDEBUG.GTA5DEBUG;
 using CruelMasterMC.Common.CEntity;
-using CruelMasterMC.Common.CEvent;
-using CruelMasterMC.Common.CFile;
 using CruelMasterMC.Common.CGraphic;
 using CruelMasterMC.Common.CMath;
-using CruelMasterMC.Common.CMap;
 using CruelMasterMC.Common.CPad;
 using CruelMasterMC.Common.CPed;
 using CruelMasterMC.Common.CPlayer;
-using CruelMasterMC.Common.CSQLite;
 using CruelMasterMC.Common.CStreaming;
 using CruelMasterMC.Common.CTask;
 using CruelMasterMC.Common.CVehicle;
@@ -30,7 +23,7 @@ using CruelMasterMC.Common.CWeapon;
 
 using Graphics = CruelMasterMC.Common.CGraphic.Graphics;
 
-namespace TheLanlalioGarage.CashGrabs
+namespace TheGoochGarage.CashGrabs
 {
     public class ServerLaptop
     {

@@ -3,7 +3,6 @@ using GTA.Math;
 using GTA.Native;
 using CruelMasterMC.Common.CPed;
 using CruelMasterMC.Common.CCamera;
-using CruelMasterMC.Common.CVisual;
 using CruelMasterMC.Common.CGraphic;
 using CruelMasterMC.Common.CMath;
 using CruelMasterMC.Common.CDEBUG;
@@ -13,7 +12,7 @@ using CruelMasterMC.Common.CPlayer;
 using CruelMasterMC.Common.CPad;
 using System.Drawing;
 
-namespace TheLanlalioGarage.CashGrabs
+namespace TheGoochGarage.CashGrabs
 {
     public class WashMachCashGrab
     {
@@ -37,7 +36,7 @@ namespace TheLanlalioGarage.CashGrabs
         /// Pos.H is used as the heading around Z for every prop placed here. returnValue is only
         /// stored in ReturnValue.
         /// </summary>
-        public WashMachCashGrab(Vector4 pos, int returnValue)
+        public WashMachCashGrab(Vector4 pos, int returnValue = 0)
         {
             Pos = pos;
             ReturnValue = returnValue;

@@ -8,23 +8,22 @@ using GTA.UI;
 using GTA.Native;
 using CruelMasterMC.Common;
 using TheGoochGarage.CashGrabs;
-using static CruelMasterMC.Common.CGraphic;
-using static CruelMasterMC.Common.CCamera;
-using static CruelMasterMC.Common.CAudio;
-using static CruelMasterMC.Common.CRegistry;
-using static CruelMasterMC.Common.CInterior;
-using static CruelMasterMC.Common.CTask;
-using static CruelMasterMC.Common.CMath;
-using static CruelMasterMC.Common.CPed;
-using static CruelMasterMC.Common.CPlayer;
-using static CruelMasterMC.Common.CVehicle;
-using static CruelMasterMC.Common.CObject;
-using static CruelMasterMC.Common.CEntity;
+using CruelMasterMC.Common.CGraphic;
+using CruelMasterMC.Common.CCamera;
+using CruelMasterMC.Common.CAudio;
+using CruelMasterMC.Common.CInterior;
+using CruelMasterMC.Common.CTask;
+using CruelMasterMC.Common.CMath;
+using CruelMasterMC.Common.CPed;
+using CruelMasterMC.Common.CPlayer;
+using CruelMasterMC.Common.CVehicle;
+using CruelMasterMC.Common.CObject;
+using CruelMasterMC.Common.CEntity;
 using System.Security.Cryptography.X509Certificates;
 using GTA.NaturalMotion;
 using System.Security.Cryptography;
-using static CruelMasterMC.Common.CTextFile;
 using System.Drawing;
+using CDEBUG = CruelMasterMC.Common.CDEBUG;
 
 namespace TheGoochGarage.GarageBusiness.Missions
 {

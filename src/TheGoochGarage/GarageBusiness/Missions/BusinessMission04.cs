@@ -20,12 +20,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using TheGoochGarage.CustomVehicles;
-using TheGoochGarage.Garage;
-using TheGoochGarage.GarageBusiness.Computer;
-using TheGoochGarage.GarageBusiness.Interior;
-using TheGoochGarage.GarageBusiness.Points;
-using TheGoochGarage.StatTracking;
+using UI = GTA.UI;
 using static TheGoochGarage.GarageBusiness.Missions.BusinessMission04;
 
 namespace TheGoochGarage.GarageBusiness.Missions

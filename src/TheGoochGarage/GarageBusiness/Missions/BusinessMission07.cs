@@ -14,7 +14,6 @@ using CruelMasterMC.Common.CAudio;
 using CruelMasterMC.Common.CCutscene;
 using CruelMasterMC.Common.CDEBUG;
 using CruelMasterMC.Common.CEntity;
-using CruelMasterMC.Common.CGarage;
 using CruelMasterMC.Common.CGraphic;
 using CruelMasterMC.Common.CMath;
 using CruelMasterMC.Common.CPed;
@@ -22,7 +21,6 @@ using CruelMasterMC.Common.CPlayer;
 using CruelMasterMC.Common.CTask;
 using CruelMasterMC.Common.CVehicle;
 using CruelMasterMC.Common.CWeapon;
-using CruelMasterMC.Common.CWorld;
 using CruelMasterMC.Common.XmlClasses;
 
 using CPed = CruelMasterMC.Common.CPed;

@@ -7,7 +7,6 @@ using CruelMasterMC.Common.CAudio;
 using CruelMasterMC.Common.CCamera;
 using CruelMasterMC.Common.CCutscene;
 using CruelMasterMC.Common.CDEBUG;
-using CruelMasterMC.Common.CEffect;
 using CruelMasterMC.Common.CEntity;
 using CruelMasterMC.Common.CGraphic;
 using CruelMasterMC.Common.CHackingMinigames;
@@ -33,7 +32,6 @@ using static CruelMasterMC.Common.CPlayer.Players;
 using static CruelMasterMC.Common.CTask.Tasks;
 using static CruelMasterMC.Common.CVehicle.Vehicles;
 using static CruelMasterMC.Common.CWeapon.Weapons;
-using static TheGoochGarage.GarageBusiness.Missions.Mission;
 
 namespace TheGoochGarage.GarageBusiness.Missions
 {

@@ -28,11 +28,7 @@ using Vector4 = CruelMasterMC.Common.CMath.Vector4;
 
 using static CruelMasterMC.Common.CDEBUG.GTA5DEBUG;
 using static TheGoochGarage.GarageBusiness.GarageBusinessInterior;
-using static TheGoochGarage.GarageBusiness.GarageBusinessMissions;
-using static TheGoochGarage.GarageBusinessTablet.GarageBusinessTabletApp;
-using static TheGoochGarage.GarageBusinessTablet.GarageBusinessTabletApp.BusinessComputerData;
-using static TheGoochGarage.GarageBusinessTablet.GarageBusinessTabletApp.BusinessComputerScaleform;
-using static TheGoochGarage.SaveSystem.GarageSaveFunction;
+using Control = GTA.Control;
 
 namespace TheGoochGarage.GarageBusiness.Missions
 {

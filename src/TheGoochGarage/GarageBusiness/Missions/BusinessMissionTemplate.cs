@@ -6,7 +6,6 @@ using CruelMasterMC.Common.CVehicle;
 using GTA;
 using GTA.Native;
 using GTA.UI;
-using TheGoochGarage.GarageBusiness.Car_Business;
 
 namespace TheGoochGarage.GarageBusiness.Missions
 {

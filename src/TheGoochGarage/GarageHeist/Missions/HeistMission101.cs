@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CruelMasterMC.Common.CVector;
 using CruelMasterMC.Common.CAudio;
 using CruelMasterMC.Common.CGraphic;
 using CruelMasterMC.Common.CMisc;
@@ -19,9 +18,7 @@ using GTA;
 using GTA.Math;
 using GTA.Native;
 using GTA.UI;
-using TheGoochGarage.GarageHeist.Building;
 using TheGoochGarage.GarageBusiness;
-using TheGoochGarage.GarageHeist.Prep.Intel;
 using TheGoochGarage.GarageHeist;
 using Control = GTA.Control;
 
@@ -999,6 +996,7 @@ namespace TheGoochGarage.GarageHeist.Missions
                     }
                     break;
                 case 4:
+                {
                     Tasks.LoadDict("anim_heist@hs4f@ig14_open_car_trunk@male@");
                     Tasks.LoadDict("anim@scripted@cbr5@ig2_sabotage_engine@driverside@male@");
                     Wait(50);
@@ -1082,6 +1080,7 @@ namespace TheGoochGarage.GarageHeist.Missions
                     Cameras.ResetGamplayCam();
                     MissionCase = 5;
                     break;
+                }
                 case 5:
                     if (missionBlip == null)
                     {
@@ -1103,6 +1102,7 @@ namespace TheGoochGarage.GarageHeist.Missions
                     }
                     break;
                 case 6:
+                {
                     bool endOfLoop2 = false;
                     // The Yeti appears after a random delay of 10 to 20 seconds.
                     int gameTime2 = Game.GameTime + Maths.GetRandomIntInRange(10000, 20000);
@@ -1164,6 +1164,7 @@ namespace TheGoochGarage.GarageHeist.Missions
                     Audios.TRIGGER_MUSIC_EVENT("CH_VEHICLE_ACTION");
                     MissionCase = -7;
                     break;
+                }
                 case -7:
                     HudHandler.ShowSubtitle("Knock that ~b~Yeti~w~ bitch out.", 2500, true);
                     if (Entities.HasEntityClearLosToEntityInFront(Yeti, Game.Player.Character) ||

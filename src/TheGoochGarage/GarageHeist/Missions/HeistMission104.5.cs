@@ -1,25 +1,22 @@
 using GTA;
 using GTA.Math;
 using GTA.UI;
-using TelvaNix.Common;
-using TelvaNix.Common.CAudio;
-using TelvaNix.Common.CCamera;
-using TelvaNix.Common.CCutscene;
-using TelvaNix.Common.CDEBUG;
-using TelvaNix.Common.CEntity;
-using TelvaNix.Common.CGeneral;
-using TelvaNix.Common.CGraphic;
-using TelvaNix.Common.CInterior;
-using TelvaNix.Common.CNative;
-using TelvaNix.Common.CObject;
-using TelvaNix.Common.CPed;
-using TelvaNix.Common.CPhysics;
-using TelvaNix.Common.CPlayer;
-using TelvaNix.Common.CRadar;
-using TelvaNix.Common.CStreaming;
-using TelvaNix.Common.CTask;
-using TelvaNix.Common.CVehicle;
-using TelvaNix.Common.CWeapon;
+using CruelMasterMC.Common;
+using CruelMasterMC.Common.CAudio;
+using CruelMasterMC.Common.CCamera;
+using CruelMasterMC.Common.CCutscene;
+using CruelMasterMC.Common.CDEBUG;
+using CruelMasterMC.Common.CEntity;
+using CruelMasterMC.Common.CGraphic;
+using CruelMasterMC.Common.CInterior;
+using CruelMasterMC.Common.CObject;
+using CruelMasterMC.Common.CPed;
+using CruelMasterMC.Common.CPhysics;
+using CruelMasterMC.Common.CPlayer;
+using CruelMasterMC.Common.CStreaming;
+using CruelMasterMC.Common.CTask;
+using CruelMasterMC.Common.CVehicle;
+using CruelMasterMC.Common.CWeapon;
 using GTA.Native;
 using TheGoochGarage.GarageBusiness;
 using System.Drawing;
@@ -29,7 +26,7 @@ using System.Numerics;
 using System.Runtime.CompilerServices;
 using Vector3 = GTA.Math.Vector3;
 using Control = GTA.Control;
-using Graphics = TelvaNix.Common.CGraphic.Graphics;
+using Graphics = CruelMasterMC.Common.CGraphic.Graphics;
 
 namespace TheGoochGarage.GarageHeist.Missions
 {
@@ -796,11 +793,11 @@ namespace TheGoochGarage.GarageHeist.Missions
 
 					// The default variant is used unless the player is one of the freemode models.
 					// Those get OTHER2.
-					TelvaNix.Common.CCutscene.Cutscenes.CutsceneUsage cutMode = TelvaNix.Common.CCutscene.Cutscenes.CutsceneUsage.OTHER;
+					CruelMasterMC.Common.CCutscene.Cutscenes.CutsceneUsage cutMode = CruelMasterMC.Common.CCutscene.Cutscenes.CutsceneUsage.OTHER;
 
 					if (Game.Player.Character.Model == PedHash.FreemodeMale01 || Game.Player.Character.Model == PedHash.FreemodeFemale01)
 					{
-						cutMode = TelvaNix.Common.CCutscene.Cutscenes.CutsceneUsage.OTHER2;
+						cutMode = CruelMasterMC.Common.CCutscene.Cutscenes.CutsceneUsage.OTHER2;
 					}
 
 					// The cutscene is registered with four player slots. Empty crew slots are
@@ -1537,8 +1534,8 @@ namespace TheGoochGarage.GarageHeist.Missions
 					if (DR1 != null)
 					{
 						// The DR1 is moved into the garage interior for the celebration.
-						TelvaNix.Common.CEntity.Entities.SetEntityCoords(DR1, new Vector3(1184.39f, -3253.064f, -49.75388f));
-						TelvaNix.Common.CEntity.Entities.SetEntityHeading(DR1, 150.3918f);
+						CruelMasterMC.Common.CEntity.Entities.SetEntityCoords(DR1, new Vector3(1184.39f, -3253.064f, -49.75388f));
+						CruelMasterMC.Common.CEntity.Entities.SetEntityHeading(DR1, 150.3918f);
 					}
 
 					Players.SetPlayerPos(1287.981f, -3220.160f, 4.903597f, 294.4839f);

@@ -15,6 +15,10 @@ using CruelMasterMC.Common.CCutscene;
 using CruelMasterMC.Common.CPhysics;
 using TheGoochGarage.GarageBusiness;
 using static CruelMasterMC.Common.CMath.Maths;
+using CPed = CruelMasterMC.Common.CPed;
+using CPlayer = CruelMasterMC.Common.CPlayer;
+using CVehicle = CruelMasterMC.Common.CVehicle;
+using CMath = CruelMasterMC.Common.CMath;
 
 namespace TheGoochGarage.GarageHeist.Missions
 {

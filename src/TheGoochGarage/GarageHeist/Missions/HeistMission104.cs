@@ -2,26 +2,16 @@ using GTA;
 using System.Collections.Generic;
 using CruelMasterMC.Common.CMath;
 using CruelMasterMC.Common.CEntity;
-using CruelMasterMC.Common.CControl;
-using CruelMasterMC.Common.CGame;
 using CruelMasterMC.Common.CStreaming;
 using CruelMasterMC.Common.CVehicle;
 using CruelMasterMC.Common.CPed;
-using CruelMasterMC.Common.CDecision;
-using CruelMasterMC.Common.CVisuals;
-using CruelMasterMC.Common.CCut;
 using CruelMasterMC.Common.CAudio;
 using GTA.Native;
 using CruelMasterMC.Common.CWeapon;
-using CruelMasterMC.Common.CCam;
 using CruelMasterMC.Common.CTask;
 using GTA.Math;
-using CruelMasterMC.Common.CExt;
-using CruelMasterMC.Common.CControl.enums;
 using System.Windows.Forms;
-using CruelMasterMC.Common.CRope;
 using CruelMasterMC.Common.CMisc;
-using CruelMasterMC.Common.CSound;
 using CruelMasterMC.Common.CDEBUG;
 
 namespace TheGoochGarage.GarageHeist.Missions

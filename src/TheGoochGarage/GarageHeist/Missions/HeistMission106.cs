@@ -4,30 +4,14 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using CruelMasterMC.Common.CAnim;
 using CruelMasterMC.Common.CAudio;
-using CruelMasterMC.Common.CCrimes;
 using CruelMasterMC.Common.CCutscene;
 using CruelMasterMC.Common.CDEBUG;
-using CruelMasterMC.Common.CEntities;
 using CruelMasterMC.Common.CGraphic;
-using CruelMasterMC.Common.CInput;
 using CruelMasterMC.Common.CMath;
 using CruelMasterMC.Common.CPed;
 using CruelMasterMC.Common.CPlayer;
-using CruelMasterMC.Common.CThread;
-using CruelMasterMC.Common.CTimer;
-using CruelMasterMC.Common.CTimer.SHVDN3;
-using CruelMasterMC.Common.CTimer.SHVDN3.Classes;
-using CruelMasterMC.Common.CUIUX;
 using CruelMasterMC.Common.CVehicle;
-using CruelMasterMC.Common.CVehicle.Classes.MissionVehicles;
-using CruelMasterMC.Common.CVehicle.Classes.MissionVehicles.Invincibility;
-using CruelMasterMC.Common.CVehicle.Classes.MissionVehicles.Invincibility.BodyAndEngine;
-using CruelMasterMC.Common.CVehicle.Classes.MissionVehicles.Invincibility.RocketProof;
-using CruelMasterMC.Common.CVehicle.Classes.MissionVehicles.Invincibility.WheelHealth;
-using CruelMasterMC.Common.CVehicle.Classes.VehicleSettings;
-using CruelMasterMC.Common.CWardrobe;
 using CruelMasterMC.Common.CWeapon;
 using CruelMasterMC.Common.CZone;
 using GTA;
@@ -37,9 +21,6 @@ using GTA.UI;
 using LemonUI.TimerBars;
 using TheGoochGarage.CashGrabs;
 using TheGoochGarage.GarageBusiness;
-using TheGoochGarage.Minigames;
-using TheGoochGarage.MissionSequences;
-using TheGoochGarage.Phone.Company;
 
 namespace TheGoochGarage.GarageHeist.Missions
 {
@@ -544,11 +525,13 @@ namespace TheGoochGarage.GarageHeist.Missions
                     break;
                 case 1:
                 case 2:
+                {
                     // Spawns at a random point 20 units from the player, with Z taken from ground
                     // height so the player is not placed in the air.
                     Vector3 SpawnPos = Game.Player.Character.Position.Around(20f);
                     Respawn.playerSpawn = Respawn.SpawnHere(new Vector4 { X = SpawnPos.X, Y = SpawnPos.Y, Z = World.GetGroundHeight(new Vector2(SpawnPos.X, SpawnPos.Y)), W = 0f });
                     break;
+                }
                 case 3:
                 case 4:
                 case 5:

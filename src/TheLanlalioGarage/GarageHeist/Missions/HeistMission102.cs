@@ -20,10 +20,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Media;
-using static TheLanlalioGarage.GarageHeist.Functions;
-using static TheLanlalioGarage.GarageHeist.GarageHeistFunctions;
+using TheGoochGarage.GarageBusiness;
 
-namespace TheLanlalioGarage.GarageHeist.Missions
+namespace TheGoochGarage.GarageHeist.Missions
 {
     /// <summary>
     /// Story mission run as a state machine on MissionCase: UpdateMission runs one step per tick

@@ -1,19 +1,19 @@
-using TelvaNix.Common;
-using TelvaNix.Common.CCamera;
-using TelvaNix.Common.CDEBUG;
-using TelvaNix.Common.CEntity;
-using TelvaNix.Common.CInterior;
-using TelvaNix.Common.CMath;
-using TelvaNix.Common.CObject;
-using TelvaNix.Common.CPed;
-using TelvaNix.Common.CTask;
+using CruelMasterMC.Common;
+using CruelMasterMC.Common.CCamera;
+using CruelMasterMC.Common.CDEBUG;
+using CruelMasterMC.Common.CEntity;
+using CruelMasterMC.Common.CInterior;
+using CruelMasterMC.Common.CMath;
+using CruelMasterMC.Common.CObject;
+using CruelMasterMC.Common.CPed;
+using CruelMasterMC.Common.CTask;
 using GTA;
 using GTA.Math;
 using GTA.Native;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace TheLanlalioGarage.GarageHeist.Missions
+namespace TheGoochGarage.GarageHeist.Missions
 {
 	public partial class HeistMission104 : Mission
 	{

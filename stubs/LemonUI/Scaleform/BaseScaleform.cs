@@ -1,0 +1,16 @@
+// Replacement of the LemonUI menu library: the base of the scaleform-drawn elements.
+namespace LemonUI.Scaleform
+{
+    /// <summary>
+    /// An element drawn through a scaleform movie of the game.
+    /// </summary>
+    public abstract class BaseScaleform
+    {
+        public string Name { get; }
+
+        protected BaseScaleform(string name)
+        {
+            Name = name;
+        }
+    }
+}

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GTA;
+using GTA.Math;
+using TheGoochGarage;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TheGoochGarage.Tests
+{
+    /// <summary>
+    /// A game session for one test, started as the script hook starts the mod: a fresh game folder
+    /// holding the mod's data (and a save when given), a reset stand-in, every Script class of the
+    /// mod created. The test plays the player's part between frames and while scripts wait.
+    /// </summary>
+    public sealed class Play : IDisposable
+    {
+        public readonly StringWriter Output = new StringWriter();
+        public readonly string Folder;
+        private readonly string previousFolder = Directory.GetCurrentDirectory();
+        private readonly List<KeyValuePair<Func<bool>, Action>> steps = new List<KeyValuePair<Func<bool>, Action>>();
+        private int frameBudget;
+
+        public static string SavePath(string folder) => Path.Combine(folder, "scripts", "TGGAssets", "SaveData.xml");
+
+        public Play(MainSaveData save = null, int money = 2000000)
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "tgg-" + Guid.NewGuid().ToString("N"));
+            string assets = Path.Combine(RepoRoot(), "scripts", "TGGAssets");
+            foreach (string file in Directory.GetFiles(assets, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith("SaveData.xml")))
+            {
+                string copy = Path.Combine(Folder, "scripts", "TGGAssets", file.Substring(assets.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            Directory.SetCurrentDirectory(Folder);
+            if (save != null)
+            {
+                DataSaver data = new DataSaver();
+                data.SaveData.Add(save);
+                DataSaver.Save(data, "TGGAssets", "SaveData");
+            }
+
+            Story.ActiveMission = null;
+            StandIn.Reset();
+            StandIn.Output = Output;
+            Game.Player.Money = money;
+            foreach (Type type in typeof(Main).Assembly.GetTypes().Where(t => typeof(Script).IsAssignableFrom(t) && !t.IsAbstract))
+            {
+                Activator.CreateInstance(type);
+            }
+            StandIn.Frame += OnFrame;
+        }
+
+        public static string RepoRoot()
+        {
+            return typeof(Play).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "RepoRoot").Value;
+        }
+
+        public static Ped Player => Game.Player.Character;
+
+        /// <summary>Queues a player's step: act runs once, on the first frame (also inside a script's wait) where when holds and every earlier step has run.</summary>
+        public Play When(Func<bool> when, Action act)
+        {
+            steps.Add(new KeyValuePair<Func<bool>, Action>(when, act));
+            return this;
+        }
+
+        public bool Printed(string text) => Output.ToString().Contains(text);
+
+        /// <summary>Runs frames until done holds; fails the test past the frame budget.</summary>
+        public void RunUntil(Func<bool> done, int frames = 20000)
+        {
+            frameBudget = frames;
+            while (!done())
+            {
+                StandIn.RunFrame();
+            }
+        }
+
+        public void Frames(int frames)
+        {
+            int frame = 0;
+            RunUntil(() => frame++ == frames);
+        }
+
+        public static void GoTo(float x, float y, float z)
+        {
+            if (Player.CurrentVehicle != null)
+            {
+                Player.CurrentVehicle.Position = new Vector3(x, y, z);
+            }
+            else
+            {
+                Player.Position = new Vector3(x, y, z);
+            }
+        }
+
+        private void OnFrame()
+        {
+            if (--frameBudget < 0)
+            {
+                throw new TimeoutException("frame budget spent; last lines:\n" + string.Join("\n", Output.ToString().Split('\n').Reverse().Take(15).Reverse()));
+            }
+            if (steps.Count > 0 && steps[0].Key())
+            {
+                Action act = steps[0].Value;
+                steps.RemoveAt(0);
+                act();
+            }
+        }
+
+        public void Dispose()
+        {
+            StandIn.Frame -= OnFrame;
+            frameBudget = int.MaxValue;
+            StandIn.AbortScripts();
+            StandIn.Output = Console.Out;
+            Directory.SetCurrentDirectory(previousFolder);
+            try
+            {
+                Directory.Delete(Folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
