@@ -18,6 +18,9 @@ namespace Host
     ///   hold CONTROL     hold a control down; release CONTROL lets it go
     ///   pick N           the player's pick N on the open screen, then accept
     ///   enter / leave    get into the nearest vehicle / out of the current one
+    ///   kill [R]         shoot dead every other ped within R m (default 50)
+    ///   wreck            destroy the nearest vehicle
+    ///   die              the player dies
     ///   seed N           seed the game's random generator
     ///   where            print the player's position, money and vehicle
     ///   quit             unload the scripts and stop
@@ -126,6 +129,25 @@ namespace Host
                         break;
                     case "leave":
                         player.Task.LeaveVehicle();
+                        pendingFrames = 1;
+                        break;
+                    case "kill":
+                        foreach (Ped ped in World.GetNearbyPeds(player, words.Length > 1 ? float.Parse(words[1]) : 50f))
+                        {
+                            ped.Kill();
+                        }
+                        pendingFrames = 1;
+                        break;
+                    case "wreck":
+                        Vehicle wreck = World.GetNearbyVehicles(player, 50f).OrderBy(v => v.Position.DistanceTo(player.Position)).FirstOrDefault();
+                        if (wreck != null)
+                        {
+                            wreck.Health = 0;
+                        }
+                        pendingFrames = 1;
+                        break;
+                    case "die":
+                        player.Kill();
                         pendingFrames = 1;
                         break;
                     case "seed":

@@ -65,7 +65,7 @@ namespace GTA
     internal static class State
     {
         internal const int AnimMs = 2000, SceneMs = 2000, SequenceMs = 2000, MoveMs = 1500, CutsceneMs = 3000, SoundMs = 1000, StreamMs = 2000;
-        internal static readonly Vector3 PlayerStart = new Vector3(-1290.0f, -790.0f, 17.6f);
+        internal static readonly Vector3 PlayerStart = new Vector3(-817.0f, 178.0f, 72.2f);
 
         internal static int Time, FrameCount;
         internal static readonly Dictionary<int, Row> Rows = new Dictionary<int, Row>();
