@@ -14,13 +14,16 @@ namespace Host
     /// The player's part comes from standard input whenever no frames are pending:
     ///   run N            run N frames (a bare empty line runs one)
     ///   goto X Y Z       put the player (or the vehicle the player drives) there
+    ///   face H           turn the player to heading H
     ///   press CONTROL    press a GTA.Control for one frame, e.g. press Context
     ///   hold CONTROL     hold a control down; release CONTROL lets it go
     ///   pick N           the player's pick N on the open screen, then accept
     ///   enter / leave    get into the nearest vehicle / out of the current one
+    ///   enter MODEL      get into the nearest vehicle of that model, e.g. enter avenger
     ///   kill [R]         shoot dead every other ped within R m (default 50)
     ///   wreck            destroy the nearest vehicle
     ///   die              the player dies
+    ///   weapon NAME      the player draws a weapon (a GTA.WeaponHash name, e.g. weapon Pistol)
     ///   seed N           seed the game's random generator
     ///   where            print the player's position, money and vehicle
     ///   quit             unload the scripts and stop
@@ -120,7 +123,8 @@ namespace Host
                         pendingFrames = 1;
                         break;
                     case "enter":
-                        Vehicle nearest = World.GetNearbyVehicles(player, 15f).OrderBy(v => v.Position.DistanceTo(player.Position)).FirstOrDefault();
+                        Vehicle nearest = World.GetNearbyVehicles(player, 15f).Where(v => words.Length < 2 || v.Model == new Model(words[1]))
+                            .OrderBy(v => v.Position.DistanceTo(player.Position)).FirstOrDefault();
                         if (nearest != null)
                         {
                             player.SetIntoVehicle(nearest, VehicleSeat.Driver);
@@ -148,6 +152,13 @@ namespace Host
                         break;
                     case "die":
                         player.Kill();
+                        pendingFrames = 1;
+                        break;
+                    case "weapon":
+                        player.Weapons.Give((WeaponHash)Enum.Parse(typeof(WeaponHash), words[1], true), 250, true, true);
+                        break;
+                    case "face":
+                        player.Heading = float.Parse(words[1]);
                         pendingFrames = 1;
                         break;
                     case "seed":

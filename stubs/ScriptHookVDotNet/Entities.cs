@@ -212,7 +212,8 @@ namespace GTA
 
         public void SetIntoVehicle(Vehicle vehicle, VehicleSeat seat) => State.PutIntoVehicle(Row, vehicle?.Row, (int)seat);
 
-        public void Kill() { Row r = Row; if (r != null) { r.Health = 0; r.Killed = true; } }
+        /// <summary>Dead at once; another ped killed this way counts as damaged by the player (the host's and tests' "the player shoots it dead").</summary>
+        public void Kill() { Row r = Row; if (r != null) { r.Health = 0; r.Killed = true; if (r.Handle != State.PlayerPed) r.Set("DamagedBy", State.PlayerPed); } }
 
         public void Resurrect()
         {
@@ -286,7 +287,7 @@ namespace GTA
         public float ForwardSpeed
         {
             get => Row?.Speed ?? 0f;
-            set { Row r = Row; if (r != null) r.Speed = value; }
+            set => State.SetForwardSpeed(Row, value);
         }
 
         public void BringToHalt(float distance, int duration, bool controlVerticalVelocity = false) { Row r = Row; if (r != null) { r.Speed = 0f; r.Velocity = Vector3.Zero; } }

@@ -21,7 +21,7 @@ namespace GTA
         public int WantedLevel
         {
             get => State.WantedLevel;
-            set => State.WantedLevel = value;
+            set => State.SetWanted(value);
         }
 
         public override bool Equals(object obj) => obj is Player;

@@ -17,7 +17,7 @@ namespace GTA
         /// <summary>Fixed game-time step of one frame, in ms.</summary>
         public static int FrameMs { get; set; } = 33;
 
-        /// <summary>Raised once per frame, from RunFrame and from every Script.Wait step.</summary>
+        /// <summary>Raised once per frame (from RunFrame, also while scripts wait), before the scripts run.</summary>
         public static event Action Frame;
 
         /// <summary>Every Script made so far (each registers itself in its constructor).</summary>
@@ -31,10 +31,13 @@ namespace GTA
         /// <summary>Method names called on scaleform movies (Scaleform.CallFunction and the scaleform method natives), in order.</summary>
         public static IReadOnlyList<string> ScaleformCalls => State.ScaleformCalls;
 
+        /// <summary>Names of the sounds played (PLAY_SOUND, PLAY_SOUND_FRONTEND, ..._FROM_ENTITY, ..._FROM_COORD), in order.</summary>
+        public static IReadOnlyList<string> Sounds => State.SoundsPlayed;
+
         /// <summary>The value scaleform method returns answer from now on (the player's pick on a movie screen).</summary>
         public static void SetScaleformValue(int value) => State.ScaleformValue = value;
 
-        /// <summary>The room key GET_ROOM_KEY_FROM_ENTITY answers for the entity (no map here: 0 until set).</summary>
+        /// <summary>The room key GET_ROOM_KEY_FROM_ENTITY answers for the entity from now on (else the room its position lies in, 0 outside the few rooms modelled).</summary>
         public static void SetRoomKey(Entity entity, uint roomKey) => entity?.Row?.Set("RoomKey", unchecked((int)roomKey));
 
         /// <summary>IsControlJustPressed is true for the control during the next frame only.</summary>
@@ -47,7 +50,7 @@ namespace GTA
             else if (State.Held.Remove(control)) State.PendingRelease.Add(control);
         }
 
-        /// <summary>One frame: clock +FrameMs, world update, Frame, then every registered script's Tick.</summary>
+        /// <summary>One frame: clock +FrameMs, world update, Frame, then every registered script's Tick (or its paused Tick goes on).</summary>
         public static void RunFrame()
         {
             Step();
@@ -63,6 +66,7 @@ namespace GTA
         /// <summary>Empty world, clock 0, fresh player ped, no scripts, seed 1.</summary>
         public static void Reset()
         {
+            foreach (Script s in scripts) s.End();
             scripts.Clear();
             Random = new Random(1);
             State.Reset();
@@ -70,7 +74,7 @@ namespace GTA
 
         internal static void Register(Script script) => scripts.Add(script);
 
-        /// <summary>One frame of the world without script ticks (used by RunFrame and Script.Wait).</summary>
+        /// <summary>One frame of the world without script ticks (used by RunFrame, and by Script.Wait outside a script).</summary>
         internal static void Step()
         {
             State.Time += FrameMs;

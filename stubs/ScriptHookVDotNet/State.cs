@@ -30,11 +30,12 @@ namespace GTA
         public uint CurrentWeapon = (uint)WeaponHash.Unarmed;
         public int Armor, RelationshipGroup;
         public bool InCover, Stealth;
-        public int TaskStart, TaskEnd, SequenceEnd;
+        public int TaskStart, TaskEnd, SequenceEnd, SequenceStart, SequenceSteps;
         public string TaskName;
         public Action TaskDone;
         public string AnimDict, AnimName;
         public int AnimStart = int.MinValue;
+        public bool AnimLoop;
 
         // vehicle
         public readonly bool[] DoorOpen = new bool[8], DoorBroken = new bool[8];
@@ -73,6 +74,9 @@ namespace GTA
 
         internal static int PlayerPed;
         internal static int Money, WantedLevel;
+        /// <summary>Where the player was when the wanted level was last raised; the cops are lost LoseCopsDistance m from there.</summary>
+        internal static Vector3 WantedAt;
+        internal const float LoseCopsDistance = 300f;
         internal static bool PlayerControl = true;
 
         // input
@@ -94,6 +98,8 @@ namespace GTA
         internal static readonly Dictionary<int, Scene> Scenes = new Dictionary<int, Scene>();
         internal static readonly Dictionary<int, List<Action<Row>>> Sequences = new Dictionary<int, List<Action<Row>>>();
         internal static int OpenSequence;
+        /// <summary>Sequences whose last step is a looped anim: once reached, that step stays current until the ped's tasks are cleared.</summary>
+        internal static readonly HashSet<int> LoopingSequences = new HashSet<int>();
         internal static readonly Dictionary<int, int> SoundEnds = new Dictionary<int, int>();
         internal static int StreamEnd = int.MinValue;
         internal static int CutsceneStart = int.MinValue, CutsceneEnd = int.MinValue;
@@ -103,6 +109,7 @@ namespace GTA
         internal static readonly HashSet<string> EntitySets = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         internal static readonly HashSet<string> RenderTargets = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         internal static readonly List<string> ScaleformCalls = new List<string>();
+        internal static readonly List<string> SoundsPlayed = new List<string>();
         internal static int ScaleformValue;
         internal static int NextId = 1;
         internal static int ClockSeconds = 12 * 3600;
@@ -130,10 +137,10 @@ namespace GTA
             JustPressed.Clear(); JustReleased.Clear(); Disabled.Clear(); AllDisabled = false;
             FadedOut = false; FadeEnd = 0;
             RenderingCam = 0; ScriptCamsRendering = false;
-            Scenes.Clear(); Sequences.Clear(); OpenSequence = 0; SoundEnds.Clear(); StreamEnd = int.MinValue;
+            Scenes.Clear(); Sequences.Clear(); LoopingSequences.Clear(); OpenSequence = 0; SoundEnds.Clear(); StreamEnd = int.MinValue;
             CutsceneStart = CutsceneEnd = int.MinValue;
             RelationshipGroups.Clear(); Relationships.Clear(); RemovedIpls.Clear(); EntitySets.Clear(); RenderTargets.Clear();
-            ScaleformCalls.Clear(); ScaleformValue = 0; NextId = 1; ClockSeconds = 12 * 3600;
+            ScaleformCalls.Clear(); SoundsPlayed.Clear(); ScaleformValue = 0; NextId = 1; ClockSeconds = 12 * 3600;
             FakeWantedLevel = 0; ScaleformTokens.Clear(); Doors.Clear(); Ropes.Clear(); LoopedFx.Clear(); AudioScenes.Clear();
             TextKind = LastHelp = LastText = LastSubtitle = null; LastTextTime = LastHelpTime = LastSubtitleEnd = int.MinValue; TextParts.Clear();
             foreach (string g in new[] { "PLAYER", "CIVMALE", "CIVFEMALE", "COP", "SECURITY_GUARD", "ARMY", "GANG_1" })
@@ -141,7 +148,17 @@ namespace GTA
             Row p = Create(RowKind.Ped, (int)PedHash.Michael, PlayerStart, 0f);
             p.RelationshipGroup = Joaat("PLAYER");
             PlayerPed = p.Handle;
+            foreach (var m in MapProps) Create(RowKind.Prop, Joaat(m.Model), m.Position, m.Heading);
         }
+
+        /// <summary>Props of the game's map that the mod looks up by model near a point (World.GetClosestProp/GetNearbyProps): there with the world.</summary>
+        internal static readonly (string Model, Vector3 Position, float Heading)[] MapProps =
+        {
+            ("prop_ld_keypad_01b", new Vector3(824.6399f, -2210.141f, -48.74f), 0f),  // the casino podium garage's entrance keypad
+            ("hei_heist_apart2_door", new Vector3(-24.97746f, -598.1375f, 80.18041f), 0f),  // the 4 Integrity Way apartment's front door
+            ("hei_heist_apart2_door", new Vector3(-1455.77f, -534.4214f, 74.19384f), 0f),   // the Del Perro Heights apartment's front door
+            ("apa_p_mp_door_apartfrt_door", new Vector3(-778.5566f, 340.2328f, 196.8354f), 0f),  // the Eclipse Towers apartment's front door
+        };
 
         internal static int Joaat(string s)
         {
@@ -279,6 +296,7 @@ namespace GTA
             ped.TaskName = name;
             if (name != null) TaskNames.Add(Joaat(name));
             ped.TaskStart = Time;
+            ped.SequenceEnd = 0;
             ped.TaskEnd = Time + System.Math.Max(1, ms);
             ped.TaskDone = done == null ? (Action)null : () => { if (Rows.ContainsKey(ped.Handle)) done(ped); };
         }
@@ -286,7 +304,7 @@ namespace GTA
         /// <summary>A task given to ped 0 while a sequence is open becomes a step of that sequence; otherwise it starts on the ped.</summary>
         internal static void Task(int pedHandle, int ms, Action<Row> done, string name = null)
         {
-            if (pedHandle == 0 && OpenSequence != 0) { if (done != null) Sequences[OpenSequence].Add(done); return; }
+            if (pedHandle == 0 && OpenSequence != 0) { Sequences[OpenSequence].Add(done ?? (p => { })); LoopingSequences.Remove(OpenSequence); return; }
             StartTask(Entity(pedHandle), ms, done, name);
         }
 
@@ -305,7 +323,9 @@ namespace GTA
             if (ped == null) return;
             List<Action<Row>> steps = Sequences.TryGetValue(sequence, out var s) ? s.ToList() : new List<Action<Row>>();
             StartTask(ped, SequenceMs, p => steps.ForEach(step => step(p)), "SCRIPT_TASK_PERFORM_SEQUENCE");
-            ped.SequenceEnd = ped.TaskEnd;
+            ped.SequenceStart = Time;
+            ped.SequenceSteps = System.Math.Max(1, steps.Count);
+            ped.SequenceEnd = LoopingSequences.Contains(sequence) ? int.MaxValue : ped.TaskEnd;
         }
 
         internal static void ClearTasks(Row ped)
@@ -333,14 +353,23 @@ namespace GTA
             MoveTo(ped, target);
         }
 
-        internal static void PlayAnim(Row r, string dict, string name)
+        /// <summary>A vehicle given a forward speed rolls that far ahead in one frame (callers that keep it rolling set it every frame).</summary>
+        internal static void SetForwardSpeed(Row v, float speed)
         {
-            if (r == null) return;
-            r.AnimDict = dict; r.AnimName = name; r.AnimStart = Time;
+            if (v == null) return;
+            v.Speed = speed;
+            v.Position = Offset(v, new Vector3(0f, speed * StandIn.FrameMs / 1000f, 0f));
         }
 
+        internal static void PlayAnim(Row r, string dict, string name, bool loop = false)
+        {
+            if (r == null) return;
+            r.AnimDict = dict; r.AnimName = name; r.AnimStart = Time; r.AnimLoop = loop;
+        }
+
+        // a looped anim plays until it is stopped, cleared or replaced
         internal static bool PlayingAnim(Row r, string dict, string name) =>
-            r != null && Time - r.AnimStart < AnimMs && (dict == null || string.Equals(dict, r.AnimDict, StringComparison.OrdinalIgnoreCase))
+            r != null && r.AnimStart != int.MinValue && (r.AnimLoop || Time - r.AnimStart < AnimMs) && (dict == null || string.Equals(dict, r.AnimDict, StringComparison.OrdinalIgnoreCase))
             && (name == null || string.Equals(name, r.AnimName, StringComparison.OrdinalIgnoreCase));
 
         internal static float AnimTime(Row r)
@@ -388,10 +417,44 @@ namespace GTA
         }
 
         // ---- interiors ----
+        /// <summary>Interiors larger than one 100 m cell or lying across cell edges, as boxes (min, max): every point inside is in one interior.</summary>
+        internal static readonly Vector3[][] InteriorBoxes =
+        {
+            new[] { new Vector3(1160f, -3280f, -60f), new Vector3(1240f, -3220f, -40f) },  // the business garage (under the docks)
+            new[] { new Vector3(1545f, 355f, -62f), new Vector3(1580f, 465f, -44f) },      // the submarine's inside
+            new[] { new Vector3(500f, -2650f, -55f), new Vector3(545f, -2590f, -44f) },    // the Yeti's garage (a tuner garage under the docks)
+            new[] { new Vector3(1040f, -3115f, -45f), new Vector3(1080f, -3090f, -35f) },  // the archive warehouse
+            new[] { new Vector3(2715f, -400f, -52f), new Vector3(2760f, -350f, -40f) },    // the arcade's floor
+            new[] { new Vector3(2665f, -410f, -60f), new Vector3(2715f, -350f, -52f) },    // the arcade's basement
+            new[] { new Vector3(830f, -3020f, -55f), new Vector3(870f, -2980f, -40f) },    // the cash warehouse (laundry)
+            new[] { new Vector3(-45f, -610f, 74f), new Vector3(-5f, -575f, 86f) },         // the 4 Integrity Way apartment
+            new[] { new Vector3(-1480f, -560f, 68f), new Vector3(-1445f, -518f, 80f) },    // the Del Perro Heights apartment
+            new[] { new Vector3(-785f, 310f, 190f), new Vector3(-755f, 350f, 205f) },      // the Eclipse Towers apartment
+        };
+
         internal static int InteriorAt(Vector3 p)
         {
+            for (int i = 0; i < InteriorBoxes.Length; i++)
+            {
+                Vector3 lo = InteriorBoxes[i][0], hi = InteriorBoxes[i][1];
+                if (p.X >= lo.X && p.X <= hi.X && p.Y >= lo.Y && p.Y <= hi.Y && p.Z >= lo.Z && p.Z <= hi.Z) return 0x1000000 + i;
+            }
             int x = (int)System.Math.Floor(p.X / 100f), y = (int)System.Math.Floor(p.Y / 100f), z = (int)System.Math.Floor(p.Z / 100f);
             return 1 + (unchecked(x * 73856093 ^ y * 19349663 ^ z * 83492791) & 0xFFFFFF);
+        }
+
+        // ---- rooms ----
+        /// <summary>The rooms the mod asks for by key (GET_ROOM_KEY_FROM_ENTITY), as boxes (min, max) with the room's key; elsewhere the key is 0.</summary>
+        internal static readonly (Vector3 Min, Vector3 Max, uint Key)[] RoomBoxes =
+        {
+            (new Vector3(2490f, -273f, -42f), new Vector3(2500f, -261f, -36f), 2621531193u),  // the casino hotel's service room
+        };
+
+        internal static int RoomAt(Vector3 p)
+        {
+            foreach (var room in RoomBoxes)
+                if (p.X >= room.Min.X && p.X <= room.Max.X && p.Y >= room.Min.Y && p.Y <= room.Max.Y && p.Z >= room.Min.Z && p.Z <= room.Max.Z) return unchecked((int)room.Key);
+            return 0;
         }
 
         // ---- the per-frame world update ----
@@ -423,6 +486,13 @@ namespace GTA
             if (player != null)
                 foreach (Row p in Rows.Values.Where(p => p.Kind == RowKind.Pickup && !p.Collected && p.Position.DistanceTo(Pos(player)) < 1.5f).ToList())
                     p.Collected = true;
+            if (player != null && WantedLevel > 0 && Pos(player).DistanceTo(WantedAt) > LoseCopsDistance) WantedLevel = 0;
+        }
+
+        internal static void SetWanted(int level)
+        {
+            WantedLevel = level;
+            if (level > 0 && Player != null) WantedAt = Pos(Player);
         }
 
         internal static bool FadingDone => Time >= FadeEnd;

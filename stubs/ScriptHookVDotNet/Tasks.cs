@@ -16,7 +16,7 @@ namespace GTA
         /// <summary>Starts a task on the ped (done runs when it ends), or adds it as a step of the sequence.</summary>
         private void Do(int ms, Action<Row> done, string name = null)
         {
-            if (sequence != null) { if (done != null) State.Sequences[sequence.Handle].Add(done); sequence.Count++; return; }
+            if (sequence != null) { State.Sequences[sequence.Handle].Add(done ?? (p => { })); sequence.Count++; return; }
             State.StartTask(ped?.Row, ms, done, name);
         }
 

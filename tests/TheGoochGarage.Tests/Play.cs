@@ -45,8 +45,17 @@ namespace TheGoochGarage.Tests
                 DataSaver.Save(data, "TGGAssets", "SaveData");
             }
 
-            Story.ActiveMission = null;
+            // The mod starts from its first static state, as the script hook gives it on every load (a new domain):
+            // game times and entities kept in statics by an earlier session would otherwise outlive their world.
             StandIn.Reset();
+            foreach (Type type in typeof(Main).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+                {
+                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                }
+                type.TypeInitializer?.Invoke(null, null);
+            }
             StandIn.Output = Output;
             Game.Player.Money = money;
             foreach (Type type in typeof(Main).Assembly.GetTypes().Where(t => typeof(Script).IsAssignableFrom(t) && !t.IsAbstract))

@@ -89,6 +89,8 @@ namespace GTA.Native
             On(Hash.IS_PED_DEAD_OR_DYING, a => E(a, 0)?.Dead ?? true);
             On(Hash.IS_PED_INJURED, a => E(a, 0)?.Dead ?? true);
             On(Hash.IS_PED_FATALLY_INJURED, a => E(a, 0)?.Dead ?? true);
+            On(Hash.HAS_ENTITY_BEEN_DAMAGED_BY_ENTITY, a => E(a, 0) is Row r && r.Get<int>("DamagedBy") != 0 && r.Get<int>("DamagedBy") == a.Int(1));
+            Do(Hash.CLEAR_ENTITY_LAST_DAMAGE_ENTITY, a => E(a, 0)?.Settings.Remove("DamagedBy"));
             On(Hash.IS_ENTITY_A_PED, a => E(a, 0)?.Kind == RowKind.Ped);
             On(Hash.IS_ENTITY_A_VEHICLE, a => E(a, 0)?.Kind == RowKind.Vehicle);
             On(Hash.IS_ENTITY_AN_OBJECT, a => E(a, 0)?.Kind == RowKind.Prop);
@@ -167,7 +169,7 @@ namespace GTA.Native
             On(Hash.SLIDE_OBJECT, a => { Row r = E(a, 0); if (r != null) r.Position = a.Vec(1); return true; });
             On(Hash.GET_PED_BONE_COORDS, a => State.Offset(E(a, 0), a.Vec(2)));
             On(Hash.GET_PED_BONE_INDEX, a => a.Int(1));
-            On(Hash.GET_ROOM_KEY_FROM_ENTITY, a => E(a, 0)?.Get<int>("RoomKey") ?? 0);
+            On(Hash.GET_ROOM_KEY_FROM_ENTITY, a => E(a, 0) is Row r ? (r.Settings.ContainsKey("RoomKey") ? r.Get<int>("RoomKey") : State.RoomAt(State.Pos(r))) : 0);
             On(Hash.IS_ENTITY_ON_SCREEN, a => E(a, 0) != null && new Prop(a.Int(0)).IsOnScreen);
 
             // entity animations: play ~2 s of game time
@@ -213,7 +215,7 @@ namespace GTA.Native
             Do(Hash.SET_VEHICLE_ENGINE_HEALTH, a => { Row v = V(a, 0); if (v != null) v.EngineHealth = a.Float(1); });
             On(Hash.IS_VEHICLE_DRIVEABLE, a => V(a, 0) is Row v && new Vehicle(v.Handle).IsDriveable);
             Do(Hash.SET_VEHICLE_UNDRIVEABLE, a => V(a, 0)?.Set("Undriveable", a.Bool(1)));
-            Do(Hash.SET_VEHICLE_FORWARD_SPEED, a => { Row v = V(a, 0); if (v != null) v.Speed = a.Float(1); });
+            Do(Hash.SET_VEHICLE_FORWARD_SPEED, a => State.SetForwardSpeed(V(a, 0), a.Float(1)));
             On(Hash.IS_VEHICLE_STOPPED, a => V(a, 0)?.Speed == 0f);
             Do(Hash.BRING_VEHICLE_TO_HALT, a => { Row v = V(a, 0); if (v != null) v.Speed = 0f; });
             Do(Hash.SET_PED_ARMOUR, a => { Row p = P(a, 0); if (p != null) p.Armor = a.Int(1); });
@@ -266,9 +268,11 @@ namespace GTA.Native
                 a.Out(0, id);
             });
             Do(Hash.CLOSE_SEQUENCE_TASK, a => State.OpenSequence = 0);
-            Do(Hash.CLEAR_SEQUENCE_TASK, a => { State.Sequences.Remove(a.Int(0)); a.Out(0, 0); });
+            Do(Hash.CLEAR_SEQUENCE_TASK, a => { State.Sequences.Remove(a.Int(0)); State.LoopingSequences.Remove(a.Int(0)); a.Out(0, 0); });
             Do(Hash.TASK_PERFORM_SEQUENCE, a => State.PerformSequence(P(a, 0), a.Int(1)));
-            On(Hash.GET_SEQUENCE_PROGRESS, a => P(a, 0) is Row p && Now < p.SequenceEnd ? 0 : -1);
+            // the index of the step running: the steps share the sequence's time; a looped last step stays current
+            On(Hash.GET_SEQUENCE_PROGRESS, a => P(a, 0) is Row p && Now < p.SequenceEnd
+                ? System.Math.Min(p.SequenceSteps - 1, (int)((long)(Now - p.SequenceStart) * p.SequenceSteps / State.SequenceMs)) : -1);
             On(Hash.GET_SCRIPT_TASK_STATUS, a => State.TaskStatus(P(a, 0), a.Int(1)));
             Do(Hash.CLEAR_PED_TASKS, a => State.ClearTasks(P(a, 0)));
             Do(Hash.CLEAR_PED_TASKS_IMMEDIATELY, a => State.ClearTasks(P(a, 0)));
@@ -293,8 +297,18 @@ namespace GTA.Native
             Do(Hash.TASK_LEAVE_VEHICLE, a => State.Task(a.Int(0), State.MoveMs / 2, State.LeaveVehicle, "SCRIPT_TASK_LEAVE_VEHICLE"));
             Do(Hash.TASK_LEAVE_ANY_VEHICLE, a => State.Task(a.Int(0), State.MoveMs / 2, State.LeaveVehicle, "SCRIPT_TASK_LEAVE_ANY_VEHICLE"));
             Do(Hash.TASK_PUT_PED_DIRECTLY_INTO_COVER, a => { Row p = P(a, 0); if (p != null) { State.ClearTasks(p); p.Position = a.Vec(1); p.InCover = true; } });
-            Do(Hash.TASK_PLAY_ANIM, a => { string d = a.Str(1), n = a.Str(2); if (a.Int(0) == 0 && State.OpenSequence != 0) State.Task(0, 0, p => State.PlayAnim(p, d, n)); else State.PlayAnim(P(a, 0), d, n); });
-            Do(Hash.TASK_PLAY_ANIM_ADVANCED, a => { string d = a.Str(1), n = a.Str(2); if (a.Int(0) == 0 && State.OpenSequence != 0) State.Task(0, 0, p => State.PlayAnim(p, d, n)); else State.PlayAnim(P(a, 0), d, n); });
+            Do(Hash.TASK_PLAY_ANIM, a =>
+            {
+                string d = a.Str(1), n = a.Str(2);
+                bool loop = (a.Int(6) & 1) != 0;
+                if (a.Int(0) == 0 && State.OpenSequence != 0)
+                {
+                    State.Task(0, 0, p => State.PlayAnim(p, d, n, loop));
+                    if (loop) State.LoopingSequences.Add(State.OpenSequence);
+                }
+                else State.PlayAnim(P(a, 0), d, n, loop);
+            });
+            Do(Hash.TASK_PLAY_ANIM_ADVANCED, a => { string d = a.Str(1), n = a.Str(2); if (a.Int(0) == 0 && State.OpenSequence != 0) State.Task(0, 0, p => State.PlayAnim(p, d, n)); else State.PlayAnim(P(a, 0), d, n, (a.Int(12) & 1) != 0); });
             Do(Hash.TASK_START_SCENARIO_AT_POSITION, a =>
             {
                 Vector3 t = a.Vec(2); float h = a.Float(5);
@@ -346,10 +360,19 @@ namespace GTA.Native
             {
                 Row p = P(a, 0);
                 int n = p != null && p.Weapons.TryGetValue(a.UInt(1), out int ammo) ? ammo : 0;
+                if (p != null && p.Settings.TryGetValue("Clip" + a.UInt(1), out object clip)) n = System.Math.Min(n, (int)clip);
                 a.Out(2, n);
                 return p != null && p.Weapons.ContainsKey(a.UInt(1));
             });
-            On(Hash.MAKE_PED_RELOAD, a => P(a, 0) != null);
+            // a clip set by hand holds until the ped reloads
+            Do(Hash.SET_AMMO_IN_CLIP, a => P(a, 0)?.Set("Clip" + a.UInt(1), a.Int(2)));
+            On(Hash.MAKE_PED_RELOAD, a =>
+            {
+                Row p = P(a, 0);
+                if (p == null) return false;
+                p.Settings.Remove("Clip" + p.CurrentWeapon);
+                return true;
+            });
         }
 
         private static void Player()
@@ -361,9 +384,10 @@ namespace GTA.Native
             On(Hash.GET_PLAYER_NAME, a => "Michael");
             Do(Hash.SET_PLAYER_CONTROL, a => State.PlayerControl = a.Bool(1));
             On(Hash.IS_PLAYER_CONTROL_ON, a => State.PlayerControl);
+            Do(Hash.SET_PLAYER_MODEL, a => { Row p = State.Player; if (p != null) p.Model = a.Int(1); });
             On(Hash.GET_PLAYER_WANTED_LEVEL, a => State.WantedLevel);
-            Do(Hash.SET_PLAYER_WANTED_LEVEL, a => State.WantedLevel = a.Int(1));
-            Do(Hash.SET_PLAYER_WANTED_LEVEL_NO_DROP, a => State.WantedLevel = a.Int(1));
+            Do(Hash.SET_PLAYER_WANTED_LEVEL, a => State.SetWanted(a.Int(1)));
+            Do(Hash.SET_PLAYER_WANTED_LEVEL_NO_DROP, a => State.SetWanted(a.Int(1)));
             Do(Hash.CLEAR_PLAYER_WANTED_LEVEL, a => State.WantedLevel = 0);
             On(Hash.IS_PLAYER_DEAD, a => State.Player?.Dead ?? true);
             On(Hash.IS_PLAYER_PLAYING, a => !(State.Player?.Dead ?? true));
@@ -658,10 +682,10 @@ namespace GTA.Native
         private static void Audio()
         {
             On(Hash.GET_SOUND_ID, a => State.NextId++);
-            Do(Hash.PLAY_SOUND, a => Sound(a.Int(0)));
-            Do(Hash.PLAY_SOUND_FRONTEND, a => Sound(a.Int(0)));
-            Do(Hash.PLAY_SOUND_FROM_ENTITY, a => Sound(a.Int(0)));
-            Do(Hash.PLAY_SOUND_FROM_COORD, a => Sound(a.Int(0)));
+            Do(Hash.PLAY_SOUND, a => Sound(a.Int(0), a.Str(1)));
+            Do(Hash.PLAY_SOUND_FRONTEND, a => Sound(a.Int(0), a.Str(1)));
+            Do(Hash.PLAY_SOUND_FROM_ENTITY, a => Sound(a.Int(0), a.Str(1)));
+            Do(Hash.PLAY_SOUND_FROM_COORD, a => Sound(a.Int(0), a.Str(1)));
             Do(Hash.STOP_SOUND, a => { if (State.SoundEnds.ContainsKey(a.Int(0))) State.SoundEnds[a.Int(0)] = Now; });
             Do(Hash.RELEASE_SOUND_ID, a => State.SoundEnds.Remove(a.Int(0)));
             On(Hash.HAS_SOUND_FINISHED, a => !State.SoundEnds.TryGetValue(a.Int(0), out int end) || Now >= end);
@@ -678,8 +702,9 @@ namespace GTA.Native
             On(Hash.IS_AUDIO_SCENE_ACTIVE, a => State.AudioScenes.Contains(a.Str(0) ?? ""));
         }
 
-        private static void Sound(int id)
+        private static void Sound(int id, string name)
         {
+            State.SoundsPlayed.Add(name ?? "");
             if (id > 0) State.SoundEnds[id] = Now + State.SoundMs;
         }
 
@@ -697,9 +722,25 @@ namespace GTA.Native
             On(Hash.GET_CLOCK_HOURS, a => State.ClockSeconds / 3600 % 24);
             On(Hash.GET_CLOCK_MINUTES, a => State.ClockSeconds / 60 % 60);
             On(Hash.GET_CLOCK_SECONDS, a => State.ClockSeconds % 60);
-            On(Hash.GET_NAME_OF_ZONE, a => "SANAND");
+            // map zones as flat boxes by short name (only those the mod asks for); anywhere else is "SANAND"
+            On(Hash.GET_NAME_OF_ZONE, a =>
+            {
+                Vector3 p = a.Vec(0);
+                return p.X >= 850f && p.X <= 1400f && p.Y >= -850f && p.Y <= -400f ? "MIRR" : "SANAND";
+            });
             On(Hash.GET_STREET_NAME_FROM_HASH_KEY, a => "Street");
             On(Hash.ADD_EXTRA_CALMING_QUAD, a => State.NextId++);
+            // a bullet lands at the area while the player, armed, holds Attack within 30 m facing it (within 30 degrees)
+            On(Hash.HAS_BULLET_IMPACTED_IN_AREA, a =>
+            {
+                Row p = State.Player;
+                if (p == null || p.CurrentWeapon == (uint)WeaponHash.Unarmed || !Game.IsControlPressed(Control.Attack)) return false;
+                Vector3 at = State.Pos(p), target = a.Vec(0);
+                float turn = System.Math.Abs((State.HeadingTo(at, target) - p.Rotation.Z + 540f) % 360f - 180f);
+                return at.DistanceTo(target) < 30f && turn < 30f;
+            });
+            // the player shoots while, armed, he holds Attack (no other ped shoots here)
+            On(Hash.IS_PED_SHOOTING, a => P(a, 0) is Row p && p.Handle == State.PlayerPed && p.CurrentWeapon != (uint)WeaponHash.Unarmed && Game.IsControlPressed(Control.Attack));
         }
 
         /// <summary>Natives the table has no handler for: loading/readiness queries answer true; everything else stays unanswered (default).</summary>

@@ -1,0 +1,298 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using GTA;
+using GTA.Math;
+using TheGoochGarage.CashGrabs;
+using TheGoochGarage.GarageBusiness;
+using TheGoochGarage.GarageBusiness.Missions;
+using Xunit;
+
+namespace TheGoochGarage.Tests
+{
+    public class BusinessMission03To05Tests
+    {
+        // Seeds with which the computer's roll (GET_RANDOM_INT_IN_RANGE 0..10) picks the mission.
+        private const int Seed03 = 1, Seed04 = 5, Seed05 = 9;
+        private static readonly Vector3 GarageDropOff = new Vector3(-1286.902f, -793.8145f, 17.59329f);
+        private static readonly Vector3 ContainerLock = new Vector3(823.0491f, -2924.929f, 5.889644f);
+        private static readonly Vector3 LockupExit = new Vector3(1204.113f, -2268.294f, -47.16702f);
+
+        private static MainSaveData Owned() => new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true };
+
+        private static void GoTo(Vector3 p) => Play.GoTo(p.X, p.Y, p.Z);
+
+        private static int HalfOf(VehicleComputerData car) => (int)Math.Round(50 * car.Value / 100d);
+
+        /// <summary>The player walks to the desk, sits, picks the first car and accepts; the seed makes the computer pick mission T.</summary>
+        private static T StartFromComputer<T>(Play play, int seed) where T : Mission
+        {
+            play.Frames(5);
+            Play.GoTo(1177.94f, -3252.73f, -48.96f);
+            play.When(() => play.Printed("Press ~INPUT_CONTEXT~ to enter computer."), () => StandIn.Press(Control.Context))
+                .When(() => BusinessComputer.OnComputer, () =>
+                {
+                    StandIn.Seed(seed);
+                    StandIn.SetScaleformValue(0);
+                    StandIn.Press(Control.FrontendAccept);
+                });
+            play.RunUntil(() => Story.ActiveMission != null, 1000);
+            return Assert.IsType<T>(Story.ActiveMission);
+        }
+
+        private static void AssertSold(Play play, Mission mission, VehicleComputerData car, int damage)
+        {
+            Assert.True(mission.Complete);
+            Assert.False(mission.Failed);
+            Assert.True(play.Printed("[shard] ~w~Vehicle Sold~w~ / " + car.Name + " | Value: $" + car.Value.ToString("#,###")));
+            Assert.Equal(HalfOf(car) - damage, Game.Player.Money);
+            Assert.True(Play.Player.Position.DistanceTo(new Vector3(1211.244f, -3252.333f, -49.99777f)) < 1f);
+        }
+
+        private static void AssertFailed(Play play, Mission mission, VehicleComputerData car, params Entity[] gone)
+        {
+            play.RunUntil(() => Story.ActiveMission == null, 300);
+            Assert.True(mission.Failed);
+            Assert.True(play.Printed("[shard] VEHICLE IMPORT FAILED / The " + car.Name + " was Destroyed."));
+            Assert.False(play.Printed("Vehicle Sold"));
+            Assert.Equal(0, Game.Player.Money);
+            Assert.All(gone, e => Assert.False(e.Exists()));
+        }
+
+        // ---- BusinessMission03: the rich man's car ----
+
+        /// <summary>Open route: straight to the rich man's house, before the Trashmaster turns up.</summary>
+        private static void DriveToTheHouse(Play play, BusinessMission03 m) =>
+            play.When(() => m.missionBlip != null, () => GoTo(m.RichMansLocations[m.RandomLocation]));
+
+        [Fact]
+        public void Mission03DisguisedAsTheBinManTakesOutTheTrashAndSellsTheCar()
+        {
+            using (Play play = new Play(Owned(), 0))
+            {
+                BusinessMission03 m = StartFromComputer<BusinessMission03>(play, Seed03);
+                play.When(() => m.GarbageWorker != null && m.TrashTruck != null, () => m.GarbageWorker.Kill())
+                    .When(() => true, () => GoTo(m.GarbageWorker.Position))
+                    .When(() => play.Printed("Press ~INPUT_CONTEXT~ to put on disguise."), () => StandIn.Press(Control.Context))
+                    .When(() => m.DisguiseActive, () => Play.Player.SetIntoVehicle(m.TrashTruck, VehicleSeat.Driver))
+                    .When(() => play.Printed("Lose the Cops."), () => GoTo(m.RichMansLocations[m.RandomLocation]))
+                    .When(() => m.TrashBags.Count == 2, () => GoTo(m.TrashBags[0].Trash.Position + new Vector3(6f, 0f, 0f)))
+                    .When(() => true, () => Play.Player.Task.LeaveVehicle());
+                for (int i = 0; i < 2; i++)
+                {
+                    TrashBag bag = null;
+                    play.When(() => Play.Player.CurrentVehicle == null, () => { bag = m.TrashBags[0]; GoTo(bag.Trash.Position); })
+                        .When(() => true, () => StandIn.Press(Control.Context))
+                        .When(() => bag.PickedUp, () => GoTo(m.TrashTruck.GetOffsetPosition(new Vector3(0f, -5.5f, 0f))))
+                        .When(() => !bag.CanDrop, () => StandIn.Press(Control.Context))
+                        .When(() => !m.TrashBags.Contains(bag), () => Assert.Null(bag.Trash));
+                }
+                play.When(() => play.Printed("hehehehehe"), () => Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver))
+                    .When(() => m.MissionCase == 5, () => GoTo(GarageDropOff));
+
+                play.RunUntil(() => m.Complete, 3000);
+
+                Assert.True(play.Printed("[notification] Equipment Added:\nGarbage Man Outfit"));
+                Assert.True(play.Printed("Ooooo here comes the fun part ;)."));
+                Assert.False(play.Printed("there goes my sandwhich"));
+                Assert.Empty(m.TrashBags);
+                Assert.Null(m.RichMan);
+                AssertSold(play, m, m.VehicleData, 0);
+                Assert.Null(Story.ActiveMission);
+            }
+        }
+
+        [Fact]
+        public void Mission03StealingTheCarOpenlyCallsTheCopsWhoMustBeLostBeforeTheSale()
+        {
+            using (Play play = new Play(Owned(), 0))
+            {
+                BusinessMission03 m = StartFromComputer<BusinessMission03>(play, Seed03);
+                DriveToTheHouse(play, m);
+                play.When(() => m.MissionCase == 3, () => Play.Player.Task.EnterVehicle(m.missionVehicle))
+                    .When(() => m.MissionCase == 5, () => { });
+                play.RunUntil(() => m.MissionCase == 5, 1000);
+
+                Assert.Equal(-1, m.TrashRouteCase);
+                Assert.Null(m.TrashTruck);
+                Assert.Equal(2, Game.Player.WantedLevel);
+                play.Frames(5);
+                Assert.True(play.Printed("[subtitle] Lose the Cops."));
+                Assert.False(m.Complete);
+
+                GoTo(GarageDropOff);
+                play.RunUntil(() => m.Complete, 1000);
+                Assert.Equal(0, Game.Player.WantedLevel);
+                AssertSold(play, m, m.VehicleData, 0);
+            }
+        }
+
+        [Fact]
+        public void Mission03FailsWhenTheCarIsWreckedAndClearsTheHouse()
+        {
+            using (Play play = new Play(Owned(), 0))
+            {
+                BusinessMission03 m = StartFromComputer<BusinessMission03>(play, Seed03);
+                DriveToTheHouse(play, m);
+                play.RunUntil(() => m.MissionCase == 3, 1000);
+                Vehicle car = m.missionVehicle;
+                Ped richMan = m.RichMan;
+                Prop[] bags = m.TrashBags.Select(b => b.Trash).ToArray();
+
+                car.Health = 0;
+
+                AssertFailed(play, m, m.VehicleData, new Entity[] { car, richMan }.Concat(bags).ToArray());
+                Assert.Empty(m.TrashBags);
+            }
+        }
+
+        // ---- BusinessMission04: Merryweather holds the car in a container ----
+
+        /// <summary>To the terminal, every guard shot, the lock cut: the car stands free.</summary>
+        private static void OpenTheContainer(Play play, BusinessMission04 m)
+        {
+            play.When(() => m.MissionCase == 1, () => GoTo(m.TerminalPos + new Vector3(0f, -100f, 0f)))
+                .When(() => m.MissionCase == 2, () => GoTo(m.TerminalPos + new Vector3(0f, -30f, 0f)))
+                .When(() => m.MissionCase == 3, () => m.Guards.ToList().ForEach(g => g.Kill()))
+                .When(() => m.MissionCase == 4, () => GoTo(ContainerLock))
+                .When(() => play.Printed("Press ~INPUT_CONTEXT~ to open the container."), () => StandIn.Press(Control.Context));
+            play.RunUntil(() => m.MissionCase == 5, 2000);
+        }
+
+        [Fact]
+        public void Mission04CutsTheContainerOpenPastTheGuardsAndSellsTheCar()
+        {
+            using (Play play = new Play(Owned(), 0))
+            {
+                BusinessMission04 m = StartFromComputer<BusinessMission04>(play, Seed04);
+                OpenTheContainer(play, m);
+                Assert.Equal(VehicleLockStatus.CanBeBrokenInto, m.missionVehicle.LockStatus);
+                Assert.Null(m.ContLock);
+
+                play.When(() => true, () => Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver))
+                    .When(() => m.MissionCase == 6, () => GoTo(GarageDropOff));
+                play.RunUntil(() => m.Complete, 1000);
+
+                Assert.True(play.Printed("[notification] You collected the " + m.VehicleData.Name + "."));
+                AssertSold(play, m, m.VehicleData, 0);
+            }
+        }
+
+        [Fact]
+        public void Mission04DamageOnTheDriveHomeComesOutOfThePlayersHalf()
+        {
+            using (Play play = new Play(Owned(), 0))
+            {
+                BusinessMission04 m = StartFromComputer<BusinessMission04>(play, Seed04);
+                OpenTheContainer(play, m);
+                play.When(() => true, () => Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver))
+                    .When(() => m.MissionCase == 6, () => m.missionVehicle.Doors[VehicleDoorIndex.FrontLeftDoor].Break())
+                    .When(() => m.VehicleData.DamagedValue > 0, () => GoTo(GarageDropOff));
+                play.RunUntil(() => m.Complete, 1000);
+
+                int damage = m.VehicleData.DamagedValue;
+                Assert.InRange(damage, 6000, 9999);
+                Assert.True(play.Printed("Vehicle Damage: -$" + damage.ToString("#,###")));
+                AssertSold(play, m, m.VehicleData, damage);
+            }
+        }
+
+        [Fact]
+        public void Mission04FailsWhenTheFreedCarIsWreckedAndClearsTheTerminal()
+        {
+            using (Play play = new Play(Owned(), 0))
+            {
+                BusinessMission04 m = StartFromComputer<BusinessMission04>(play, Seed04);
+                OpenTheContainer(play, m);
+                Vehicle car = m.missionVehicle;
+                Prop container = m.Cont;
+                Prop[] scenery = m.Scenery.ToArray();
+
+                car.Health = 0;
+
+                AssertFailed(play, m, m.VehicleData, new Entity[] { car, container }.Concat(scenery).ToArray());
+                Assert.Empty(m.Guards);
+            }
+        }
+
+        // ---- BusinessMission05: the IAA radar jammers and the storage lockup ----
+
+        private static void HackJammer(Play play, BusinessMission05 m, int index) =>
+            play.When(() => m.MissionCase == 2 && m.Radars.Count == 3, () => GoTo(m.Radars[index].Radar.GetOffsetPosition(new Vector3(1f, -0.27f, 0f))))
+                .When(() => true, () => StandIn.Press(Control.Context))
+                .When(() => m.Radars[index].Hacked, () => { });
+
+        /// <summary>Every jammer hacked, the guards outside shot, in through the door, the guards inside shot.</summary>
+        private static void RaidTheLockup(Play play, BusinessMission05 m)
+        {
+            for (int i = 0; i < 3; i++) HackJammer(play, m, i);
+            play.When(() => m.MissionCase == 3, () => GoTo(m.LockupPos[m.RandomLocation] + new Vector3(0f, -100f, 0f)))
+                .When(() => m.MissionCase == 4, () => GoTo(m.LockupPos[m.RandomLocation] + new Vector3(0f, -30f, 0f)))
+                .When(() => m.MissionCase == 5, () => m.Guards.ToList().ForEach(g => g.Kill()))
+                .When(() => m.MissionCase == 6 && m.missionBlip != null, () => GoTo(m.missionBlip.Position))
+                .When(() => m.MissionCase == 7, () => m.Guards.ToList().ForEach(g => g.Kill()));
+            play.RunUntil(() => m.MissionCase == 8, 3000);
+        }
+
+        [Fact]
+        public void Mission05HacksTheJammersRaidsTheLockupAndSellsTheCar()
+        {
+            using (Play play = new Play(Owned(), 0))
+            {
+                BusinessMission05 m = StartFromComputer<BusinessMission05>(play, Seed05);
+                RaidTheLockup(play, m);
+                Assert.Equal(3, Regex.Matches(play.Output.ToString(), Regex.Escape("[notification] You hacked a IAA Radar Jammer.")).Count);
+                Assert.Equal(VehicleLockStatus.CanBeBrokenInto, m.missionVehicle.LockStatus);
+
+                play.When(() => true, () => Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver))
+                    .When(() => m.MissionCase == 9, () => GoTo(LockupExit))
+                    .When(() => m.MissionCase == 10, () => GoTo(GarageDropOff));
+                play.RunUntil(() => m.Complete, 1000);
+
+                Assert.Empty(m.Radars);
+                AssertSold(play, m, m.VehicleData, 0);
+            }
+        }
+
+        [Fact]
+        public void Mission05TheLockupStaysHiddenUntilEveryJammerIsHacked()
+        {
+            using (Play play = new Play(Owned(), 0))
+            {
+                BusinessMission05 m = StartFromComputer<BusinessMission05>(play, Seed05);
+                HackJammer(play, m, 0);
+                HackJammer(play, m, 2);
+                play.RunUntil(() => m.Radars.Count == 3 && m.Radars[0].Hacked && m.Radars[2].Hacked, 2000);
+                play.Frames(30);
+
+                Assert.Equal(2, m.MissionCase);
+                Assert.Null(m.missionBlip);
+                Assert.False(play.Printed("GOT IT!"));
+                Assert.False(m.Radars[1].Hacked);
+
+                HackJammer(play, m, 1);
+                play.RunUntil(() => m.MissionCase == 3 && m.missionBlip != null, 1000);
+                Assert.True(play.Printed("GOT IT! It's at some IAA storage lockup near"));
+                Assert.Equal(m.LockupPos[m.RandomLocation], m.missionBlip.Position);
+            }
+        }
+
+        [Fact]
+        public void Mission05FailsWhenTheCarIsWreckedInTheLockupAndClearsIt()
+        {
+            using (Play play = new Play(Owned(), 0))
+            {
+                BusinessMission05 m = StartFromComputer<BusinessMission05>(play, Seed05);
+                RaidTheLockup(play, m);
+                Vehicle car = m.missionVehicle;
+                Entity[] scene = m.Scenery.Cast<Entity>().Concat(m.SceneCars).ToArray();
+
+                car.Health = 0;
+
+                AssertFailed(play, m, m.VehicleData, new Entity[] { car }.Concat(scene).ToArray());
+                Assert.Empty(m.Radars);
+                Assert.Empty(m.Guards);
+            }
+        }
+    }
+}

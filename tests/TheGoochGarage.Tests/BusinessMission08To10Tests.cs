@@ -1,0 +1,429 @@
+using System;
+using System.Linq;
+using GTA;
+using GTA.Math;
+using TheGoochGarage.GarageBusiness;
+using TheGoochGarage.GarageBusiness.Missions;
+using Xunit;
+
+namespace TheGoochGarage.Tests
+{
+    /// <summary>Business missions 8 (archive warehouse laptop hack, Avenger outpost), 9 (arcade basement wall
+    /// bomb) and 10 (security panel circuit breaker, tower garage), each started from the business computer.</summary>
+    public class BusinessMission08To10Tests
+    {
+        // Seeds of the game's random generator for which BusinessComputer.StartRandomMission picks the mission.
+        private const int Seed08 = 2, Seed09 = 4, Seed10 = 8;
+        private static readonly Vector3 GoochGarage = new Vector3(-1286.902f, -793.8145f, 17.59329f);
+
+        private static Play NewPlay() => new Play(new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true });
+
+        /// <summary>The player sits at the business computer, picks the first car and accepts.</summary>
+        private static T StartFromComputer<T>(Play play, int seed) where T : Mission
+        {
+            play.Frames(30);
+            Play.GoTo(1177.94f, -3252.73f, -48.96f);
+            play.Frames(5);
+            StandIn.Press(Control.Context);
+            play.RunUntil(() => BusinessComputer.OnComputer, 500);
+            StandIn.Seed(seed);
+            StandIn.SetScaleformValue(0);
+            StandIn.Press(Control.FrontendAccept);
+            play.RunUntil(() => Story.ActiveMission != null, 500);
+            return Assert.IsType<T>(Story.ActiveMission);
+        }
+
+        private static void GoTo(Vector3 p) => Play.GoTo(p.X, p.Y, p.Z);
+
+        private static void KillGuardsAround(float radius)
+        {
+            foreach (Ped guard in World.GetNearbyPeds(Play.Player, radius))
+            {
+                guard.Kill();
+            }
+        }
+
+        /// <summary>Drives the car to the Gooch Garage and waits for the mission to end.</summary>
+        private static void Deliver(Play play)
+        {
+            GoTo(GoochGarage);
+            play.RunUntil(() => Story.ActiveMission == null, 1000);
+        }
+
+        private static int Take(VehicleComputerData car) => (int)Math.Round(50 * car.Value / 100d) - car.DamagedValue;
+
+        private static int IndexOf(Play play, string text)
+        {
+            int i = play.Output.ToString().IndexOf(text, StringComparison.Ordinal);
+            Assert.True(i >= 0, "not printed: " + text);
+            return i;
+        }
+
+        /// <summary>The player at the laptop: reads the BruteForce.exe lines and turns each column to its letter
+        /// (having first locked `wrong` wrong letters). One press every other frame.</summary>
+        private sealed class HackPlayer : IDisposable
+        {
+            private readonly Play play;
+            private int wrong, pause;
+            private char wanted;
+
+            public HackPlayer(Play play, int wrong = 0)
+            {
+                this.play = play;
+                this.wrong = wrong;
+                StandIn.Frame += OnFrame;
+            }
+
+            public void Dispose() => StandIn.Frame -= OnFrame;
+
+            private void OnFrame()
+            {
+                if (pause-- > 0)
+                {
+                    return;
+                }
+                string line = play.Output.ToString().Split('\n').Select(l => l.Trim()).LastOrDefault(l => l.StartsWith("[hack]") && !l.StartsWith("[hack] wrong"));
+                if (line == null)
+                {
+                    return;
+                }
+                if (line.StartsWith("[hack] desktop"))
+                {
+                    Press(Control.FrontendAccept);
+                    return;
+                }
+                if (!line.StartsWith("[hack] column") || line.Contains("locked"))
+                {
+                    return;
+                }
+                int w = line.IndexOf("(wanted '");
+                if (w >= 0)
+                {
+                    wanted = line[w + 9];
+                }
+                char shown = line[line.IndexOf("shows '") + 7];
+                if (wrong > 0 && shown != wanted)
+                {
+                    wrong--;
+                    Press(Control.FrontendAccept);
+                    return;
+                }
+                int up = (wanted - shown + 26) % 26;
+                Press(up == 0 ? Control.FrontendAccept : up <= 13 ? Control.FrontendUp : Control.FrontendDown);
+            }
+
+            private void Press(Control c)
+            {
+                StandIn.Press(c);
+                pause = 1;
+            }
+        }
+
+        /// <summary>The player at the circuit board: when a board starts, and after each "turned" line, presses
+        /// the board's next turn (the line keeps a pressed direction until that way is open).</summary>
+        private sealed class CircuitPlayer : IDisposable
+        {
+            private static readonly Control[][] Turns =
+            {
+                new[] { Control.FrontendDown, Control.FrontendRight },
+                new[] { Control.FrontendDown, Control.FrontendRight, Control.FrontendDown, Control.FrontendRight },
+                new[] { Control.FrontendDown, Control.FrontendRight, Control.FrontendUp, Control.FrontendRight },
+            };
+            private readonly Play play;
+            private string done = "";
+
+            public CircuitPlayer(Play play)
+            {
+                this.play = play;
+                StandIn.Frame += OnFrame;
+            }
+
+            public void Dispose() => StandIn.Frame -= OnFrame;
+
+            private void OnFrame()
+            {
+                string[] lines = play.Output.ToString().Split('\n').Select(l => l.Trim()).ToArray();
+                int start = Array.FindLastIndex(lines, l => l.StartsWith("[circuit] board") && l.Contains("started"));
+                if (start < 0)
+                {
+                    return;
+                }
+                int board = lines[start]["[circuit] board ".Length] - '1';
+                int turned = lines.Skip(start).Count(l => l.StartsWith("[circuit] turned"));
+                string key = start + "/" + turned;
+                if (turned >= Turns[board].Length || key == done)
+                {
+                    return;
+                }
+                done = key;
+                StandIn.Press(Turns[board][turned]);
+            }
+        }
+
+        // ---- mission 8 ----
+
+        /// <summary>Warehouse door, guards down, to the laptop desk, Context (the hack opens).</summary>
+        private static void ToLaptop(Play play, BusinessMission08 m)
+        {
+            play.RunUntil(() => m.MissionCase == 1 && m.missionBlip != null, 1000);
+            GoTo(m.missionBlip.Position);
+            play.RunUntil(() => m.MissionCase == 3, 2000);
+            play.Frames(5);
+            KillGuardsAround(50f);
+            play.RunUntil(() => m.MissionCase == 4, 500);
+            Play.GoTo(1049.007f, -3100.622f, -38.9999f);
+            play.RunUntil(() => m.MissionCase == 5, 500);
+            play.Frames(3);
+            StandIn.Press(Control.Context);
+        }
+
+        /// <summary>Out of the warehouse to the Avenger outpost, guards down.</summary>
+        private static void ToOutpost(Play play, BusinessMission08 m)
+        {
+            play.Frames(3);
+            Play.GoTo(1072.676f, -3102.636f, -39.99992f);
+            play.RunUntil(() => m.MissionCase == 7 && m.missionBlip != null, 3000);
+            Play.GoTo(1100f, -3280f, 6f);
+            play.RunUntil(() => m.MissionCase == 8, 500);
+            KillGuardsAround(100f);
+            play.RunUntil(() => m.MissionCase == 9, 500);
+        }
+
+        [Fact]
+        public void Mission08_HackTheArchiveLaptopTakeTheCarOutOfTheAvengerAndDeliverIt()
+        {
+            using (Play play = NewPlay())
+            using (new HackPlayer(play))
+            {
+                var m = StartFromComputer<BusinessMission08>(play, Seed08);
+                int money = Game.Player.Money;
+                ToLaptop(play, m);
+                play.RunUntil(() => m.MissionCase == 6, 3000);
+                ToOutpost(play, m);
+
+                Vehicle avenger = m.AvengerOutpost.Vehs[0];
+                Play.Player.SetIntoVehicle(avenger, VehicleSeat.Driver);
+                play.Frames(3);
+                StandIn.Press(Control.Context);
+                play.RunUntil(() => m.MissionCase == 10, 3000);
+                Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver);
+                play.RunUntil(() => m.MissionCase == 11, 500);
+                play.Frames(3);
+                Deliver(play);
+
+                Assert.True(m.Complete);
+                Assert.False(m.Failed);
+                Assert.Equal(money + Take(m.VehicleData), Game.Player.Money);
+                Assert.True(play.Printed("[hack] PASSED"));
+                Assert.True(play.Printed($"[shard] ~w~Vehicle Sold~w~ / {m.VehicleData.Name} |"));
+                Assert.True(play.Printed($"Your Final Take: ${Take(m.VehicleData):#,###}"));
+                Assert.Null(m.missionVehicle);
+            }
+        }
+
+        [Fact]
+        public void Mission08_DestroyedAvengerFailsTheImportAndCleansUp()
+        {
+            using (Play play = NewPlay())
+            using (new HackPlayer(play))
+            {
+                var m = StartFromComputer<BusinessMission08>(play, Seed08);
+                int money = Game.Player.Money;
+                ToLaptop(play, m);
+                play.RunUntil(() => m.MissionCase == 6, 3000);
+                ToOutpost(play, m);
+
+                Vehicle avenger = m.AvengerOutpost.Vehs[0];
+                Vehicle car = m.missionVehicle;
+                avenger.Health = 0;
+                play.RunUntil(() => Story.ActiveMission == null, 500);
+
+                Assert.True(m.Failed);
+                Assert.True(play.Printed("[shard] VEHICLE IMPORT FAILED / The Avenger Was Destroyed."));
+                Assert.Equal(money, Game.Player.Money);
+                Assert.False(avenger.Exists());
+                Assert.False(car.Exists());
+                Assert.Null(m.AvengerOutpost);
+            }
+        }
+
+        [Fact]
+        public void Mission08_LaptopHackFailedOnWrongLettersRestartsAndTheMissionWaitsForItsPass()
+        {
+            using (Play play = NewPlay())
+            using (new HackPlayer(play, wrong: 3))
+            {
+                var m = StartFromComputer<BusinessMission08>(play, Seed08);
+                ToLaptop(play, m);
+                play.RunUntil(() => play.Printed("Leave the ~y~Warehouse."), 5000);
+
+                Assert.Equal(3, play.Output.ToString().Split('\n').Count(l => l.StartsWith("[hack] wrong letter")));
+                int failed = IndexOf(play, "[hack] FAILED: no lives left");
+                int restart = IndexOf(play, "[hack] BruteForce.exe restarts");
+                int passed = IndexOf(play, "[hack] PASSED");
+                int next = IndexOf(play, "Leave the ~y~Warehouse.");
+                Assert.True(failed < restart && restart < passed && passed < next);
+                Assert.False(m.Failed);
+            }
+        }
+
+        // ---- mission 9 ----
+
+        /// <summary>Arcade door, down to the basement, bomb planted and set off, into the car.</summary>
+        private static void BreachTheWall(Play play, BusinessMission09 m)
+        {
+            play.RunUntil(() => m.MissionCase == 1 && m.missionBlip != null, 1000);
+            GoTo(m.missionBlip.Position);
+            play.RunUntil(() => m.MissionCase == 3, 2000);
+            play.Frames(5);
+            Play.GoTo(2705f, -370f, -55f);
+            play.RunUntil(() => m.MissionCase == 4, 500);
+            play.Frames(5);
+            Play.GoTo(2696.801f, -373.0124f, -54.78094f);
+            play.Frames(3);
+            StandIn.Press(Control.Context);
+            play.When(() => play.Printed("to trigger the bomb."), () => StandIn.Press(Control.Context));
+            play.RunUntil(() => m.MissionCase == 5, 5000);
+            Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver);
+            play.RunUntil(() => m.MissionCase == 6, 500);
+            play.Frames(3);
+        }
+
+        [Fact]
+        public void Mission09_BlowTheArcadeWallTakeTheGetawayCarAndDeliverIt()
+        {
+            using (Play play = NewPlay())
+            {
+                var m = StartFromComputer<BusinessMission09>(play, Seed09);
+                int money = Game.Player.Money;
+                BreachTheWall(play, m);
+                Play.GoTo(2679.082f, -389.4421f, -55.38094f);
+                play.RunUntil(() => m.MissionCase == 7, 3000);
+                play.Frames(3);
+                Deliver(play);
+
+                Assert.True(m.Complete);
+                Assert.False(m.Failed);
+                Assert.Equal(money + Take(m.VehicleData), Game.Player.Money);
+                Assert.True(play.Printed($"[shard] ~w~Vehicle Sold~w~ / {m.VehicleData.Name} |"));
+                Assert.True(play.Printed($"Your Final Take: ${Take(m.VehicleData):#,###}"));
+                Assert.True(IndexOf(play, "trigger the bomb") < IndexOf(play, "Exit the ~y~Garage."));
+            }
+        }
+
+        [Fact]
+        public void Mission09_CarWreckedInTheBasementFailsTheImportAndCleansUp()
+        {
+            using (Play play = NewPlay())
+            {
+                var m = StartFromComputer<BusinessMission09>(play, Seed09);
+                int money = Game.Player.Money;
+                BreachTheWall(play, m);
+
+                Vehicle car = m.missionVehicle;
+                Ped[] crew = m.AbandonedArcade.NPCs.ToArray();
+                car.Health = 0;
+                play.RunUntil(() => Story.ActiveMission == null, 500);
+
+                Assert.True(m.Failed);
+                Assert.True(play.Printed($"[shard] VEHICLE IMPORT FAILED / The {m.VehicleData.Name} was Destroyed."));
+                Assert.Equal(money, Game.Player.Money);
+                Assert.False(car.Exists());
+                Assert.All(crew, p => Assert.False(p.Exists()));
+                Assert.Null(m.AbandonedArcade);
+            }
+        }
+
+        // ---- mission 10 ----
+
+        /// <summary>To Eclipse Towers and the security panel, Context (the circuit breaker opens).</summary>
+        private static void ToPanel(Play play, BusinessMission10 m)
+        {
+            play.RunUntil(() => m.MissionCase == 1 && m.missionBlip != null, 1000);
+            GoTo(m.EclipsePos);
+            play.RunUntil(() => m.MissionCase == 2 && m.missionBlip != null, 500);
+            Vector3 panel = m.missionBlip.Position;
+            Play.GoTo(panel.X, panel.Y - 0.5f, panel.Z);
+            play.Frames(3);
+            StandIn.Press(Control.Context);
+        }
+
+        /// <summary>Into the garage and into the car.</summary>
+        private static void TakeTheCar(Play play, BusinessMission10 m)
+        {
+            play.Frames(3);
+            Play.GoTo(-791.5665f, 336.8553f, 84.70052f);
+            play.RunUntil(() => m.MissionCase == 4, 3000);
+            Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver);
+            play.RunUntil(() => m.MissionCase == 5, 500);
+            play.Frames(3);
+        }
+
+        [Fact]
+        public void Mission10_BreakThePanelCircuitTakeTheCarFromTheGarageAndDeliverIt()
+        {
+            using (Play play = NewPlay())
+            using (new CircuitPlayer(play))
+            {
+                var m = StartFromComputer<BusinessMission10>(play, Seed10);
+                int money = Game.Player.Money;
+                ToPanel(play, m);
+                play.RunUntil(() => m.MissionCase == 3, 5000);
+                TakeTheCar(play, m);
+                Play.GoTo(231.7426f, -1005.14f, -98.99984f);
+                play.RunUntil(() => m.MissionCase == 6, 3000);
+                play.Frames(3);
+                Deliver(play);
+
+                Assert.True(m.Complete);
+                Assert.False(m.Failed);
+                Assert.Equal(money + Take(m.VehicleData), Game.Player.Money);
+                Assert.True(play.Printed("[circuit] PASSED"));
+                Assert.True(play.Printed($"[shard] ~w~Vehicle Sold~w~ / {m.VehicleData.Name} |"));
+                Assert.True(play.Printed($"Your Final Take: ${Take(m.VehicleData):#,###}"));
+            }
+        }
+
+        [Fact]
+        public void Mission10_CircuitLostOnTheWallsStillEndsTheHackAndOpensTheGarage()
+        {
+            using (Play play = NewPlay())
+            {
+                var m = StartFromComputer<BusinessMission10>(play, Seed10);
+                ToPanel(play, m);
+                play.RunUntil(() => play.Printed("Enter the ~y~Garage."), 5000);
+
+                Assert.Equal(3, play.Output.ToString().Split('\n').Count(l => l.StartsWith("[circuit] the line touched a wall")));
+                Assert.True(IndexOf(play, "[circuit] FAILED: out of lives") < IndexOf(play, "Enter the ~y~Garage."));
+                Assert.False(play.Printed("[circuit] PASSED"));
+                Assert.False(m.Failed);
+            }
+        }
+
+        [Fact]
+        public void Mission10_CarWreckedOnTheWayFailsTheImportAndCleansUp()
+        {
+            using (Play play = NewPlay())
+            using (new CircuitPlayer(play))
+            {
+                var m = StartFromComputer<BusinessMission10>(play, Seed10);
+                int money = Game.Player.Money;
+                ToPanel(play, m);
+                play.RunUntil(() => m.MissionCase == 3, 5000);
+                TakeTheCar(play, m);
+                Play.GoTo(231.7426f, -1005.14f, -98.99984f);
+                play.RunUntil(() => m.MissionCase == 6, 3000);
+
+                Vehicle car = m.missionVehicle;
+                car.Health = 0;
+                play.RunUntil(() => Story.ActiveMission == null, 500);
+
+                Assert.True(m.Failed);
+                Assert.True(play.Printed($"[shard] VEHICLE IMPORT FAILED / The {m.VehicleData.Name} was Destroyed."));
+                Assert.Equal(money, Game.Player.Money);
+                Assert.False(car.Exists());
+                Assert.Null(m.Garage);
+            }
+        }
+    }
+}

@@ -1,0 +1,257 @@
+using System.Linq;
+using GTA;
+using GTA.Math;
+using TheGoochGarage.CashGrabs;
+using TheGoochGarage.GarageHeist;
+using TheGoochGarage.GarageHeist.Missions;
+using Xunit;
+
+namespace TheGoochGarage.Tests
+{
+    /// <summary>
+    /// The three heist preps, each started from the heist table in the garage: 101 (rappel equipment),
+    /// 102 (sabotage the casino service) and 106 (access card from the swat vans).
+    /// </summary>
+    public class HeistPrepTests
+    {
+        private static readonly Vector3 GoochGarage = new Vector3(-1286.902f, -793.8145f, 17.59329f);
+
+        private static MainSaveData StageThree() => new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true };
+
+        private static MainSaveData Saved() => DataSaver.GetMainSaveData("TGGAssets", "SaveData").SaveData[0];
+
+        private static void GoTo(Vector3 p) => Play.GoTo(p.X, p.Y, p.Z);
+
+        private static HeistMission101 M101 => Story.ActiveMission as HeistMission101;
+        private static HeistMission102 M102 => Story.ActiveMission as HeistMission102;
+        private static HeistMission106 M106 => Story.ActiveMission as HeistMission106;
+
+        /// <summary>The player walks up to the heist table, looks at it, picks the entry on the board and accepts.</summary>
+        private static void PickOnTable(Play play, int entry)
+        {
+            play.When(() => true, () => Play.GoTo(1190.037f, -3258.699f, -48.99769f))
+                .When(() => play.Printed("Press ~INPUT_CONTEXT~ to look at the table."), () => StandIn.Press(Control.Context))
+                .When(() => HeistTable.OnTable, () => StandIn.SetScaleformValue(entry))
+                .When(() => HeistTableScaleform.CurrentSelection == entry, () => StandIn.Press(Control.FrontendAccept));
+        }
+
+        /// <summary>Once the objective is on screen, the player heads for the blip it shows.</summary>
+        private static void FollowBlip(Play play, string objective, System.Func<Blip> blip)
+        {
+            play.When(() => play.Printed(objective) && blip() != null, () => GoTo(blip().Position));
+        }
+
+        /// <summary>
+        /// Prep 101 up to the delivery: the player finds and sabotages the Yeti's car, waits at the stake out,
+        /// knocks the Yeti out when he comes for his car, puts him in the trunk and gets in the car.
+        /// </summary>
+        private static void RappelPrepUpToTheCar(Play play)
+        {
+            PickOnTable(play, 101);
+            FollowBlip(play, "Go to the ~y~Parking Lot.", () => M101?.missionBlip);
+            play.When(() => M101?.missionVehicle != null, () => GoTo(M101.missionVehicle.Position));
+            FollowBlip(play, "Sabotage the ~y~Yeti's Car.", () => M101?.missionBlip);
+            play.When(() => play.Printed("Press ~INPUT_CONTEXT~ to sabotage the engine."), () => StandIn.Press(Control.Context));
+            FollowBlip(play, "Go to the ~y~Stake Out Spot.", () => M101?.missionBlip);
+            play.When(() => play.Printed("Wait for the ~b~Yeti~w~ to check his car."), () => M101.Yeti.Kill())
+                .When(() => play.Printed("Put the ~b~Yeti~w~ in the trunk of his car."), () => GoTo(M101.Yeti.Position))
+                .When(() => play.Printed("Press ~INPUT_CONTEXT~ to pick up the Yeti's Bitch Ass."), () => StandIn.Press(Control.Context))
+                .When(() => play.Printed("Enter the ~b~Yeti's Car."), () => Play.Player.SetIntoVehicle(M101.missionVehicle, VehicleSeat.Driver));
+        }
+
+        [Fact]
+        public void RappelPrepFromTheTableToTheGarageSavesPrepOne()
+        {
+            using (Play play = new Play(StageThree()))
+            {
+                RappelPrepUpToTheCar(play);
+                play.When(() => play.Printed("Deliver the ~b~Yeti's Car~w~ to the ~y~Gooch Garage."), () => GoTo(GoochGarage));
+                // The blip of the Yeti's garage is on its door: the player walks right in.
+                FollowBlip(play, "Go to the ~y~Yeti's Garage.", () => M101?.missionBlip);
+                play.When(() => play.Printed("Find the ~g~Rappeling Equipment."), () => GoTo(M101.RappEquip.Position))
+                    .When(() => play.Printed("Press ~INPUT_CONTEXT~ to grab the Rappel Gear."), () => StandIn.Press(Control.Context));
+                FollowBlip(play, "Leave the ~y~Yeti's Garage.", () => M101?.missionBlip);
+                play.When(() => play.Printed("Deliver the ~g~Rappeling Equipment~w~ to the ~y~Gooch Garage."), () => GoTo(GoochGarage));
+                play.RunUntil(() => HeistTable.Prep1, 6000);
+
+                Assert.True(play.Printed("[shard] HEIST PREP COMPLETE / Rappeling Equipment Acquired."));
+                Assert.True(Saved().Prep1);
+                Assert.False(Saved().Prep2 || Saved().Prep3);
+                Assert.Null(Story.ActiveMission);
+            }
+        }
+
+        [Fact]
+        public void RappelPrepFailsWhenTheYetisCarIsDestroyed()
+        {
+            using (Play play = new Play(StageThree()))
+            {
+                RappelPrepUpToTheCar(play);
+                play.RunUntil(() => play.Printed("Deliver the ~b~Yeti's Car~w~ to the ~y~Gooch Garage."), 4000);
+                HeistMission101 mission = M101;
+                Vehicle car = Play.Player.CurrentVehicle;
+
+                car.Health = 0;
+                play.RunUntil(() => Story.ActiveMission == null, 300);
+
+                Assert.True(play.Printed("[shard] HEIST PREP FAILED / The Yeti's Car Was Destroyed"));
+                Assert.True(mission.Failed);
+                Assert.False(car.Exists());
+                Assert.False(HeistTable.Prep1);
+                Assert.False(Saved().Prep1);
+            }
+        }
+
+        /// <summary>Prep 102 up to the roof: the player drives to the casino, goes in through its garage and takes the elevator up.</summary>
+        private static void CasinoPrepUpToTheRoof(Play play)
+        {
+            PickOnTable(play, 102);
+            // The casino's blip is on its garage door: the player goes right in.
+            FollowBlip(play, "Go to the ~y~Casino.", () => M102?.missionBlip);
+            FollowBlip(play, "Take the elevator to the ~y~Roof Terrace.", () => M102?.missionBlip);
+        }
+
+        [Fact]
+        public void CasinoPrepFromTheTableToLeavingTheAreaSavesPrepTwo()
+        {
+            using (Play play = new Play(StageThree()))
+            {
+                CasinoPrepUpToTheRoof(play);
+                play.When(() => play.Printed("Climb up to the ~y~Roof."), () => Play.GoTo(959.4f, 31.8f, 123.5f));
+                FollowBlip(play, "Enter the ~y~Casino's Utility Room.", () => M102?.missionBlip);
+                play.When(() => M102?.JunctionBox != null, () => GoTo(M102.JunctionBox.Position))
+                    .When(() => play.Printed("Press ~INPUT_CONTEXT~ to re-route the phone lines."), () => StandIn.Press(Control.Context));
+                for (int tap = 0; tap < 25; tap++)
+                {
+                    play.When(() => play.Printed("Repeatedly tap ~INPUT_ATTACK~ to Re-Route the Phone Line."), () => StandIn.Press(Control.Attack));
+                }
+                FollowBlip(play, "Exit the ~y~Casino's Utility Room.", () => M102?.missionBlip);
+                FollowBlip(play, "Exit the ~y~Roof Terrace.", () => M102?.missionBlip);
+                FollowBlip(play, "Exit the ~y~Casino's Parking Garage.", () => M102?.missionBlip);
+                play.When(() => play.Printed("Leave the Area."), () => GoTo(GoochGarage));
+                play.RunUntil(() => HeistTable.Prep2, 6000);
+
+                Assert.True(play.Printed("[shard] HEIST PREP COMPLETE / Casino Service Sabotaged."));
+                Assert.True(Saved().Prep2);
+                Assert.False(Saved().Prep1 || Saved().Prep3);
+                Assert.Null(Story.ActiveMission);
+            }
+        }
+
+        [Fact]
+        public void CasinoPrepFailsWhenTheRoofSecurityHearsAShot()
+        {
+            using (Play play = new Play(StageThree()))
+            {
+                CasinoPrepUpToTheRoof(play);
+                play.RunUntil(() => play.Printed("Climb up to the ~y~Roof."), 4000);
+                HeistMission102 mission = M102;
+                Ped guard = mission.Guards[1].handle;
+                Play.Player.Weapons.Give(WeaponHash.Pistol, 50, true, true);
+
+                Play.GoTo(guard.Position.X + 5f, guard.Position.Y, guard.Position.Z);
+                StandIn.Hold(Control.Attack, true);
+                play.RunUntil(() => Story.ActiveMission == null, 300);
+                StandIn.Hold(Control.Attack, false);
+
+                Assert.True(play.Printed("[shard] VEHICLE IMPORT FAILED / The Casino Security Was Alerted"));
+                Assert.True(mission.Failed);
+                Assert.False(guard.Exists());
+                Assert.True(Play.Player.Position.DistanceTo(new Vector3(932.4196f, -3.543252f, 77.76402f)) < 1f);
+                Assert.False(Saved().Prep2);
+            }
+        }
+
+        /// <summary>Prep 106 up to the swat vans: the player drives to Mirror Park and walks up to the vans.</summary>
+        private static void AccessCardPrepUpToTheVans(Play play)
+        {
+            PickOnTable(play, 106);
+            FollowBlip(play, "Go to ~y~Mirror Park.", () => M106?.missionBlip);
+            play.When(() => play.Printed("Find the ~y~Valet's Home."), () => GoTo(M106.SwatVans[0].SwatVan.Position));
+            play.RunUntil(() => play.Printed("Search the ~b~Swat Vans~w~ for the ~g~Access Card."), 4000);
+        }
+
+        /// <summary>The player searches the vans one after another until the mission asks him to steal the one with the card.</summary>
+        private static void SearchTheVansForTheCard(Play play)
+        {
+            foreach (SwatVanCheck van in M106.SwatVans.ToList())
+            {
+                GoTo(van.SwatVan.GetOffsetPosition(new Vector3(0f, -3.2f, 0f)));
+                play.RunUntil(() => play.Printed("Press ~INPUT_CONTEXT~ to search the swat van."), 10);
+                StandIn.Press(Control.Context);
+                play.RunUntil(() => !van.CanCheck, 400);
+                play.Frames(60);
+                if (play.Printed("Steal the ~b~Swat Van."))
+                {
+                    return;
+                }
+            }
+        }
+
+        [Fact]
+        public void AccessCardPrepFromTheTableToTheGarageSavesPrepThree()
+        {
+            using (Play play = new Play(StageThree()))
+            {
+                AccessCardPrepUpToTheVans(play);
+                SearchTheVansForTheCard(play);
+                Vehicle cardVan = M106.SwatVans.Single(v => v.SwatVanBlip != null).SwatVan;
+                Play.Player.SetIntoVehicle(cardVan, VehicleSeat.Driver);
+                play.When(() => play.Printed("Lose the Cops."), () => GoTo(GoochGarage));
+                play.RunUntil(() => HeistTable.Prep3, 2000);
+
+                Assert.True(play.Printed("[shard] HEIST PREP COMPLETE / Access Card Acquired."));
+                Assert.True(Saved().Prep3);
+                Assert.False(Saved().Prep1 || Saved().Prep2);
+                Assert.Null(Story.ActiveMission);
+                Assert.False(cardVan.Exists());
+            }
+        }
+
+        [Fact]
+        public void AccessCardPrepFailsWhenTheCardVanIsDestroyed()
+        {
+            using (Play play = new Play(StageThree()))
+            {
+                AccessCardPrepUpToTheVans(play);
+                HeistMission106 mission = M106;
+                Vehicle[] vans = mission.SwatVans.Select(v => v.SwatVan).ToArray();
+
+                // The player blows the vans up.
+                foreach (Vehicle van in vans)
+                {
+                    van.Health = 0;
+                }
+                play.RunUntil(() => Story.ActiveMission == null, 300);
+
+                Assert.True(play.Printed("[shard] HEIST PREP FAILED / The Swat Van Was Destroyed"));
+                Assert.True(mission.Failed);
+                Assert.All(vans, v => Assert.False(v.Exists()));
+                Assert.False(Saved().Prep3);
+            }
+        }
+
+        [Fact]
+        public void TheTableStartsNoPrepThatIsAlreadyDone()
+        {
+            MainSaveData save = StageThree();
+            save.Prep1 = save.Prep2 = save.Prep3 = true;
+            using (Play play = new Play(save))
+            {
+                play.When(() => true, () => Play.GoTo(1190.037f, -3258.699f, -48.99769f))
+                    .When(() => play.Printed("Press ~INPUT_CONTEXT~ to look at the table."), () => StandIn.Press(Control.Context));
+                foreach (int entry in new[] { 101, 102, 106 })
+                {
+                    play.When(() => HeistTable.OnTable, () => StandIn.SetScaleformValue(entry))
+                        .When(() => HeistTableScaleform.CurrentSelection == entry, () => StandIn.Press(Control.FrontendAccept));
+                }
+                play.RunUntil(() => StandIn.Sounds.Count(s => s == "Highlight_Error") == 3, 600);
+                play.Frames(30);
+
+                Assert.Null(Story.ActiveMission);
+                Assert.True(HeistTable.OnTable);
+                Assert.False(play.Printed("HEIST PREP"));
+            }
+        }
+    }
+}
