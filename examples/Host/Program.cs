@@ -8,7 +8,7 @@ using GTA.Math;
 namespace Host
 {
     /// <summary>
-    /// The script hook's part and no more: loads TheGoochGarage.dll from the game folder's view,
+    /// The script hook's part and no more: loads TheGoochGarage.dll (built beside the host),
     /// creates every class in it that derives from GTA.Script, then runs frames on the stand-in
     /// (each frame advances the clock and raises every script's Tick) and raises Aborted on quit.
     /// The player's part comes from standard input whenever no frames are pending:
@@ -17,7 +17,7 @@ namespace Host
     ///   face H           turn the player to heading H
     ///   press CONTROL    press a GTA.Control for one frame, e.g. press Context
     ///   hold CONTROL     hold a control down; release CONTROL lets it go
-    ///   pick N           the player's pick N on the open screen, then accept
+    ///   pick N           the player's pick N on the open screen, accepted a few frames later
     ///   enter / leave    get into the nearest vehicle / out of the current one
     ///   enter MODEL      get into the nearest vehicle of that model, e.g. enter avenger
     ///   kill [R]         shoot dead every other ped within R m (default 50)
@@ -31,6 +31,7 @@ namespace Host
     public static class Program
     {
         private static int pendingFrames;
+        private static int acceptIn;
         private static bool quit;
 
         public static int Main(string[] args)
@@ -85,6 +86,10 @@ namespace Host
             {
                 pendingFrames--;
             }
+            if (acceptIn > 0 && --acceptIn == 0)
+            {
+                StandIn.Press(Control.FrontendAccept);
+            }
         }
 
         private static void Command(string[] words)
@@ -118,9 +123,10 @@ namespace Host
                         StandIn.Hold(ParseControl(words[1]), words[0] == "hold");
                         break;
                     case "pick":
+                        // The screens read the pick every few frames, so the accept follows once it has been read.
                         StandIn.SetScaleformValue(int.Parse(words[1]));
-                        StandIn.Press(Control.FrontendAccept);
-                        pendingFrames = 1;
+                        acceptIn = 6;
+                        pendingFrames = 7;
                         break;
                     case "enter":
                         Vehicle nearest = World.GetNearbyVehicles(player, 15f).Where(v => words.Length < 2 || v.Model == new Model(words[1]))

@@ -17,7 +17,6 @@ namespace TheGoochGarage.Tests
         private const int ApartmentSeed = 18;
         private const int Slot = 1;
         private const int StartMoney = 2000000;
-        private static readonly Vector3 Desk = new Vector3(1177.94f, -3252.73f, -48.96f);
         private static readonly Vector3 GarageDrop = new Vector3(-1286.902f, -793.8145f, 17.59329f);
         private static readonly Vector3 GarageInside = new Vector3(1211.244f, -3252.333f, -49.99777f);
 
@@ -47,17 +46,8 @@ namespace TheGoochGarage.Tests
             Play play = new Play(new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true }, StartMoney);
             try
             {
-                play.Frames(30);
-                GoTo(Desk);
-                play.Frames(2);
-                StandIn.Press(Control.Context);
-                play.RunUntil(() => BusinessComputer.OnComputer, 300);
-                StandIn.SetScaleformValue(Slot);
-                play.Frames(5);
-                car = BusinessComputer.VehicleList[Slot];
-                StandIn.Seed(seed);
-                StandIn.Press(Control.FrontendAccept);
-                play.RunUntil(() => Story.ActiveMission != null, 100);
+                play.StartBusinessMission<Mission>(seed, Slot);
+                car = BusinessComputer.SelectedVehicle;
                 return play;
             }
             catch

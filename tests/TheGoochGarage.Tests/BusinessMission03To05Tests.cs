@@ -25,20 +25,7 @@ namespace TheGoochGarage.Tests
         private static int HalfOf(VehicleComputerData car) => (int)Math.Round(50 * car.Value / 100d);
 
         /// <summary>The player walks to the desk, sits, picks the first car and accepts; the seed makes the computer pick mission T.</summary>
-        private static T StartFromComputer<T>(Play play, int seed) where T : Mission
-        {
-            play.Frames(5);
-            Play.GoTo(1177.94f, -3252.73f, -48.96f);
-            play.When(() => play.Printed("Press ~INPUT_CONTEXT~ to enter computer."), () => StandIn.Press(Control.Context))
-                .When(() => BusinessComputer.OnComputer, () =>
-                {
-                    StandIn.Seed(seed);
-                    StandIn.SetScaleformValue(0);
-                    StandIn.Press(Control.FrontendAccept);
-                });
-            play.RunUntil(() => Story.ActiveMission != null, 1000);
-            return Assert.IsType<T>(Story.ActiveMission);
-        }
+        private static T StartFromComputer<T>(Play play, int seed) where T : Mission => play.StartBusinessMission<T>(seed);
 
         private static void AssertSold(Play play, Mission mission, VehicleComputerData car, int damage)
         {

@@ -26,15 +26,7 @@ namespace TheGoochGarage.Tests
         private static Play StartFromComputer(int seed)
         {
             Play play = new Play(new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true }, StartMoney);
-            play.Frames(30);
-            Play.GoTo(1177.94f, -3252.73f, -48.96f);
-            play.Frames(2);
-            StandIn.Press(Control.Context);
-            play.RunUntil(() => BusinessComputer.OnComputer, 300);
-            StandIn.Seed(seed);
-            StandIn.SetScaleformValue(0);
-            StandIn.Press(Control.FrontendAccept);
-            play.RunUntil(() => Story.ActiveMission != null, 100);
+            play.StartBusinessMission<Mission>(seed);
             return play;
         }
 

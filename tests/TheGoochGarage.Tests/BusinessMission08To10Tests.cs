@@ -19,19 +19,7 @@ namespace TheGoochGarage.Tests
         private static Play NewPlay() => new Play(new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true });
 
         /// <summary>The player sits at the business computer, picks the first car and accepts.</summary>
-        private static T StartFromComputer<T>(Play play, int seed) where T : Mission
-        {
-            play.Frames(30);
-            Play.GoTo(1177.94f, -3252.73f, -48.96f);
-            play.Frames(5);
-            StandIn.Press(Control.Context);
-            play.RunUntil(() => BusinessComputer.OnComputer, 500);
-            StandIn.Seed(seed);
-            StandIn.SetScaleformValue(0);
-            StandIn.Press(Control.FrontendAccept);
-            play.RunUntil(() => Story.ActiveMission != null, 500);
-            return Assert.IsType<T>(Story.ActiveMission);
-        }
+        private static T StartFromComputer<T>(Play play, int seed) where T : Mission => play.StartBusinessMission<T>(seed);
 
         private static void GoTo(Vector3 p) => Play.GoTo(p.X, p.Y, p.Z);
 

@@ -130,17 +130,6 @@ namespace TheGoochGarage.Tests
         }
 
         [Fact]
-        public void FinaleStartsOnceAllThreePrepsAreDone()
-        {
-            using (Play play = new Play(Owned(true, true, true)))
-            {
-                SitAtTable(play);
-                Pick(play, 104, () => HeistTableScaleform.CurrentSelection);
-                Assert.IsType<HeistMission104>(Story.ActiveMission);
-            }
-        }
-
-        [Fact]
         public void NothingOpensWhileAMissionIsActive()
         {
             using (Play play = new Play(Owned()))

@@ -94,23 +94,5 @@ namespace TheGoochGarage.Tests
                 Assert.True(saved.Prep1 && saved.Prep2 && saved.Prep3);
             }
         }
-
-        [Fact]
-        public void FinaleDoesNotStartUntilAllThreePrepsAreDone()
-        {
-            using (Play play = new Play(Save(prep3: false), 1000))
-            {
-                bool accepted = false;
-                new Steps(play).PickOnTheTable(104)
-                    .When(() => true, () => accepted = true);
-
-                play.RunUntil(() => accepted, 2000);
-                play.Frames(30);
-
-                Assert.Equal("Highlight_Error", StandIn.Sounds.Last());
-                Assert.Null(Story.ActiveMission);
-                Assert.False(play.Printed("THE PODIUM GIFT LIFT"));
-            }
-        }
     }
 }

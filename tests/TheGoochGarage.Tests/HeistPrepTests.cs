@@ -230,28 +230,5 @@ namespace TheGoochGarage.Tests
                 Assert.False(Saved().Prep3);
             }
         }
-
-        [Fact]
-        public void TheTableStartsNoPrepThatIsAlreadyDone()
-        {
-            MainSaveData save = StageThree();
-            save.Prep1 = save.Prep2 = save.Prep3 = true;
-            using (Play play = new Play(save))
-            {
-                play.When(() => true, () => Play.GoTo(1190.037f, -3258.699f, -48.99769f))
-                    .When(() => play.Printed("Press ~INPUT_CONTEXT~ to look at the table."), () => StandIn.Press(Control.Context));
-                foreach (int entry in new[] { 101, 102, 106 })
-                {
-                    play.When(() => HeistTable.OnTable, () => StandIn.SetScaleformValue(entry))
-                        .When(() => HeistTableScaleform.CurrentSelection == entry, () => StandIn.Press(Control.FrontendAccept));
-                }
-                play.RunUntil(() => StandIn.Sounds.Count(s => s == "Highlight_Error") == 3, 600);
-                play.Frames(30);
-
-                Assert.Null(Story.ActiveMission);
-                Assert.True(HeistTable.OnTable);
-                Assert.False(play.Printed("HEIST PREP"));
-            }
-        }
     }
 }

@@ -97,6 +97,24 @@ namespace TheGoochGarage.Tests
             RunUntil(() => frame++ == frames);
         }
 
+        /// <summary>
+        /// The player walks to the business computer, sits down, picks the car in the slot and accepts; the seed of
+        /// the game's random generator, set right before the accept, makes the computer pick mission T.
+        /// </summary>
+        public T StartBusinessMission<T>(int seed, int slot = 0) where T : Mission
+        {
+            When(() => true, () => GoTo(1177.94f, -3252.73f, -48.96f))
+                .When(() => Printed("Press ~INPUT_CONTEXT~ to enter computer."), () => StandIn.Press(Control.Context))
+                .When(() => GarageBusiness.BusinessComputer.OnComputer, () => StandIn.SetScaleformValue(slot))
+                .When(() => GarageBusiness.BusinessComputerScaleform.CurrentSelection == slot, () =>
+                {
+                    StandIn.Seed(seed);
+                    StandIn.Press(Control.FrontendAccept);
+                });
+            RunUntil(() => Story.ActiveMission != null, 1000);
+            return Assert.IsAssignableFrom<T>(Story.ActiveMission);
+        }
+
         public static void GoTo(float x, float y, float z)
         {
             if (Player.CurrentVehicle != null)
