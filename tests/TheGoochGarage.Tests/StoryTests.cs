@@ -61,15 +61,10 @@ namespace TheGoochGarage.Tests
             PressContextAt(play, PurchasePrompt);
         }
 
-        /// <summary>
-        /// The player reads the prompt, then presses Context a moment later (a press made in the very frame the
-        /// prompt first shows could fall inside another script's wait, e.g. the garage's mechanic being set up).
-        /// </summary>
+        /// <summary>The player presses Context once the prompt has shown (the given number of times).</summary>
         private static void PressContextAt(Play play, string prompt, int shownTimes = 1)
         {
-            int shownAt = 0;
-            play.When(() => Count(play, prompt) >= shownTimes, () => shownAt = Game.GameTime)
-                .When(() => Game.GameTime > shownAt + 300, () => StandIn.Press(Control.Context));
+            play.When(() => Count(play, prompt) >= shownTimes, () => StandIn.Press(Control.Context));
         }
 
         /// <summary>The player walks onto the setup marker in the garage and presses Context at the prompt.</summary>
@@ -84,6 +79,24 @@ namespace TheGoochGarage.Tests
         {
             play.When(() => play.Printed("Go to the ~b~Pounder's Position."), () => Play.GoTo(TruckArea.X, TruckArea.Y, TruckArea.Z))
                 .When(() => Truck() != null, () => Play.Player.SetIntoVehicle(Truck(), VehicleSeat.Driver));
+        }
+
+        [Fact]
+        public void APlayerKilledDuringTheSetupIsPutBackBesideTheTruckAndTheSetupGoesOn()
+        {
+            using (Play play = new Play(StageOne(owned: true)))
+            {
+                StartSetup(play);
+                play.When(() => play.Printed("Go to the ~b~Pounder's Position."), () => Play.GoTo(TruckArea.X, TruckArea.Y, TruckArea.Z));
+                play.RunUntil(() => Truck() != null, 2000);
+                Play.GoTo(0f, 0f, 0f);
+                Play.Player.Kill();
+                play.Frames(2);
+
+                Assert.False(Play.Player.IsDead);
+                Assert.True(Play.Player.Position.DistanceTo(Truck().Position) < 1f);
+                Assert.IsType<TggGarInt>(Story.ActiveMission);
+            }
         }
 
         [Fact]
