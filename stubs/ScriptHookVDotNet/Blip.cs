@@ -24,16 +24,18 @@ namespace GTA
             set { Row r = Row; if (r != null) r.BlipName = value; }
         }
 
-        public BlipSprite Sprite { get => (BlipSprite)(Row?.Get<int>("Sprite") ?? 0); set => Row?.Set("Sprite", (int)value); }
-        public BlipColor Color { get => (BlipColor)(Row?.Get<int>("Color") ?? 0); set => Row?.Set("Color", (int)value); }
-        public BlipDisplayType DisplayType { get => (BlipDisplayType)(Row?.Get<int>("DisplayType") ?? 0); set => Row?.Set("DisplayType", (int)value); }
         public int Alpha { get => Row?.Get<int>("Alpha") ?? 0; set => Row?.Set("Alpha", value); }
-        public float Scale { get => Row?.Get<float>("Scale") ?? 0f; set => Row?.Set("Scale", value); }
         public int Priority { get => Row?.Get<int>("Priority") ?? 0; set => Row?.Set("Priority", value); }
-        public int Rotation { get => Row?.Get<int>("Rotation") ?? 0; set => Row?.Set("Rotation", value); }
-        public float RotationFloat { get => Row?.Get<float>("RotationFloat") ?? 0f; set => Row?.Set("RotationFloat", value); }
-        public bool IsShortRange { get => Row?.Get<bool>("IsShortRange") ?? false; set => Row?.Set("IsShortRange", value); }
-        public bool IsHiddenOnLegend { get => Row?.Get<bool>("IsHiddenOnLegend") ?? false; set => Row?.Set("IsHiddenOnLegend", value); }
+
+        // looks: not modelled (the mod only sets them)
+        public BlipSprite Sprite { set { } }
+        public BlipColor Color { set { } }
+        public BlipDisplayType DisplayType { set { } }
+        public float Scale { set { } }
+        public int Rotation { set { } }
+        public float RotationFloat { set { } }
+        public bool IsShortRange { set { } }
+        public bool IsHiddenOnLegend { set { } }
     }
 
     public sealed class Camera : PoolObject

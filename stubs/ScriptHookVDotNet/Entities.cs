@@ -1,7 +1,5 @@
 // Stand-in for the game's script-hook API: PoolObject, Entity, Ped, Vehicle, Prop, Pickup and bones, thin views on the world model by handle.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using GTA.Math;
 
 namespace GTA
@@ -29,22 +27,9 @@ namespace GTA
 
         internal Row Row => State.Entity(Handle);
 
-        /// <summary>The view of the right kind (Ped, Vehicle, Prop, Pickup) for a handle, or null if nothing has it.</summary>
-        public static Entity FromHandle(int handle)
-        {
-            Row r = State.Entity(handle);
-            if (r == null) return null;
-            switch (r.Kind)
-            {
-                case RowKind.Ped: return new Ped(handle);
-                case RowKind.Vehicle: return new Vehicle(handle);
-                default: return new Prop(handle);
-            }
-        }
-
         public override bool Exists() => Row != null;
         public override void Delete() => State.Delete(Handle);
-        public void MarkAsNoLongerNeeded() { Row r = Row; if (r != null) r.Persistent = false; }
+        public void MarkAsNoLongerNeeded() { }
 
         public Model Model => new Model(Row?.Model ?? 0);
 
@@ -66,12 +51,6 @@ namespace GTA
             set { Row r = Row; if (r != null) r.Rotation = new Vector3(r.Rotation.X, r.Rotation.Y, value); }
         }
 
-        public Vector3 Velocity
-        {
-            get => Row?.Velocity ?? Vector3.Zero;
-            set { Row r = Row; if (r != null) r.Velocity = value; }
-        }
-
         public float Speed
         {
             get => Row?.Speed ?? 0f;
@@ -82,12 +61,6 @@ namespace GTA
         {
             get => Row?.Health ?? 0;
             set { Row r = Row; if (r != null) r.Health = value; }
-        }
-
-        public int MaxHealth
-        {
-            get => Row?.MaxHealth ?? 0;
-            set { Row r = Row; if (r != null) r.MaxHealth = value; }
         }
 
         public bool IsDead => Row?.Dead ?? false;
@@ -105,23 +78,8 @@ namespace GTA
             set { Row r = Row; if (r != null) r.Frozen = value; }
         }
 
-        public bool IsCollisionEnabled
-        {
-            get => Row?.Collision ?? false;
-            set { Row r = Row; if (r != null) r.Collision = value; }
-        }
-
-        public bool IsInvincible
-        {
-            get => Row?.Invincible ?? false;
-            set { Row r = Row; if (r != null) r.Invincible = value; }
-        }
-
-        public bool IsPersistent
-        {
-            get => Row?.Persistent ?? false;
-            set { Row r = Row; if (r != null) r.Persistent = value; }
-        }
+        public bool IsCollisionEnabled { set { } }
+        public bool IsInvincible { set { } }
 
         /// <summary>Alpha as set, not clamped (the mod fades with `while (X.Opacity &lt; 256) X.Opacity += 5`).</summary>
         public int Opacity
@@ -150,23 +108,11 @@ namespace GTA
             return a != null && b != null && State.Pos(a).DistanceTo(State.Pos(b)) < 2f;
         }
 
-        public void ApplyForceRelative(Vector3 direction, Vector3 rotation = default(Vector3), ForceType forceType = ForceType.MaxForceRot2)
-        {
-            Row r = Row;
-            if (r != null && !r.Frozen) r.Velocity += direction;
-        }
+        public void ApplyForceRelative(Vector3 direction, Vector3 rotation = default(Vector3), ForceType forceType = ForceType.MaxForceRot2) { }
 
-        public void AttachTo(Entity entity, Vector3 position = default(Vector3), Vector3 rotation = default(Vector3)) => Attach(entity, -1, position, rotation);
+        public void AttachTo(Entity entity, Vector3 position = default(Vector3), Vector3 rotation = default(Vector3)) => State.Attach(Row, entity?.Row, position);
 
-        public void AttachTo(EntityBone bone, Vector3 position = default(Vector3), Vector3 rotation = default(Vector3)) => Attach(bone?.Owner, bone?.Index ?? -1, position, rotation);
-
-        private void Attach(Entity parent, int bone, Vector3 position, Vector3 rotation)
-        {
-            Row r = Row, p = parent?.Row;
-            if (r == null || p == null || p == r) return;
-            r.AttachedTo = p.Handle; r.AttachBone = bone; r.AttachOffset = position; r.AttachRotation = rotation;
-            r.Position = State.Pos(r);
-        }
+        public void AttachTo(EntityBone bone, Vector3 position = default(Vector3), Vector3 rotation = default(Vector3)) => State.Attach(Row, bone?.Owner?.Row, position);
 
         public void Detach() { Row r = Row; if (r != null) r.AttachedTo = 0; }
         public bool IsAttached() => State.Entity(Row?.AttachedTo ?? 0) != null;
@@ -176,7 +122,7 @@ namespace GTA
         {
             Row r = Row;
             if (r == null) return null;
-            return new Blip(State.CreateBlip(Handle, State.Pos(r), 0f).Handle);
+            return new Blip(State.CreateBlip(Handle, State.Pos(r)).Handle);
         }
 
         /// <summary>The blip AddBlip made for this entity, while it exists; otherwise null.</summary>
@@ -207,9 +153,6 @@ namespace GTA
             get { Row r = Row; return r != null && State.Of(RowKind.Vehicle, r.Vehicle) != null ? new Vehicle(r.Vehicle) : null; }
         }
 
-        public bool IsInVehicle() => CurrentVehicle != null;
-        public bool IsInVehicle(Vehicle vehicle) => vehicle != null && CurrentVehicle == vehicle;
-
         public void SetIntoVehicle(Vehicle vehicle, VehicleSeat seat) => State.PutIntoVehicle(Row, vehicle?.Row, (int)seat);
 
         /// <summary>Dead at once; another ped killed this way counts as damaged by the player (the host's and tests' "the player shoots it dead").</summary>
@@ -221,12 +164,6 @@ namespace GTA
             if (r == null) return;
             r.Killed = false; r.Health = r.MaxHealth;
             State.ClearTasks(r);
-        }
-
-        public int Armor
-        {
-            get => Row?.Armor ?? 0;
-            set { Row r = Row; if (r != null) r.Armor = value; }
         }
 
         public RelationshipGroup RelationshipGroup
@@ -242,15 +179,17 @@ namespace GTA
         public bool IsSprinting => false;
         public bool IsInCombatAgainst(Ped target) => false;
 
-        public FiringPattern FiringPattern { get => Row?.Get<FiringPattern>("FiringPattern") ?? 0; set => Row?.Set("FiringPattern", value); }
-        public bool AlwaysKeepTask { get => Row?.Get<bool>("AlwaysKeepTask") ?? false; set => Row?.Set("AlwaysKeepTask", value); }
-        public bool BlockPermanentEvents { get => Row?.Get<bool>("BlockPermanentEvents") ?? false; set => Row?.Set("BlockPermanentEvents", value); }
-        public bool CanRagdoll { get => Row?.Get<bool>("CanRagdoll") ?? false; set => Row?.Set("CanRagdoll", value); }
-        public float HearingRange { get => Row?.Get<float>("HearingRange") ?? 0f; set => Row?.Set("HearingRange", value); }
-        public float SeeingRange { get => Row?.Get<float>("SeeingRange") ?? 0f; set => Row?.Set("SeeingRange", value); }
-        public float VisualFieldPeripheralRange { get => Row?.Get<float>("VisualFieldPeripheralRange") ?? 0f; set => Row?.Set("VisualFieldPeripheralRange", value); }
-        public int Accuracy { get => Row?.Get<int>("Accuracy") ?? 0; set => Row?.Set("Accuracy", value); }
-        public int ShootRate { get => Row?.Get<int>("ShootRate") ?? 0; set => Row?.Set("ShootRate", value); }
+        // armour, combat and senses: not modelled (the mod only sets them)
+        public int Armor { set { } }
+        public FiringPattern FiringPattern { set { } }
+        public bool AlwaysKeepTask { set { } }
+        public bool BlockPermanentEvents { set { } }
+        public bool CanRagdoll { set { } }
+        public float HearingRange { set { } }
+        public float SeeingRange { set { } }
+        public float VisualFieldPeripheralRange { set { } }
+        public int Accuracy { set { } }
+        public int ShootRate { set { } }
     }
 
     public sealed class Vehicle : Entity
@@ -258,7 +197,7 @@ namespace GTA
         public Vehicle(int handle) : base(handle) { }
 
         public VehicleDoorCollection Doors => new VehicleDoorCollection(this);
-        public VehicleModCollection Mods => new VehicleModCollection(this);
+        public VehicleModCollection Mods => new VehicleModCollection();
 
         public VehicleLockStatus LockStatus
         {
@@ -266,23 +205,14 @@ namespace GTA
             set { Row r = Row; if (r != null) r.LockStatus = (int)value; }
         }
 
-        public float EngineHealth
-        {
-            get => Row?.EngineHealth ?? 0f;
-            set { Row r = Row; if (r != null) r.EngineHealth = value; }
-        }
-
-        public Ped Driver { get { Row p = State.PedOnSeat(Row, -1); return p == null ? null : new Ped(p.Handle); } }
-        public Ped[] Passengers => State.Rows.Values.Where(p => p.Kind == RowKind.Ped && p.Vehicle == Handle && p.Seat != -1).Select(p => new Ped(p.Handle)).ToArray();
-
-        /// <summary>Can be driven: true unless set false, destroyed or the engine is dead.</summary>
+        /// <summary>Can be driven: true unless set false or destroyed.</summary>
         public bool IsDriveable
         {
-            get { Row r = Row; return r != null && !r.Dead && r.EngineHealth > 0f && !r.Get<bool>("Undriveable"); }
+            get { Row r = Row; return r != null && !r.Dead && !r.Get<bool>("Undriveable"); }
             set => Row?.Set("Undriveable", !value);
         }
 
-        public bool IsSirenActive { get => Row?.Get<bool>("Siren") ?? false; set => Row?.Set("Siren", value); }
+        public bool IsSirenActive { set { } }
 
         public float ForwardSpeed
         {
@@ -290,7 +220,7 @@ namespace GTA
             set => State.SetForwardSpeed(Row, value);
         }
 
-        public void BringToHalt(float distance, int duration, bool controlVerticalVelocity = false) { Row r = Row; if (r != null) { r.Speed = 0f; r.Velocity = Vector3.Zero; } }
+        public void BringToHalt(float distance, int duration, bool controlVerticalVelocity = false) { Row r = Row; if (r != null) r.Speed = 0f; }
     }
 
     public class Prop : Entity
@@ -311,31 +241,25 @@ namespace GTA
         public bool ObjectExists() => Row != null && !Row.Collected;
     }
 
+    /// <summary>A bone is where its entity is (attaching to a bone attaches to the entity).</summary>
     public class EntityBone
     {
-        internal EntityBone(Entity owner, int index) { Owner = owner; Index = index; }
+        internal EntityBone(Entity owner) { Owner = owner; }
 
         public Entity Owner { get; }
-        public int Index { get; }
-        public Vector3 Position => Owner?.Position ?? Vector3.Zero;
     }
 
     public class PedBone : EntityBone
     {
-        internal PedBone(Ped owner, int index) : base(owner, index) { }
+        internal PedBone(Ped owner) : base(owner) { }
     }
 
-    public class EntityBoneCollection
+    public class PedBoneCollection
     {
-        internal EntityBoneCollection(Entity owner) { Owner = owner; }
+        private readonly Ped owner;
 
-        protected readonly Entity Owner;
-    }
+        internal PedBoneCollection(Ped owner) { this.owner = owner; }
 
-    public class PedBoneCollection : EntityBoneCollection
-    {
-        internal PedBoneCollection(Ped owner) : base(owner) { }
-
-        public PedBone this[Bone bone] => new PedBone((Ped)Owner, (int)bone);
+        public PedBone this[Bone bone] => new PedBone(owner);
     }
 }

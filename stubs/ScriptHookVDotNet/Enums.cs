@@ -7,53 +7,17 @@ namespace GTA
     [Flags]
     public enum AnimationFlags
     {
-        None = 0,
         Loop = 1,
         StayInEndFrame = 2,
-        UpperBodyOnly = 16,
-        AllowRotation = 32,
-        CancelableWithMovement = 128,
         ForceStart = 131072,
-        RagdollOnCollision = 4194304,
     }
 
     public enum AudioFlags
     {
-        ActivateSwitchWheelAudio = 0,
-        AllowCutsceneOverScreenFade,
-        AllowForceRadioAfterRetune,
-        AllowPainAndAmbientSpeechToPlayDuringCutscene,
-        AllowPlayerAIOnMission,
-        AllowPoliceScannerWhenPlayerHasNoControl,
-        AllowRadioDuringSwitch,
-        AllowRadioOverScreenFade,
-        AllowScoreAndRadio,
-        AllowScriptedSpeechInSlowMo,
-        AvoidMissionCompleteDelay,
-        DisableAbortConversationForDeathAndInjury,
-        DisableAbortConversationForRagdoll,
-        DisableBarks,
-        DisableFlightMusic,
-        DisableReplayScriptStreamRecording,
-        EnableHeadsetBeep,
-        ForceConversationInterrupt,
-        ForceSeamlessRadioSwitch,
-        ForceSniperAudio,
-        FrontendRadioDisabled,
-        HoldMissionCompleteWhenPrepared,
-        IsDirectorModeActive,
-        IsPlayerOnMissionForSpeech,
-        ListenerReverbDisabled,
-        LoadMPData,
-        MobileRadioInGame,
-        OnlyAllowScriptTriggerPoliceScanner,
-        PlayMenuMusic,
-        PoliceScannerDisabled,
-        ScriptedConvListenerMaySpeak,
-        SpeechDucksScore,
-        SuppressPlayerScubaBreathing,
-        WantedMusicDisabled,
-        WantedMusicOnMission,
+        DisableFlightMusic = 14,
+        LoadMPData = 25,
+        PoliceScannerDisabled = 29,
+        WantedMusicDisabled = 33,
     }
 
     public enum BlipColor
@@ -68,9 +32,7 @@ namespace GTA
 
     public enum BlipDisplayType
     {
-        NoDisplay = 0,
         Default = 2,
-        MainMapSelectable = 3,
         MiniMapOnly = 5,
         BothMapSelectable = 6,
         BothMapNoSelectable = 8,
@@ -103,29 +65,16 @@ namespace GTA
 
     public enum Bone
     {
-        SkelRoot = 0,
         IK_Head = 12844,
         PHRightHand = 6286,
         PH_R_Hand = 28422,
-        SkelHead = 31086,
-        SkelLeftHand = 18905,
-        SkelRightHand = 57005,
     }
 
     public enum CameraShake
     {
         None = -1,
         Hand = 0,
-        SmallExplosion,
-        MediumExplosion,
-        LargeExplosion,
-        Jolt,
-        Vibrate,
-        RoadVibration,
-        Drunk,
-        SkyDiving,
-        FamilyDrugTrip,
-        DeathFail,
+        LargeExplosion = 3,
     }
 
     public enum Control
@@ -199,10 +148,6 @@ namespace GTA
     public enum DrivingStyle
     {
         Normal = 786603,
-        IgnoreLights = 2883621,
-        SometimesOvertakeTraffic = 5,
-        Rushed = 1074528293,
-        AvoidTraffic = 786468,
         AvoidTrafficExtremely = 6,
     }
 
@@ -210,29 +155,18 @@ namespace GTA
     public enum EnterVehicleFlags
     {
         None = 0,
-        WarpToDoor = 2,
-        AllowJacking = 8,
-        WarpIn = 16,
-        EnterFromOppositeSide = 262144,
-        OnlyOpenDoor = 524288,
     }
 
     public enum FiringPattern : uint
     {
-        Default = 0,
-        FullAuto = 0xC6EE6B4C,
         BurstFire = 0xD6FF6D61,
         SingleShot = 0x5D60E4E0,
     }
 
     public enum ForceType
     {
-        MinForce = 0,
-        MaxForceRot = 1,
         MinForce2 = 2,
         MaxForceRot2 = 3,
-        ForceNoRot = 4,
-        ForceRotPlusForce = 5,
     }
 
     public enum Gender
@@ -245,19 +179,11 @@ namespace GTA
     public enum LeaveVehicleFlags
     {
         None = 0,
-        WarpOut = 16,
-        LeaveDoorOpen = 256,
-        BailOut = 4096,
     }
 
     public enum MarkerType
     {
-        UpsideDownCone = 0,
         VerticalCylinder = 1,
-        ThickChevronUp = 2,
-        ThinChevronUp = 3,
-        CheckeredFlagRect = 4,
-        HorizontalCircleFat = 23,
     }
 
     public enum PedHash : long
@@ -290,7 +216,6 @@ namespace GTA
     public enum VehicleDoorIndex
     {
         FrontLeftDoor = 0,
-        FrontRightDoor = 1,
         BackLeftDoor = 2,
         BackRightDoor = 3,
         Hood = 4,
@@ -309,30 +234,19 @@ namespace GTA
 
     public enum VehicleLockStatus
     {
-        None = 0,
         Unlocked = 1,
         Locked = 2,
         LockedForPlayer = 3,
-        StickPlayerInside = 4,
         CanBeBrokenInto = 7,
-        CanBeBrokenIntoPersist = 8,
-        CannotBeTriedToEnter = 10,
     }
 
     public enum VehicleSeat
     {
-        None = -3,
-        Any = -2,
         Driver = -1,
-        Passenger = 0,
-        LeftFront = -1,
-        RightFront = 0,
         LeftRear = 1,
         RightRear = 2,
         ExtraSeat1 = 3,
         ExtraSeat2 = 4,
-        ExtraSeat3 = 5,
-        ExtraSeat4 = 6,
     }
 
     public enum WeaponHash : uint

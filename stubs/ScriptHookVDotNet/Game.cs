@@ -9,20 +9,17 @@ namespace GTA
 
         public static Player Player => player;
 
-        /// <summary>Game time in ms; advanced only by StandIn.RunFrame and Script.Wait.</summary>
+        /// <summary>Game time in ms; advanced only by StandIn.RunFrame (and by Script.Wait called outside a script).</summary>
         public static int GameTime => State.Time;
 
         public static bool IsControlJustPressed(Control control) => !IsDisabled(control) && State.JustPressed.Contains(control);
         public static bool IsControlPressed(Control control) => !IsDisabled(control) && IsDisabledControlPressed(control);
-        public static bool IsControlJustReleased(Control control) => !IsDisabled(control) && State.JustReleased.Contains(control);
         public static bool IsDisabledControlJustPressed(Control control) => State.JustPressed.Contains(control);
         public static bool IsDisabledControlPressed(Control control) => State.Held.Contains(control) || State.JustPressed.Contains(control);
-        public static bool IsDisabledControlJustReleased(Control control) => State.JustReleased.Contains(control);
 
         public static void DisableControlThisFrame(Control control) => State.Disabled.Add(control);
-        public static void EnableControlThisFrame(Control control) => State.Disabled.Remove(control);
 
-        internal static bool IsDisabled(Control control) => State.AllDisabled || State.Disabled.Contains(control);
+        private static bool IsDisabled(Control control) => State.AllDisabled || State.Disabled.Contains(control);
     }
 
     /// <summary>The gameplay camera: follows the player's ped from behind.</summary>

@@ -12,10 +12,6 @@ namespace GTA
 
         public int Hash { get; }
 
-        public bool IsLoaded => Hash != 0;
-
-        public void Request() { }
-
         public static implicit operator Model(int hash) => new Model(hash);
         public static implicit operator Model(string name) => new Model(name);
         public static implicit operator Model(PedHash hash) => new Model(hash);

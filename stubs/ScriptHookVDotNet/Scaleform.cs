@@ -1,22 +1,12 @@
-// Stand-in for the game's script-hook API (GTA.Scaleform): always loaded; method calls are recorded in StandIn.ScaleformCalls, nothing is drawn.
-using System;
-
+// Stand-in for the game's script-hook API (GTA.Scaleform): method calls are recorded in StandIn.ScaleformCalls, nothing is drawn.
 namespace GTA
 {
-    public sealed class Scaleform : IDisposable
+    public sealed class Scaleform
     {
-        public Scaleform(string scaleformID)
-        {
-            Handle = State.NextId++;
-        }
-
-        public int Handle { get; }
-        public bool IsLoaded => true;
+        public Scaleform(string scaleformID) { }
 
         public void CallFunction(string function, params object[] arguments) => State.ScaleformCalls.Add(function);
 
         public void Render2D() { }
-
-        public void Dispose() { }
     }
 }

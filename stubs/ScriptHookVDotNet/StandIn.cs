@@ -17,7 +17,7 @@ namespace GTA
         /// <summary>Fixed game-time step of one frame, in ms.</summary>
         public static int FrameMs { get; set; } = 33;
 
-        /// <summary>Raised once per frame (from RunFrame, also while scripts wait), before the scripts run.</summary>
+        /// <summary>Raised once per frame, before the scripts run (also for each frame Script.Wait runs outside a script).</summary>
         public static event Action Frame;
 
         /// <summary>Every Script made so far (each registers itself in its constructor).</summary>
@@ -37,9 +37,6 @@ namespace GTA
         /// <summary>The value scaleform method returns answer from now on (the player's pick on a movie screen).</summary>
         public static void SetScaleformValue(int value) => State.ScaleformValue = value;
 
-        /// <summary>The room key GET_ROOM_KEY_FROM_ENTITY answers for the entity from now on (else the room its position lies in, 0 outside the few rooms modelled).</summary>
-        public static void SetRoomKey(Entity entity, uint roomKey) => entity?.Row?.Set("RoomKey", unchecked((int)roomKey));
-
         /// <summary>IsControlJustPressed is true for the control during the next frame only.</summary>
         public static void Press(Control control) => State.PendingPress.Add(control);
 
@@ -47,7 +44,7 @@ namespace GTA
         public static void Hold(Control control, bool down)
         {
             if (down) { if (State.Held.Add(control)) State.PendingPress.Add(control); }
-            else if (State.Held.Remove(control)) State.PendingRelease.Add(control);
+            else State.Held.Remove(control);
         }
 
         /// <summary>One frame: clock +FrameMs, world update, Frame, then every registered script's Tick (or its paused Tick goes on).</summary>
@@ -78,7 +75,6 @@ namespace GTA
         internal static void Step()
         {
             State.Time += FrameMs;
-            State.FrameCount++;
             State.BeginFrameInput();
             State.Update();
             Frame?.Invoke();

@@ -14,13 +14,13 @@ namespace GTA
         public int Handle;
         public RowKind Kind;
         public int Model;
-        public Vector3 Position, Rotation, Velocity;
+        public Vector3 Position, Rotation;
         public int Health, MaxHealth;
-        public bool Killed, Visible = true, Frozen, Collision = true, Persistent = true, Invincible;
+        public bool Killed, Visible = true, Frozen;
         public int Alpha = 255;
         public float Speed;
-        public int AttachedTo, AttachBone;
-        public Vector3 AttachOffset, AttachRotation;
+        public int AttachedTo;
+        public Vector3 AttachOffset;
         public int BlipHandle;
         public readonly Dictionary<string, object> Settings = new Dictionary<string, object>();
 
@@ -28,7 +28,7 @@ namespace GTA
         public int Vehicle, Seat;
         public readonly Dictionary<uint, int> Weapons = new Dictionary<uint, int>();
         public uint CurrentWeapon = (uint)WeaponHash.Unarmed;
-        public int Armor, RelationshipGroup;
+        public int RelationshipGroup;
         public bool InCover, Stealth;
         public int TaskStart, TaskEnd, SequenceEnd, SequenceStart, SequenceSteps;
         public string TaskName;
@@ -40,19 +40,16 @@ namespace GTA
         // vehicle
         public readonly bool[] DoorOpen = new bool[8], DoorBroken = new bool[8];
         public int LockStatus = 1;
-        public float EngineHealth = 1000f;
 
         // pickup
         public bool Collected;
 
         // blip
         public int BlipEntity;
-        public float BlipRadius;
         public string BlipName;
 
         // camera
         public float Fov = 50f;
-        public bool CamActive;
         public int InterpEnd;
 
         public T Get<T>(string key) => Settings.TryGetValue(key, out object v) && v is T t ? t : default(T);
@@ -68,7 +65,7 @@ namespace GTA
         internal const int AnimMs = 2000, SceneMs = 2000, SequenceMs = 2000, MoveMs = 1500, CutsceneMs = 3000, SoundMs = 1000, StreamMs = 2000;
         internal static readonly Vector3 PlayerStart = new Vector3(-817.0f, 178.0f, 72.2f);
 
-        internal static int Time, FrameCount;
+        internal static int Time;
         internal static readonly Dictionary<int, Row> Rows = new Dictionary<int, Row>();
         internal static int NextHandle = 1;
 
@@ -80,9 +77,8 @@ namespace GTA
         internal static bool PlayerControl = true;
 
         // input
-        internal static readonly HashSet<Control> PendingPress = new HashSet<Control>(), PendingRelease = new HashSet<Control>(),
-            ReleaseNext = new HashSet<Control>(), Held = new HashSet<Control>(), JustPressed = new HashSet<Control>(),
-            JustReleased = new HashSet<Control>(), Disabled = new HashSet<Control>();
+        internal static readonly HashSet<Control> PendingPress = new HashSet<Control>(), Held = new HashSet<Control>(),
+            JustPressed = new HashSet<Control>(), Disabled = new HashSet<Control>();
         internal static bool AllDisabled;
 
         // screen
@@ -94,7 +90,7 @@ namespace GTA
         internal static bool ScriptCamsRendering;
 
         // misc state the natives answer from
-        internal sealed class Scene { public int Start; public float Base; public float Rate = 1f; public bool Hold, Looped; }
+        internal sealed class Scene { public int Start; public float Base; public float Rate = 1f; }
         internal static readonly Dictionary<int, Scene> Scenes = new Dictionary<int, Scene>();
         internal static readonly Dictionary<int, List<Action<Row>>> Sequences = new Dictionary<int, List<Action<Row>>>();
         internal static int OpenSequence;
@@ -103,16 +99,13 @@ namespace GTA
         internal static readonly Dictionary<int, int> SoundEnds = new Dictionary<int, int>();
         internal static int StreamEnd = int.MinValue;
         internal static int CutsceneStart = int.MinValue, CutsceneEnd = int.MinValue;
-        internal static readonly Dictionary<int, string> RelationshipGroups = new Dictionary<int, string>();
-        internal static readonly Dictionary<long, int> Relationships = new Dictionary<long, int>();
+        internal static readonly HashSet<int> RelationshipGroups = new HashSet<int>();
         internal static readonly HashSet<string> RemovedIpls = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        internal static readonly HashSet<string> EntitySets = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         internal static readonly HashSet<string> RenderTargets = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         internal static readonly List<string> ScaleformCalls = new List<string>();
         internal static readonly List<string> SoundsPlayed = new List<string>();
         internal static int ScaleformValue;
         internal static int NextId = 1;
-        internal static int ClockSeconds = 12 * 3600;
         internal static int FakeWantedLevel;
         internal static readonly HashSet<int> TaskNames = new HashSet<int>();
         internal static readonly Dictionary<int, int> ScaleformTokens = new Dictionary<int, int>();
@@ -122,7 +115,8 @@ namespace GTA
         internal static readonly HashSet<string> AudioScenes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         // text shown
-        internal static string TextKind, LastHelp, LastText, LastSubtitle;
+        internal static bool TextOpen;
+        internal static string LastHelp, LastText, LastSubtitle;
         internal static int LastTextTime = int.MinValue, LastHelpTime = int.MinValue, LastSubtitleEnd = int.MinValue, HelpDuration;
         internal static readonly List<string> TextParts = new List<string>();
 
@@ -130,21 +124,20 @@ namespace GTA
 
         internal static void Reset()
         {
-            Time = 0; FrameCount = 0;
+            Time = 0;
             Rows.Clear(); NextHandle = 1;
             Money = 2000000; WantedLevel = 0; PlayerControl = true;
-            PendingPress.Clear(); PendingRelease.Clear(); ReleaseNext.Clear(); Held.Clear();
-            JustPressed.Clear(); JustReleased.Clear(); Disabled.Clear(); AllDisabled = false;
+            PendingPress.Clear(); Held.Clear(); JustPressed.Clear(); Disabled.Clear(); AllDisabled = false;
             FadedOut = false; FadeEnd = 0;
             RenderingCam = 0; ScriptCamsRendering = false;
             Scenes.Clear(); Sequences.Clear(); LoopingSequences.Clear(); OpenSequence = 0; SoundEnds.Clear(); StreamEnd = int.MinValue;
             CutsceneStart = CutsceneEnd = int.MinValue;
-            RelationshipGroups.Clear(); Relationships.Clear(); RemovedIpls.Clear(); EntitySets.Clear(); RenderTargets.Clear();
-            ScaleformCalls.Clear(); SoundsPlayed.Clear(); ScaleformValue = 0; NextId = 1; ClockSeconds = 12 * 3600;
+            RelationshipGroups.Clear(); RemovedIpls.Clear(); RenderTargets.Clear();
+            ScaleformCalls.Clear(); SoundsPlayed.Clear(); ScaleformValue = 0; NextId = 1;
             FakeWantedLevel = 0; ScaleformTokens.Clear(); Doors.Clear(); Ropes.Clear(); LoopedFx.Clear(); AudioScenes.Clear();
-            TextKind = LastHelp = LastText = LastSubtitle = null; LastTextTime = LastHelpTime = LastSubtitleEnd = int.MinValue; TextParts.Clear();
+            TextOpen = false; LastHelp = LastText = LastSubtitle = null; LastTextTime = LastHelpTime = LastSubtitleEnd = int.MinValue; TextParts.Clear();
             foreach (string g in new[] { "PLAYER", "CIVMALE", "CIVFEMALE", "COP", "SECURITY_GUARD", "ARMY", "GANG_1" })
-                RelationshipGroups[Joaat(g)] = g;
+                RelationshipGroups.Add(Joaat(g));
             Row p = Create(RowKind.Ped, (int)PedHash.Michael, PlayerStart, 0f);
             p.RelationshipGroup = Joaat("PLAYER");
             PlayerPed = p.Handle;
@@ -188,22 +181,20 @@ namespace GTA
             Row r = Get(handle);
             if (r == null) return;
             Rows.Remove(handle);
-            if (r.BlipHandle != 0) Rows.Remove(r.BlipHandle);
             if (RenderingCam == handle) RenderingCam = 0;
-            foreach (Row o in Rows.Values)
+            foreach (Row o in Rows.Values.ToList())
             {
                 if (o.AttachedTo == handle) o.AttachedTo = 0;
                 if (o.Vehicle == handle) o.Vehicle = 0;
-                if (o.Kind == RowKind.Blip && o.BlipEntity == handle) o.BlipEntity = -1;
+                if (o.Kind == RowKind.Blip && o.BlipEntity == handle) Rows.Remove(o.Handle);
             }
-            Rows.Where(kv => kv.Value.Kind == RowKind.Blip && kv.Value.BlipEntity == -1).Select(kv => kv.Key).ToList().ForEach(k => Rows.Remove(k));
         }
 
-        internal static Row CreateBlip(int entity, Vector3 position, float radius)
+        internal static Row CreateBlip(int entity, Vector3 position)
         {
             Row e = Entity(entity);
-            var b = new Row { Handle = NextHandle++, Kind = RowKind.Blip, BlipEntity = e != null ? entity : 0, Position = position, BlipRadius = radius };
-            b.Set("Sprite", (int)BlipSprite.Standard); b.Set("Alpha", 255); b.Set("Scale", 1f); b.Set("DisplayType", (int)BlipDisplayType.Default);
+            var b = new Row { Handle = NextHandle++, Kind = RowKind.Blip, BlipEntity = e != null ? entity : 0, Position = position };
+            b.Set("Alpha", 255);
             Rows[b.Handle] = b;
             if (e != null) e.BlipHandle = b.Handle;
             return b;
@@ -215,9 +206,9 @@ namespace GTA
             return e != null ? Pos(e) : b.Position;
         }
 
-        internal static Row CreateCamera(Vector3 position, Vector3 rotation, float fov, bool active)
+        internal static Row CreateCamera(Vector3 position, Vector3 rotation, float fov)
         {
-            var c = new Row { Handle = NextHandle++, Kind = RowKind.Camera, Position = position, Rotation = rotation, Fov = fov <= 0f ? 50f : fov, CamActive = active };
+            var c = new Row { Handle = NextHandle++, Kind = RowKind.Camera, Position = position, Rotation = rotation, Fov = fov <= 0f ? 50f : fov };
             Rows[c.Handle] = c;
             return c;
         }
@@ -225,11 +216,11 @@ namespace GTA
         internal static Row Player => Get(PlayerPed);
 
         // ---- offsets (heading only, which is enough for the stand-in) ----
-        internal static Vector3 Offset(Row r, Vector3 offset)
+        internal static Vector3 Offset(Row r, Vector3 offset) => r == null ? offset : Offset(Pos(r), r.Rotation.Z, offset);
+
+        private static Vector3 Offset(Vector3 at, float heading, Vector3 offset)
         {
-            if (r == null) return offset;
-            Vector3 at = Pos(r);
-            double h = r.Rotation.Z * System.Math.PI / 180.0;
+            double h = heading * System.Math.PI / 180.0;
             float c = (float)System.Math.Cos(h), s = (float)System.Math.Sin(h);
             return new Vector3(at.X + offset.X * c - offset.Y * s, at.Y + offset.X * s + offset.Y * c, at.Z + offset.Z);
         }
@@ -240,25 +231,17 @@ namespace GTA
             if (depth < 4)
             {
                 if (r.Kind == RowKind.Ped && Entity(r.Vehicle) is Row v) return Pos(v, depth + 1);
-                if (r.AttachedTo != 0 && Entity(r.AttachedTo) is Row p && p != r)
-                {
-                    Vector3 at = Pos(p, depth + 1);
-                    double h = p.Rotation.Z * System.Math.PI / 180.0;
-                    float c = (float)System.Math.Cos(h), s = (float)System.Math.Sin(h);
-                    Vector3 o = r.AttachOffset;
-                    return new Vector3(at.X + o.X * c - o.Y * s, at.Y + o.X * s + o.Y * c, at.Z + o.Z);
-                }
+                if (r.AttachedTo != 0 && Entity(r.AttachedTo) is Row p && p != r) return Offset(Pos(p, depth + 1), p.Rotation.Z, r.AttachOffset);
             }
             return r.Position;
         }
 
-        internal static Vector3 InverseOffset(Row r, Vector3 world)
+        /// <summary>Attaches an entity to another at an offset from it (ATTACH_ENTITY_TO_ENTITY, Entity.AttachTo).</summary>
+        internal static void Attach(Row r, Row parent, Vector3 offset)
         {
-            if (r == null) return world;
-            Vector3 d = world - Pos(r);
-            double h = -r.Rotation.Z * System.Math.PI / 180.0;
-            float c = (float)System.Math.Cos(h), s = (float)System.Math.Sin(h);
-            return new Vector3(d.X * c - d.Y * s, d.X * s + d.Y * c, d.Z);
+            if (r == null || parent == null || r == parent) return;
+            r.AttachedTo = parent.Handle; r.AttachOffset = offset;
+            r.Position = Pos(r);
         }
 
         internal static float HeadingTo(Vector3 from, Vector3 to) => Vector3.ToHeading(to - from);
@@ -304,8 +287,22 @@ namespace GTA
         /// <summary>A task given to ped 0 while a sequence is open becomes a step of that sequence; otherwise it starts on the ped.</summary>
         internal static void Task(int pedHandle, int ms, Action<Row> done, string name = null)
         {
-            if (pedHandle == 0 && OpenSequence != 0) { Sequences[OpenSequence].Add(done ?? (p => { })); LoopingSequences.Remove(OpenSequence); return; }
-            StartTask(Entity(pedHandle), ms, done, name);
+            if (pedHandle == 0 && OpenSequence != 0) AddStep(OpenSequence, done);
+            else StartTask(Entity(pedHandle), ms, done, name);
+        }
+
+        internal static int CreateSequence()
+        {
+            int id = NextId++;
+            Sequences[id] = new List<Action<Row>>();
+            return id;
+        }
+
+        /// <summary>Adds a step to a sequence (a step after a looped anim ends the loop).</summary>
+        internal static void AddStep(int sequence, Action<Row> done)
+        {
+            Sequences[sequence].Add(done ?? (p => { }));
+            LoopingSequences.Remove(sequence);
         }
 
         /// <summary>GET_SCRIPT_TASK_STATUS: 1 while a task runs (of that name, or any task if the name is not one the stand-in gives), else 7.</summary>
@@ -435,10 +432,7 @@ namespace GTA
         internal static int InteriorAt(Vector3 p)
         {
             for (int i = 0; i < InteriorBoxes.Length; i++)
-            {
-                Vector3 lo = InteriorBoxes[i][0], hi = InteriorBoxes[i][1];
-                if (p.X >= lo.X && p.X <= hi.X && p.Y >= lo.Y && p.Y <= hi.Y && p.Z >= lo.Z && p.Z <= hi.Z) return 0x1000000 + i;
-            }
+                if (InBox(p, InteriorBoxes[i][0], InteriorBoxes[i][1])) return 0x1000000 + i;
             int x = (int)System.Math.Floor(p.X / 100f), y = (int)System.Math.Floor(p.Y / 100f), z = (int)System.Math.Floor(p.Z / 100f);
             return 1 + (unchecked(x * 73856093 ^ y * 19349663 ^ z * 83492791) & 0xFFFFFF);
         }
@@ -453,19 +447,19 @@ namespace GTA
         internal static int RoomAt(Vector3 p)
         {
             foreach (var room in RoomBoxes)
-                if (p.X >= room.Min.X && p.X <= room.Max.X && p.Y >= room.Min.Y && p.Y <= room.Max.Y && p.Z >= room.Min.Z && p.Z <= room.Max.Z) return unchecked((int)room.Key);
+                if (InBox(p, room.Min, room.Max)) return unchecked((int)room.Key);
             return 0;
         }
+
+        private static bool InBox(Vector3 p, Vector3 min, Vector3 max) =>
+            p.X >= min.X && p.X <= max.X && p.Y >= min.Y && p.Y <= max.Y && p.Z >= min.Z && p.Z <= max.Z;
 
         // ---- the per-frame world update ----
         internal static void BeginFrameInput()
         {
-            JustPressed.Clear(); JustReleased.Clear(); Disabled.Clear(); AllDisabled = false;
-            foreach (Control c in ReleaseNext) if (!Held.Contains(c)) JustReleased.Add(c);
-            ReleaseNext.Clear();
-            foreach (Control c in PendingPress) { JustPressed.Add(c); if (!Held.Contains(c)) ReleaseNext.Add(c); }
-            foreach (Control c in PendingRelease) JustReleased.Add(c);
-            PendingPress.Clear(); PendingRelease.Clear();
+            JustPressed.Clear(); Disabled.Clear(); AllDisabled = false;
+            JustPressed.UnionWith(PendingPress);
+            PendingPress.Clear();
         }
 
         internal static void Update()
@@ -475,11 +469,6 @@ namespace GTA
                 Action done = r.TaskDone;
                 r.TaskDone = null;
                 done();
-            }
-            foreach (Row r in Rows.Values)
-            {
-                if (r.Vehicle != 0 && Entity(r.Vehicle) == null) r.Vehicle = 0;
-                if (r.AttachedTo != 0 && Entity(r.AttachedTo) == null) r.AttachedTo = 0;
             }
             foreach (Row r in Rows.Values.Where(r => r.Vehicle != 0 || r.AttachedTo != 0).ToList()) r.Position = Pos(r);
             Row player = Player;

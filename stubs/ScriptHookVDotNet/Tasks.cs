@@ -1,6 +1,5 @@
 // Stand-in for the game's script-hook API: ped tasks (TaskInvoker, TaskSequence). Tasks finish after a short stretch of game time.
 using System;
-using System.Collections.Generic;
 using GTA.Math;
 
 namespace GTA
@@ -16,8 +15,8 @@ namespace GTA
         /// <summary>Starts a task on the ped (done runs when it ends), or adds it as a step of the sequence.</summary>
         private void Do(int ms, Action<Row> done, string name = null)
         {
-            if (sequence != null) { State.Sequences[sequence.Handle].Add(done ?? (p => { })); sequence.Count++; return; }
-            State.StartTask(ped?.Row, ms, done, name);
+            if (sequence != null) State.AddStep(sequence.Handle, done);
+            else State.StartTask(ped?.Row, ms, done, name);
         }
 
         public void ClearAll() => State.ClearTasks(ped?.Row);
@@ -64,17 +63,14 @@ namespace GTA
     {
         public TaskSequence()
         {
-            Handle = State.NextId++;
-            State.Sequences[Handle] = new List<Action<Row>>();
+            Handle = State.CreateSequence();
             AddTask = new TaskInvoker(this);
         }
 
         public int Handle { get; }
-        public int Count { get; internal set; }
-        public bool IsClosed { get; private set; }
         public TaskInvoker AddTask { get; }
 
-        public void Close(bool repeat = false) => IsClosed = true;
+        public void Close(bool repeat = false) { }
 
         public void Dispose() { }
     }

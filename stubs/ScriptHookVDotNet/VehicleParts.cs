@@ -27,19 +27,16 @@ namespace GTA
         public void Break(bool stayInTheWorld = true) { Row r = Vehicle.Row; if (r != null) { r.DoorBroken[I] = true; r.DoorOpen[I] = false; } }
     }
 
+    /// <summary>Mods, colours and plate: not modelled (the mod only sets them).</summary>
     public sealed class VehicleModCollection
     {
-        private readonly Vehicle owner;
+        internal VehicleModCollection() { }
 
-        internal VehicleModCollection(Vehicle owner) { this.owner = owner; }
+        public void InstallModKit() { }
 
-        private Row Row => owner.Row;
-
-        public void InstallModKit() => Row?.Set("ModKit", true);
-
-        public VehicleColor PrimaryColor { get => Row?.Get<VehicleColor>("PrimaryColor") ?? 0; set => Row?.Set("PrimaryColor", value); }
-        public VehicleColor SecondaryColor { get => Row?.Get<VehicleColor>("SecondaryColor") ?? 0; set => Row?.Set("SecondaryColor", value); }
-        public VehicleColor PearlescentColor { get => Row?.Get<VehicleColor>("PearlescentColor") ?? 0; set => Row?.Set("PearlescentColor", value); }
-        public string LicensePlate { get => Row?.Get<string>("LicensePlate") ?? ""; set => Row?.Set("LicensePlate", value); }
+        public VehicleColor PrimaryColor { set { } }
+        public VehicleColor SecondaryColor { set { } }
+        public VehicleColor PearlescentColor { set { } }
+        public string LicensePlate { set { } }
     }
 }

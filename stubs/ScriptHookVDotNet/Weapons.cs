@@ -11,8 +11,6 @@ namespace GTA
 
         public Weapon Current => new Weapon((WeaponHash)(Row?.CurrentWeapon ?? (uint)WeaponHash.Unarmed));
 
-        public Weapon this[WeaponHash hash] => HasWeapon(hash) ? new Weapon(hash) : null;
-
         public bool HasWeapon(WeaponHash hash) => hash == WeaponHash.Unarmed || (Row?.Weapons.ContainsKey((uint)hash) ?? false);
 
         public Weapon Give(WeaponHash hash, int ammoCount, bool equipNow, bool isAmmoLoaded)
@@ -24,9 +22,7 @@ namespace GTA
             return new Weapon(hash);
         }
 
-        public bool Select(WeaponHash hash) => Select(hash, true);
-
-        public bool Select(WeaponHash hash, bool equipNow)
+        public bool Select(WeaponHash hash)
         {
             Row r = Row;
             if (r == null || !HasWeapon(hash)) return false;
@@ -41,7 +37,6 @@ namespace GTA
             r.Weapons.Remove((uint)hash);
             if (r.CurrentWeapon == (uint)hash) r.CurrentWeapon = (uint)WeaponHash.Unarmed;
         }
-
     }
 
     public sealed class Weapon

@@ -1,5 +1,4 @@
 // Stand-in for the game's script-hook API: World (creating and finding entities, blips, cameras, relationship groups) over the world model.
-using System;
 using System.Drawing;
 using System.Linq;
 using GTA.Math;
@@ -15,18 +14,15 @@ namespace GTA
             new Vehicle(State.Create(RowKind.Vehicle, model.Hash, position, heading).Handle);
 
         public static Prop CreateProp(Model model, Vector3 position, bool dynamic, bool placeOnGround) =>
-            CreatePropAt(model, position, Vector3.Zero, dynamic);
-
-        public static Prop CreateProp(Model model, Vector3 position, Vector3 rotation, bool dynamic, bool placeOnGround) =>
-            CreatePropAt(model, position, rotation, dynamic);
+            CreatePropAt(model, position, Vector3.Zero);
 
         public static Prop CreatePropNoOffset(Model model, Vector3 position, bool dynamic) =>
-            CreatePropAt(model, position, Vector3.Zero, dynamic);
+            CreatePropAt(model, position, Vector3.Zero);
 
         public static Prop CreatePropNoOffset(Model model, Vector3 position, Vector3 rotation, bool dynamic) =>
-            CreatePropAt(model, position, rotation, dynamic);
+            CreatePropAt(model, position, rotation);
 
-        private static Prop CreatePropAt(Model model, Vector3 position, Vector3 rotation, bool dynamic)
+        private static Prop CreatePropAt(Model model, Vector3 position, Vector3 rotation)
         {
             Row r = State.Create(RowKind.Prop, model.Hash, position, 0f);
             r.Rotation = rotation;
@@ -37,21 +33,10 @@ namespace GTA
         {
             Row r = State.Create(RowKind.Pickup, model.Hash, position, 0f);
             r.Rotation = rotation;
-            r.Set("Type", (uint)type);
             return new Pickup(r.Handle);
         }
 
-        public static Blip CreateBlip(Vector3 position) => new Blip(State.CreateBlip(0, position, 0f).Handle);
-        public static Blip CreateBlip(Vector3 position, float radius) => new Blip(State.CreateBlip(0, position, radius).Handle);
-
-        public static Camera CreateCamera(Vector3 position, Vector3 rotation, float fieldOfView) =>
-            new Camera(State.CreateCamera(position, rotation, fieldOfView, false).Handle);
-
-        public static void DestroyAllCameras()
-        {
-            foreach (int h in State.Rows.Values.Where(r => r.Kind == RowKind.Camera).Select(r => r.Handle).ToList()) State.Delete(h);
-            State.RenderingCam = 0;
-        }
+        public static Blip CreateBlip(Vector3 position) => new Blip(State.CreateBlip(0, position).Handle);
 
         /// <summary>The camera the screen shows (null = the gameplay camera). Setting one renders the script camera.</summary>
         public static Camera RenderingCamera
@@ -61,7 +46,6 @@ namespace GTA
             {
                 Row c = value?.Row;
                 State.RenderingCam = c?.Handle ?? 0;
-                if (c != null) c.CamActive = true;
                 State.ScriptCamsRendering = c != null;
             }
         }
@@ -69,12 +53,9 @@ namespace GTA
         public static RelationshipGroup AddRelationshipGroup(string name)
         {
             int hash = State.Joaat(name);
-            State.RelationshipGroups[hash] = name;
+            State.RelationshipGroups.Add(hash);
             return new RelationshipGroup(hash);
         }
-
-        public static Ped[] GetNearbyPeds(Vector3 position, float radius, params Model[] models) =>
-            Nearby(RowKind.Ped, position, radius, models).Select(r => new Ped(r.Handle)).ToArray();
 
         public static Ped[] GetNearbyPeds(Ped ped, float radius, params Model[] models) =>
             Nearby(RowKind.Ped, ped.Position, radius, models).Where(r => r.Handle != ped.Handle).Select(r => new Ped(r.Handle)).ToArray();
@@ -103,7 +84,6 @@ namespace GTA
 
         /// <summary>No terrain here: the height of the closest ped or vehicle within 100 m (on the XY plane), else 0.</summary>
         public static float GetGroundHeight(Vector2 position) => GroundHeight(position.X, position.Y);
-        public static float GetGroundHeight(Vector3 position) => GroundHeight(position.X, position.Y);
 
         internal static float GroundHeight(float x, float y)
         {

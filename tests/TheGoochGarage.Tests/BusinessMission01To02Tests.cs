@@ -17,14 +17,8 @@ namespace TheGoochGarage.Tests
         private const int ApartmentSeed = 18;
         private const int Slot = 1;
         private const int StartMoney = 2000000;
-        private static readonly Vector3 GarageDrop = new Vector3(-1286.902f, -793.8145f, 17.59329f);
-        private static readonly Vector3 GarageInside = new Vector3(1211.244f, -3252.333f, -49.99777f);
 
-        private static void GoTo(Vector3 p) => Play.GoTo(p.X, p.Y, p.Z);
-
-        private static int PlayersHalf(VehicleComputerData car) => (int)Math.Round(50 * car.Value / 100.0);
-
-        /// <summary>The player taps the controls every third frame (also while a script waits) until done holds.</summary>
+        /// <summary>The player taps the controls every third frame until done holds.</summary>
         private static void Tap(Func<bool> done, params Control[] controls)
         {
             int frame = 0;
@@ -43,7 +37,7 @@ namespace TheGoochGarage.Tests
         /// </summary>
         private static Play StartFromComputer(int seed, out VehicleComputerData car)
         {
-            Play play = new Play(new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true }, StartMoney);
+            Play play = new Play(Play.Owned(), StartMoney);
             try
             {
                 play.StartBusinessMission<Mission>(seed, Slot);
@@ -62,9 +56,9 @@ namespace TheGoochGarage.Tests
         /// <summary>To the warehouse, its door guards down, in through the door, the inside guards down.</summary>
         private static void RaidTheWarehouse(Play play, BusinessMission01 m)
         {
-            play.When(() => m.MissionCase == 1 && m.missionBlip != null, () => GoTo(m.WarehouseLocations[m.RandomLocation] + new Vector3(0f, 20f, 0f)))
+            play.When(() => m.MissionCase == 1 && m.missionBlip != null, () => Play.GoTo(m.WarehouseLocations[m.RandomLocation] + new Vector3(0f, 20f, 0f)))
                 .When(() => m.MissionCase == 2, () => m.Guards.ToList().ForEach(g => g.Kill()))
-                .When(() => m.MissionCase == 3 && m.missionBlip != null, () => GoTo(m.WarehouseLocations[m.RandomLocation]))
+                .When(() => m.MissionCase == 3 && m.missionBlip != null, () => Play.GoTo(m.WarehouseLocations[m.RandomLocation]))
                 .When(() => m.MissionCase == 4, () => m.Guards.ToList().ForEach(g => g.Kill()));
         }
 
@@ -72,7 +66,7 @@ namespace TheGoochGarage.Tests
         private static void LootMachine(Play play, BusinessMission01 m, int index, bool tapping = true)
         {
             play.When(() => m.MissionCase == 5 && Function.Call<bool>(Hash.IS_PLAYER_CONTROL_ON, Game.Player),
-                    () => GoTo(m.WashingMachines[index].WashMach.GetOffsetPosition(new Vector3(0f, -1.1f, 0f))))
+                    () => Play.GoTo(m.WashingMachines[index].WashMach.GetOffsetPosition(new Vector3(0f, -1.1f, 0f))))
                 .When(() => true, () => StandIn.Press(Control.Context))
                 .When(() => m.WashingMachines[index].WashMachCase == 1, () =>
                 {
@@ -83,12 +77,12 @@ namespace TheGoochGarage.Tests
         /// <summary>Out of the warehouse, the cash stashed under the dumpster, away from it, to the car and into it.</summary>
         private static void StashAndFindTheCar(Play play, BusinessMission01 m)
         {
-            play.When(() => m.MissionCase == 6, () => GoTo(new Vector3(843.9741f, -3005.095f, -44.39998f)))
-                .When(() => m.MissionCase == 7 && m.missionBlip != null, () => GoTo(new Vector3(-38.61452f, -346.4359f, 42.30279f)))
-                .When(() => m.MissionCase == 8 && m.missionBlip != null, () => GoTo(new Vector3(-39.45585f, -357.9311f, 42.28971f)))
+            play.When(() => m.MissionCase == 6, () => Play.GoTo(new Vector3(843.9741f, -3005.095f, -44.39998f)))
+                .When(() => m.MissionCase == 7 && m.missionBlip != null, () => Play.GoTo(new Vector3(-38.61452f, -346.4359f, 42.30279f)))
+                .When(() => m.MissionCase == 8 && m.missionBlip != null, () => Play.GoTo(new Vector3(-39.45585f, -357.9311f, 42.28971f)))
                 .When(() => true, () => StandIn.Press(Control.Context))
-                .When(() => m.MissionCase == 9, () => GoTo(new Vector3(-38.61452f, -456.4359f, 42.30279f)))
-                .When(() => m.MissionCase == 10 && m.missionBlip != null, () => GoTo(m.CarLocations[m.RandomLocation] + new Vector3(0f, 20f, 0f)))
+                .When(() => m.MissionCase == 9, () => Play.GoTo(new Vector3(-38.61452f, -456.4359f, 42.30279f)))
+                .When(() => m.MissionCase == 10 && m.missionBlip != null, () => Play.GoTo(m.CarLocations[m.RandomLocation] + new Vector3(0f, 20f, 0f)))
                 .When(() => m.MissionCase == 11, () => Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver));
         }
 
@@ -102,10 +96,10 @@ namespace TheGoochGarage.Tests
                 for (int i = 0; i < 3; i++) LootMachine(play, m, i);
                 StashAndFindTheCar(play, m);
                 Vehicle stolen = null;
-                play.When(() => m.MissionCase == 12, () => { stolen = m.missionVehicle; GoTo(GarageDrop); });
+                play.When(() => m.MissionCase == 12, () => { stolen = m.missionVehicle; Play.GoTo(Play.GarageDropOff); });
                 play.RunUntil(() => Story.ActiveMission == null, 6000);
 
-                int half = PlayersHalf(car);
+                int half = Play.PlayersHalf(car);
                 Assert.True(play.Printed($"[shard] VEHICLE IMPORT / Import the {car.Name}."));
                 Assert.True(play.Printed($"[shard] ~w~Vehicle Sold~w~ / {car.Name} | Value: ${car.Value:#,###} | Vivian's Cut: -${(int)Math.Round(25 * car.Value / 100.0):#,###}"));
                 Assert.True(play.Printed($"Vehicle Damage: -$0 | Michael's Cut: ${half:#,###} | Your Final Take: ${half:#,###}"));
@@ -113,7 +107,7 @@ namespace TheGoochGarage.Tests
                 Assert.True(m.Complete);
                 Assert.False(m.Failed);
                 Assert.False(stolen.Exists());
-                Assert.True(Play.Player.Position.DistanceTo(GarageInside) < 1f);
+                Assert.True(Play.Player.Position.DistanceTo(Play.GarageInside) < 1f);
             }
         }
 
@@ -132,7 +126,7 @@ namespace TheGoochGarage.Tests
                 {
                     stolen = m.missionVehicle;
                     carGuards = m.Guards.ToArray();
-                    GoTo(new Vector3(-1000f, -500f, 40f));
+                    Play.GoTo(new Vector3(-1000f, -500f, 40f));
                 })
                     .When(() => true, () => stolen.Health = 0);
                 play.RunUntil(() => Story.ActiveMission == null, 6000);
@@ -200,26 +194,26 @@ namespace TheGoochGarage.Tests
         /// </summary>
         private static void RobTheApartment(Play play, BusinessMission02 m)
         {
-            play.When(() => m.MissionCase == 1 && m.missionBlip != null, () => GoTo(m.ApartLocations[m.RandomLocation] + new Vector3(0f, 20f, 0f)))
-                .When(() => m.MissionCase == 2 && m.missionBlip != null, () => GoTo(m.ApartLocations[m.RandomLocation]))
-                .When(() => m.MissionCase == 3 && m.missionBlip != null, () => GoTo(ApartmentDoors[m.RandomLocation]))
+            play.When(() => m.MissionCase == 1 && m.missionBlip != null, () => Play.GoTo(m.ApartLocations[m.RandomLocation] + new Vector3(0f, 20f, 0f)))
+                .When(() => m.MissionCase == 2 && m.missionBlip != null, () => Play.GoTo(m.ApartLocations[m.RandomLocation]))
+                .When(() => m.MissionCase == 3 && m.missionBlip != null, () => Play.GoTo(ApartmentDoors[m.RandomLocation]))
                 .When(() => true, () => StandIn.Press(Control.Context))
                 .When(() => play.Printed("to Lockpick the front door."), () => Tap(() => m.MissionCase != 3, Control.Attack))
-                .When(() => m.MissionCase == 4 && m.Safe != null, () => GoTo(m.Safe.Position))
-                .When(() => m.MissionCase == 5 && m.SafeCombo != null, () => GoTo(m.SafeCombo.Position))
-                .When(() => m.MissionCase == 6, () => GoTo(m.SafeCombo.GetOffsetPosition(new Vector3(0f, -0.5f, 0f))))
+                .When(() => m.MissionCase == 4 && m.Safe != null, () => Play.GoTo(m.Safe.Position))
+                .When(() => m.MissionCase == 5 && m.SafeCombo != null, () => Play.GoTo(m.SafeCombo.Position))
+                .When(() => m.MissionCase == 6, () => Play.GoTo(m.SafeCombo.GetOffsetPosition(new Vector3(0f, -0.5f, 0f))))
                 .When(() => true, () => StandIn.Press(Control.Context))
-                .When(() => m.MissionCase == 7, () => GoTo(m.Safe.GetOffsetPosition(new Vector3(0f, -0.5f, 0f))))
+                .When(() => m.MissionCase == 7, () => Play.GoTo(m.Safe.GetOffsetPosition(new Vector3(0f, -0.5f, 0f))))
                 .When(() => true, () => StandIn.Press(Control.Context))
-                .When(() => m.MissionCase == 8 && m.missionBlip != null, () => GoTo(m.missionBlip.Position))
-                .When(() => m.MissionCase == 10 && m.missionBlip != null, () => GoTo(m.MilOutpostLocations[m.RandomLocation] + new Vector3(0f, 100f, 0f)))
-                .When(() => m.MissionCase == 11 && m.missionBlip != null, () => GoTo(m.MilOutpostLocations[m.RandomLocation] + new Vector3(0f, 30f, 0f)));
+                .When(() => m.MissionCase == 8 && m.missionBlip != null, () => Play.GoTo(m.missionBlip.Position))
+                .When(() => m.MissionCase == 10 && m.missionBlip != null, () => Play.GoTo(m.MilOutpostLocations[m.RandomLocation] + new Vector3(0f, 100f, 0f)))
+                .When(() => m.MissionCase == 11 && m.missionBlip != null, () => Play.GoTo(m.MilOutpostLocations[m.RandomLocation] + new Vector3(0f, 30f, 0f)));
         }
 
         private static void SearchContainer(Play play, BusinessMission02 m, Func<int> index)
         {
             play.When(() => m.MissionCase == 13 && Function.Call<bool>(Hash.IS_PLAYER_CONTROL_ON, Game.Player),
-                    () => GoTo(m.Containers[index()].MilCrate.GetOffsetPosition(new Vector3(0f, -4f, 0f))))
+                    () => Play.GoTo(m.Containers[index()].MilCrate.GetOffsetPosition(new Vector3(0f, -4f, 0f))))
                 .When(() => true, () => StandIn.Press(Control.Context));
         }
 
@@ -240,10 +234,10 @@ namespace TheGoochGarage.Tests
                 RobTheApartment(play, m);
                 StealFromTheOutpost(play, m);
                 Vehicle stolen = null;
-                play.When(() => m.MissionCase == 15, () => { stolen = m.missionVehicle; GoTo(GarageDrop); });
+                play.When(() => m.MissionCase == 15, () => { stolen = m.missionVehicle; Play.GoTo(Play.GarageDropOff); });
                 play.RunUntil(() => Story.ActiveMission == null, 6000);
 
-                int half = PlayersHalf(car);
+                int half = Play.PlayersHalf(car);
                 Assert.True(play.Printed($"[shard] VEHICLE IMPORT / Import the {car.Name}."));
                 Assert.True(play.Printed("[subtitle] Lose the Cops."));
                 Assert.True(play.Printed($"[shard] ~w~Vehicle Sold~w~ / {car.Name} | Value: ${car.Value:#,###}"));
@@ -253,7 +247,7 @@ namespace TheGoochGarage.Tests
                 Assert.False(m.Failed);
                 Assert.False(stolen.Exists());
                 Assert.Equal(0, Game.Player.WantedLevel);
-                Assert.True(Play.Player.Position.DistanceTo(GarageInside) < 1f);
+                Assert.True(Play.Player.Position.DistanceTo(Play.GarageInside) < 1f);
             }
         }
 
@@ -328,13 +322,13 @@ namespace TheGoochGarage.Tests
                 RobTheApartment(play, m);
                 StealFromTheOutpost(play, m);
                 play.When(() => m.MissionCase == 15, () => m.missionVehicle.Doors[VehicleDoorIndex.FrontLeftDoor].Break())
-                    .When(() => car.DamagedValue > 0, () => GoTo(GarageDrop));
+                    .When(() => car.DamagedValue > 0, () => Play.GoTo(Play.GarageDropOff));
                 play.RunUntil(() => Story.ActiveMission == null, 6000);
 
                 int damage = car.DamagedValue;
                 Assert.InRange(damage, 6000, 9999);
-                int take = PlayersHalf(car) - damage;
-                Assert.True(play.Printed($"Vehicle Damage: -${damage:#,###} | Michael's Cut: ${PlayersHalf(car):#,###} | Your Final Take: ${take:#,###}"));
+                int take = Play.PlayersHalf(car) - damage;
+                Assert.True(play.Printed($"Vehicle Damage: -${damage:#,###} | Michael's Cut: ${Play.PlayersHalf(car):#,###} | Your Final Take: ${take:#,###}"));
                 Assert.Equal(StartMoney + take, Game.Player.Money);
                 Assert.False(m.Failed);
             }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GTA;
@@ -14,26 +13,16 @@ namespace TheGoochGarage.Tests
     {
         // Seeds with which the computer's roll (GET_RANDOM_INT_IN_RANGE 0..10) picks the mission.
         private const int Seed03 = 1, Seed04 = 5, Seed05 = 9;
-        private static readonly Vector3 GarageDropOff = new Vector3(-1286.902f, -793.8145f, 17.59329f);
         private static readonly Vector3 ContainerLock = new Vector3(823.0491f, -2924.929f, 5.889644f);
         private static readonly Vector3 LockupExit = new Vector3(1204.113f, -2268.294f, -47.16702f);
-
-        private static MainSaveData Owned() => new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true };
-
-        private static void GoTo(Vector3 p) => Play.GoTo(p.X, p.Y, p.Z);
-
-        private static int HalfOf(VehicleComputerData car) => (int)Math.Round(50 * car.Value / 100d);
-
-        /// <summary>The player walks to the desk, sits, picks the first car and accepts; the seed makes the computer pick mission T.</summary>
-        private static T StartFromComputer<T>(Play play, int seed) where T : Mission => play.StartBusinessMission<T>(seed);
 
         private static void AssertSold(Play play, Mission mission, VehicleComputerData car, int damage)
         {
             Assert.True(mission.Complete);
             Assert.False(mission.Failed);
             Assert.True(play.Printed("[shard] ~w~Vehicle Sold~w~ / " + car.Name + " | Value: $" + car.Value.ToString("#,###")));
-            Assert.Equal(HalfOf(car) - damage, Game.Player.Money);
-            Assert.True(Play.Player.Position.DistanceTo(new Vector3(1211.244f, -3252.333f, -49.99777f)) < 1f);
+            Assert.Equal(Play.PlayersHalf(car) - damage, Game.Player.Money);
+            Assert.True(Play.Player.Position.DistanceTo(Play.GarageInside) < 1f);
         }
 
         private static void AssertFailed(Play play, Mission mission, VehicleComputerData car, params Entity[] gone)
@@ -50,32 +39,32 @@ namespace TheGoochGarage.Tests
 
         /// <summary>Open route: straight to the rich man's house, before the Trashmaster turns up.</summary>
         private static void DriveToTheHouse(Play play, BusinessMission03 m) =>
-            play.When(() => m.missionBlip != null, () => GoTo(m.RichMansLocations[m.RandomLocation]));
+            play.When(() => m.missionBlip != null, () => Play.GoTo(m.RichMansLocations[m.RandomLocation]));
 
         [Fact]
         public void Mission03DisguisedAsTheBinManTakesOutTheTrashAndSellsTheCar()
         {
-            using (Play play = new Play(Owned(), 0))
+            using (Play play = new Play(Play.Owned(), 0))
             {
-                BusinessMission03 m = StartFromComputer<BusinessMission03>(play, Seed03);
+                BusinessMission03 m = play.StartBusinessMission<BusinessMission03>(Seed03);
                 play.When(() => m.GarbageWorker != null && m.TrashTruck != null, () => m.GarbageWorker.Kill())
-                    .When(() => true, () => GoTo(m.GarbageWorker.Position))
+                    .When(() => true, () => Play.GoTo(m.GarbageWorker.Position))
                     .When(() => play.Printed("Press ~INPUT_CONTEXT~ to put on disguise."), () => StandIn.Press(Control.Context))
                     .When(() => m.DisguiseActive, () => Play.Player.SetIntoVehicle(m.TrashTruck, VehicleSeat.Driver))
-                    .When(() => play.Printed("Lose the Cops."), () => GoTo(m.RichMansLocations[m.RandomLocation]))
-                    .When(() => m.TrashBags.Count == 2, () => GoTo(m.TrashBags[0].Trash.Position + new Vector3(6f, 0f, 0f)))
+                    .When(() => play.Printed("Lose the Cops."), () => Play.GoTo(m.RichMansLocations[m.RandomLocation]))
+                    .When(() => m.TrashBags.Count == 2, () => Play.GoTo(m.TrashBags[0].Trash.Position + new Vector3(6f, 0f, 0f)))
                     .When(() => true, () => Play.Player.Task.LeaveVehicle());
                 for (int i = 0; i < 2; i++)
                 {
                     TrashBag bag = null;
-                    play.When(() => Play.Player.CurrentVehicle == null, () => { bag = m.TrashBags[0]; GoTo(bag.Trash.Position); })
+                    play.When(() => Play.Player.CurrentVehicle == null, () => { bag = m.TrashBags[0]; Play.GoTo(bag.Trash.Position); })
                         .When(() => true, () => StandIn.Press(Control.Context))
-                        .When(() => bag.PickedUp, () => GoTo(m.TrashTruck.GetOffsetPosition(new Vector3(0f, -5.5f, 0f))))
+                        .When(() => bag.PickedUp, () => Play.GoTo(m.TrashTruck.GetOffsetPosition(new Vector3(0f, -5.5f, 0f))))
                         .When(() => !bag.CanDrop, () => StandIn.Press(Control.Context))
                         .When(() => !m.TrashBags.Contains(bag), () => Assert.Null(bag.Trash));
                 }
                 play.When(() => play.Printed("hehehehehe"), () => Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver))
-                    .When(() => m.MissionCase == 5, () => GoTo(GarageDropOff));
+                    .When(() => m.MissionCase == 5, () => Play.GoTo(Play.GarageDropOff));
 
                 play.RunUntil(() => m.Complete, 3000);
 
@@ -92,12 +81,11 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void Mission03StealingTheCarOpenlyCallsTheCopsWhoMustBeLostBeforeTheSale()
         {
-            using (Play play = new Play(Owned(), 0))
+            using (Play play = new Play(Play.Owned(), 0))
             {
-                BusinessMission03 m = StartFromComputer<BusinessMission03>(play, Seed03);
+                BusinessMission03 m = play.StartBusinessMission<BusinessMission03>(Seed03);
                 DriveToTheHouse(play, m);
-                play.When(() => m.MissionCase == 3, () => Play.Player.Task.EnterVehicle(m.missionVehicle))
-                    .When(() => m.MissionCase == 5, () => { });
+                play.When(() => m.MissionCase == 3, () => Play.Player.Task.EnterVehicle(m.missionVehicle));
                 play.RunUntil(() => m.MissionCase == 5, 1000);
 
                 Assert.Equal(-1, m.TrashRouteCase);
@@ -107,7 +95,7 @@ namespace TheGoochGarage.Tests
                 Assert.True(play.Printed("[subtitle] Lose the Cops."));
                 Assert.False(m.Complete);
 
-                GoTo(GarageDropOff);
+                Play.GoTo(Play.GarageDropOff);
                 play.RunUntil(() => m.Complete, 1000);
                 Assert.Equal(0, Game.Player.WantedLevel);
                 AssertSold(play, m, m.VehicleData, 0);
@@ -117,9 +105,9 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void Mission03FailsWhenTheCarIsWreckedAndClearsTheHouse()
         {
-            using (Play play = new Play(Owned(), 0))
+            using (Play play = new Play(Play.Owned(), 0))
             {
-                BusinessMission03 m = StartFromComputer<BusinessMission03>(play, Seed03);
+                BusinessMission03 m = play.StartBusinessMission<BusinessMission03>(Seed03);
                 DriveToTheHouse(play, m);
                 play.RunUntil(() => m.MissionCase == 3, 1000);
                 Vehicle car = m.missionVehicle;
@@ -138,10 +126,10 @@ namespace TheGoochGarage.Tests
         /// <summary>To the terminal, every guard shot, the lock cut: the car stands free.</summary>
         private static void OpenTheContainer(Play play, BusinessMission04 m)
         {
-            play.When(() => m.MissionCase == 1, () => GoTo(m.TerminalPos + new Vector3(0f, -100f, 0f)))
-                .When(() => m.MissionCase == 2, () => GoTo(m.TerminalPos + new Vector3(0f, -30f, 0f)))
+            play.When(() => m.MissionCase == 1, () => Play.GoTo(m.TerminalPos + new Vector3(0f, -100f, 0f)))
+                .When(() => m.MissionCase == 2, () => Play.GoTo(m.TerminalPos + new Vector3(0f, -30f, 0f)))
                 .When(() => m.MissionCase == 3, () => m.Guards.ToList().ForEach(g => g.Kill()))
-                .When(() => m.MissionCase == 4, () => GoTo(ContainerLock))
+                .When(() => m.MissionCase == 4, () => Play.GoTo(ContainerLock))
                 .When(() => play.Printed("Press ~INPUT_CONTEXT~ to open the container."), () => StandIn.Press(Control.Context));
             play.RunUntil(() => m.MissionCase == 5, 2000);
         }
@@ -149,15 +137,15 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void Mission04CutsTheContainerOpenPastTheGuardsAndSellsTheCar()
         {
-            using (Play play = new Play(Owned(), 0))
+            using (Play play = new Play(Play.Owned(), 0))
             {
-                BusinessMission04 m = StartFromComputer<BusinessMission04>(play, Seed04);
+                BusinessMission04 m = play.StartBusinessMission<BusinessMission04>(Seed04);
                 OpenTheContainer(play, m);
                 Assert.Equal(VehicleLockStatus.CanBeBrokenInto, m.missionVehicle.LockStatus);
                 Assert.Null(m.ContLock);
 
                 play.When(() => true, () => Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver))
-                    .When(() => m.MissionCase == 6, () => GoTo(GarageDropOff));
+                    .When(() => m.MissionCase == 6, () => Play.GoTo(Play.GarageDropOff));
                 play.RunUntil(() => m.Complete, 1000);
 
                 Assert.True(play.Printed("[notification] You collected the " + m.VehicleData.Name + "."));
@@ -168,13 +156,13 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void Mission04DamageOnTheDriveHomeComesOutOfThePlayersHalf()
         {
-            using (Play play = new Play(Owned(), 0))
+            using (Play play = new Play(Play.Owned(), 0))
             {
-                BusinessMission04 m = StartFromComputer<BusinessMission04>(play, Seed04);
+                BusinessMission04 m = play.StartBusinessMission<BusinessMission04>(Seed04);
                 OpenTheContainer(play, m);
                 play.When(() => true, () => Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver))
                     .When(() => m.MissionCase == 6, () => m.missionVehicle.Doors[VehicleDoorIndex.FrontLeftDoor].Break())
-                    .When(() => m.VehicleData.DamagedValue > 0, () => GoTo(GarageDropOff));
+                    .When(() => m.VehicleData.DamagedValue > 0, () => Play.GoTo(Play.GarageDropOff));
                 play.RunUntil(() => m.Complete, 1000);
 
                 int damage = m.VehicleData.DamagedValue;
@@ -187,9 +175,9 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void Mission04FailsWhenTheFreedCarIsWreckedAndClearsTheTerminal()
         {
-            using (Play play = new Play(Owned(), 0))
+            using (Play play = new Play(Play.Owned(), 0))
             {
-                BusinessMission04 m = StartFromComputer<BusinessMission04>(play, Seed04);
+                BusinessMission04 m = play.StartBusinessMission<BusinessMission04>(Seed04);
                 OpenTheContainer(play, m);
                 Vehicle car = m.missionVehicle;
                 Prop container = m.Cont;
@@ -205,7 +193,7 @@ namespace TheGoochGarage.Tests
         // ---- BusinessMission05: the IAA radar jammers and the storage lockup ----
 
         private static void HackJammer(Play play, BusinessMission05 m, int index) =>
-            play.When(() => m.MissionCase == 2 && m.Radars.Count == 3, () => GoTo(m.Radars[index].Radar.GetOffsetPosition(new Vector3(1f, -0.27f, 0f))))
+            play.When(() => m.MissionCase == 2 && m.Radars.Count == 3, () => Play.GoTo(m.Radars[index].Radar.GetOffsetPosition(new Vector3(1f, -0.27f, 0f))))
                 .When(() => true, () => StandIn.Press(Control.Context))
                 .When(() => m.Radars[index].Hacked, () => { });
 
@@ -213,10 +201,10 @@ namespace TheGoochGarage.Tests
         private static void RaidTheLockup(Play play, BusinessMission05 m)
         {
             for (int i = 0; i < 3; i++) HackJammer(play, m, i);
-            play.When(() => m.MissionCase == 3, () => GoTo(m.LockupPos[m.RandomLocation] + new Vector3(0f, -100f, 0f)))
-                .When(() => m.MissionCase == 4, () => GoTo(m.LockupPos[m.RandomLocation] + new Vector3(0f, -30f, 0f)))
+            play.When(() => m.MissionCase == 3, () => Play.GoTo(m.LockupPos[m.RandomLocation] + new Vector3(0f, -100f, 0f)))
+                .When(() => m.MissionCase == 4, () => Play.GoTo(m.LockupPos[m.RandomLocation] + new Vector3(0f, -30f, 0f)))
                 .When(() => m.MissionCase == 5, () => m.Guards.ToList().ForEach(g => g.Kill()))
-                .When(() => m.MissionCase == 6 && m.missionBlip != null, () => GoTo(m.missionBlip.Position))
+                .When(() => m.MissionCase == 6 && m.missionBlip != null, () => Play.GoTo(m.missionBlip.Position))
                 .When(() => m.MissionCase == 7, () => m.Guards.ToList().ForEach(g => g.Kill()));
             play.RunUntil(() => m.MissionCase == 8, 3000);
         }
@@ -224,16 +212,16 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void Mission05HacksTheJammersRaidsTheLockupAndSellsTheCar()
         {
-            using (Play play = new Play(Owned(), 0))
+            using (Play play = new Play(Play.Owned(), 0))
             {
-                BusinessMission05 m = StartFromComputer<BusinessMission05>(play, Seed05);
+                BusinessMission05 m = play.StartBusinessMission<BusinessMission05>(Seed05);
                 RaidTheLockup(play, m);
                 Assert.Equal(3, Regex.Matches(play.Output.ToString(), Regex.Escape("[notification] You hacked a IAA Radar Jammer.")).Count);
                 Assert.Equal(VehicleLockStatus.CanBeBrokenInto, m.missionVehicle.LockStatus);
 
                 play.When(() => true, () => Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver))
-                    .When(() => m.MissionCase == 9, () => GoTo(LockupExit))
-                    .When(() => m.MissionCase == 10, () => GoTo(GarageDropOff));
+                    .When(() => m.MissionCase == 9, () => Play.GoTo(LockupExit))
+                    .When(() => m.MissionCase == 10, () => Play.GoTo(Play.GarageDropOff));
                 play.RunUntil(() => m.Complete, 1000);
 
                 Assert.Empty(m.Radars);
@@ -244,9 +232,9 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void Mission05TheLockupStaysHiddenUntilEveryJammerIsHacked()
         {
-            using (Play play = new Play(Owned(), 0))
+            using (Play play = new Play(Play.Owned(), 0))
             {
-                BusinessMission05 m = StartFromComputer<BusinessMission05>(play, Seed05);
+                BusinessMission05 m = play.StartBusinessMission<BusinessMission05>(Seed05);
                 HackJammer(play, m, 0);
                 HackJammer(play, m, 2);
                 play.RunUntil(() => m.Radars.Count == 3 && m.Radars[0].Hacked && m.Radars[2].Hacked, 2000);
@@ -267,9 +255,9 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void Mission05FailsWhenTheCarIsWreckedInTheLockupAndClearsIt()
         {
-            using (Play play = new Play(Owned(), 0))
+            using (Play play = new Play(Play.Owned(), 0))
             {
-                BusinessMission05 m = StartFromComputer<BusinessMission05>(play, Seed05);
+                BusinessMission05 m = play.StartBusinessMission<BusinessMission05>(Seed05);
                 RaidTheLockup(play, m);
                 Vehicle car = m.missionVehicle;
                 Entity[] scene = m.Scenery.Cast<Entity>().Concat(m.SceneCars).ToArray();

@@ -1,10 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using CruelMasterMC.Common.CAudio;
 using GTA;
 using GTA.Math;
-using TheGoochGarage.GarageBusiness;
 using TheGoochGarage.GarageBusiness.Missions;
 using Xunit;
 
@@ -16,39 +14,28 @@ namespace TheGoochGarage.Tests
     /// </summary>
     public class BusinessMission06To07Tests
     {
-        // Seeds for the game's random generator, found by trying, that make StartRandomMission pick the mission.
+        // Seeds for the game's random generator that make StartRandomMission pick the mission.
         private const int SeedBm06 = 13, SeedBm07 = 17;
         private const int StartMoney = 2000000;
-        private static readonly Vector3 Garage = new Vector3(-1286.902f, -793.8145f, 17.59329f);
         private static readonly Vector3 WarehouseLock = new Vector3(994.56793f, -2190.408f, -48.899952f);
-
-        /// <summary>Story stage 3 with the business owned; the player sits at the business computer and picks the first car.</summary>
-        private static Play StartFromComputer(int seed)
-        {
-            Play play = new Play(new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true }, StartMoney);
-            play.StartBusinessMission<Mission>(seed);
-            return play;
-        }
-
-        private static void GoTo(Vector3 p) => Play.GoTo(p.X, p.Y, p.Z);
 
         private static bool HackScreenUp => Audios.IsAudioSceneActive("AH_3B_HACKING_MG");
 
-        private static void Pick(int value, Control control = Control.FrontendAccept)
+        private static void Pick(int value)
         {
             StandIn.SetScaleformValue(value);
-            StandIn.Press(control);
+            StandIn.Press(Control.FrontendAccept);
         }
 
         /// <summary>Sails to the submarine, enters by its door, torches open the lower watertight door and starts the hack at the mainframe.</summary>
         private static void BoardSubAndReachServer(Play play, BusinessMission06 m)
         {
             play.When(() => m.MissionCase == 1, () => Play.GoTo(2790f, -1783f, 0f))
-                .When(() => m.MissionCase == 3, () => GoTo(m.KosSub.GetOffsetPosition(new Vector3(0f, 30.5f, 2.2f))))
+                .When(() => m.MissionCase == 3, () => Play.GoTo(m.KosSub.GetOffsetPosition(new Vector3(0f, 30.5f, 2.2f))))
                 .When(() => true, () => StandIn.Press(Control.Context))
-                .When(() => m.MissionCase == 4, () => GoTo(m.SubDoors[4].Door.GetOffsetPosition(new Vector3(0.7f, 0.7f, -1f))))
+                .When(() => m.MissionCase == 4, () => Play.GoTo(m.SubDoors[4].Door.GetOffsetPosition(new Vector3(0.7f, 0.7f, -1f))))
                 .When(() => true, () => StandIn.Press(Control.Context))
-                .When(() => m.SubDoors[4].Opened, () => GoTo(m.Laptop.Server.GetOffsetPosition(new Vector3(0.8f, -1f, 0f))))
+                .When(() => m.SubDoors[4].Opened, () => Play.GoTo(m.Laptop.Server.GetOffsetPosition(new Vector3(0.8f, -1f, 0f))))
                 .When(() => m.MissionCase == 5, () => StandIn.Press(Control.Context));
         }
 
@@ -65,7 +52,7 @@ namespace TheGoochGarage.Tests
         private static void RaidWarehouse(Play play, BusinessMission06 m)
         {
             play.When(() => m.MissionCase == 6, () => Play.GoTo(1561.476f, 391.9794f, -49.68731f))
-                .When(() => m.MissionCase == 7 && m.missionBlip != null, () => GoTo(m.missionBlip.Position))
+                .When(() => m.MissionCase == 7 && m.missionBlip != null, () => Play.GoTo(m.missionBlip.Position))
                 .When(() => m.MissionCase == 9, () =>
                 {
                     Play.Player.Weapons.Give(WeaponHash.Pistol, 100, true, true);
@@ -79,21 +66,19 @@ namespace TheGoochGarage.Tests
                 });
         }
 
-        private static int PlayersHalf(VehicleComputerData car) => (int)Math.Round(50.0 * car.Value / 100);
-
         [Fact]
         public void BusinessMission06_SubHackedAndWarehouseCarDelivered_PaysTheTake()
         {
-            using (Play play = StartFromComputer(SeedBm06))
+            using (Play play = new Play(Play.Owned(), StartMoney))
             {
-                var m = Assert.IsType<BusinessMission06>(Story.ActiveMission);
+                var m = play.StartBusinessMission<BusinessMission06>(SeedBm06);
                 BoardSubAndReachServer(play, m);
                 HackServer(play, m);
                 RaidWarehouse(play, m);
-                play.When(() => m.MissionCase == 11, () => GoTo(Garage));
+                play.When(() => m.MissionCase == 11, () => Play.GoTo(Play.GarageDropOff));
                 play.RunUntil(() => Story.ActiveMission == null, 6000);
 
-                int take = PlayersHalf(m.VehicleData);
+                int take = Play.PlayersHalf(m.VehicleData);
                 Assert.True(m.Complete);
                 Assert.False(m.Failed);
                 Assert.Equal(StartMoney + take, Game.Player.Money);
@@ -109,9 +94,9 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void BusinessMission06_CarWreckedOnTheWayToTheGarage_FailsAndCleansUp()
         {
-            using (Play play = StartFromComputer(SeedBm06))
+            using (Play play = new Play(Play.Owned(), StartMoney))
             {
-                var m = Assert.IsType<BusinessMission06>(Story.ActiveMission);
+                var m = play.StartBusinessMission<BusinessMission06>(SeedBm06);
                 Vehicle car = null;
                 BoardSubAndReachServer(play, m);
                 HackServer(play, m);
@@ -133,9 +118,9 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void ServerLaptop_HackOutOfLives_ClosesWithoutTheDataAndCanBeRetried()
         {
-            using (Play play = StartFromComputer(SeedBm06))
+            using (Play play = new Play(Play.Owned(), StartMoney))
             {
-                var m = Assert.IsType<BusinessMission06>(Story.ActiveMission);
+                var m = play.StartBusinessMission<BusinessMission06>(SeedBm06);
                 bool failedScreen = false, stillInSub = false, livesBack = false;
                 BoardSubAndReachServer(play, m);
                 play.When(() => HackScreenUp, () => Pick(83))
@@ -163,16 +148,16 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void BusinessMission07_BargeCarDelivered_PaysTheTake()
         {
-            using (Play play = StartFromComputer(SeedBm07))
+            using (Play play = new Play(Play.Owned(), StartMoney))
             {
-                var m = Assert.IsType<BusinessMission07>(Story.ActiveMission);
+                var m = play.StartBusinessMission<BusinessMission07>(SeedBm07);
                 List<Ped> guards = null;
-                play.When(() => m.MissionCase == 2 && m.missionBlip != null, () => { guards = m.BargeArea.NPCs.ToList(); GoTo(m.missionBlip.Position); })
+                play.When(() => m.MissionCase == 2 && m.missionBlip != null, () => { guards = m.BargeArea.NPCs.ToList(); Play.GoTo(m.missionBlip.Position); })
                     .When(() => m.MissionCase == 3, () => Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver))
-                    .When(() => m.MissionCase == 4, () => GoTo(Garage));
+                    .When(() => m.MissionCase == 4, () => Play.GoTo(Play.GarageDropOff));
                 play.RunUntil(() => Story.ActiveMission == null, 3000);
 
-                int take = PlayersHalf(m.VehicleData);
+                int take = Play.PlayersHalf(m.VehicleData);
                 Assert.True(m.Complete);
                 Assert.False(m.Failed);
                 Assert.Equal(StartMoney + take, Game.Player.Money);
@@ -187,12 +172,12 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void BusinessMission07_CarWreckedOnTheBarge_FailsAndCleansUp()
         {
-            using (Play play = StartFromComputer(SeedBm07))
+            using (Play play = new Play(Play.Owned(), StartMoney))
             {
-                var m = Assert.IsType<BusinessMission07>(Story.ActiveMission);
+                var m = play.StartBusinessMission<BusinessMission07>(SeedBm07);
                 Vehicle car = null;
                 List<Ped> guards = null;
-                play.When(() => m.MissionCase == 2 && m.missionBlip != null, () => GoTo(m.missionBlip.Position))
+                play.When(() => m.MissionCase == 2 && m.missionBlip != null, () => Play.GoTo(m.missionBlip.Position))
                     .When(() => m.MissionCase == 3, () => { car = m.missionVehicle; guards = m.BargeArea.NPCs.ToList(); car.Health = 0; });
                 play.RunUntil(() => Story.ActiveMission == null, 3000);
 

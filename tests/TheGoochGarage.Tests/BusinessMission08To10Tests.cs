@@ -14,14 +14,8 @@ namespace TheGoochGarage.Tests
     {
         // Seeds of the game's random generator for which BusinessComputer.StartRandomMission picks the mission.
         private const int Seed08 = 2, Seed09 = 4, Seed10 = 8;
-        private static readonly Vector3 GoochGarage = new Vector3(-1286.902f, -793.8145f, 17.59329f);
 
-        private static Play NewPlay() => new Play(new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true });
-
-        /// <summary>The player sits at the business computer, picks the first car and accepts.</summary>
-        private static T StartFromComputer<T>(Play play, int seed) where T : Mission => play.StartBusinessMission<T>(seed);
-
-        private static void GoTo(Vector3 p) => Play.GoTo(p.X, p.Y, p.Z);
+        private static Play NewPlay() => new Play(Play.Owned());
 
         private static void KillGuardsAround(float radius)
         {
@@ -34,11 +28,11 @@ namespace TheGoochGarage.Tests
         /// <summary>Drives the car to the Gooch Garage and waits for the mission to end.</summary>
         private static void Deliver(Play play)
         {
-            GoTo(GoochGarage);
+            Play.GoTo(Play.GarageDropOff);
             play.RunUntil(() => Story.ActiveMission == null, 1000);
         }
 
-        private static int Take(VehicleComputerData car) => (int)Math.Round(50 * car.Value / 100d) - car.DamagedValue;
+        private static int Take(VehicleComputerData car) => Play.PlayersHalf(car) - car.DamagedValue;
 
         private static int IndexOf(Play play, string text)
         {
@@ -154,21 +148,18 @@ namespace TheGoochGarage.Tests
         private static void ToLaptop(Play play, BusinessMission08 m)
         {
             play.RunUntil(() => m.MissionCase == 1 && m.missionBlip != null, 1000);
-            GoTo(m.missionBlip.Position);
+            Play.GoTo(m.missionBlip.Position);
             play.RunUntil(() => m.MissionCase == 3, 2000);
-            play.Frames(5);
             KillGuardsAround(50f);
             play.RunUntil(() => m.MissionCase == 4, 500);
             Play.GoTo(1049.007f, -3100.622f, -38.9999f);
             play.RunUntil(() => m.MissionCase == 5, 500);
-            play.Frames(3);
             StandIn.Press(Control.Context);
         }
 
         /// <summary>Out of the warehouse to the Avenger outpost, guards down.</summary>
         private static void ToOutpost(Play play, BusinessMission08 m)
         {
-            play.Frames(3);
             Play.GoTo(1072.676f, -3102.636f, -39.99992f);
             play.RunUntil(() => m.MissionCase == 7 && m.missionBlip != null, 3000);
             Play.GoTo(1100f, -3280f, 6f);
@@ -183,7 +174,7 @@ namespace TheGoochGarage.Tests
             using (Play play = NewPlay())
             using (new HackPlayer(play))
             {
-                var m = StartFromComputer<BusinessMission08>(play, Seed08);
+                var m = play.StartBusinessMission<BusinessMission08>(Seed08);
                 int money = Game.Player.Money;
                 ToLaptop(play, m);
                 play.RunUntil(() => m.MissionCase == 6, 3000);
@@ -191,12 +182,10 @@ namespace TheGoochGarage.Tests
 
                 Vehicle avenger = m.AvengerOutpost.Vehs[0];
                 Play.Player.SetIntoVehicle(avenger, VehicleSeat.Driver);
-                play.Frames(3);
                 StandIn.Press(Control.Context);
                 play.RunUntil(() => m.MissionCase == 10, 3000);
                 Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver);
                 play.RunUntil(() => m.MissionCase == 11, 500);
-                play.Frames(3);
                 Deliver(play);
 
                 Assert.True(m.Complete);
@@ -215,7 +204,7 @@ namespace TheGoochGarage.Tests
             using (Play play = NewPlay())
             using (new HackPlayer(play))
             {
-                var m = StartFromComputer<BusinessMission08>(play, Seed08);
+                var m = play.StartBusinessMission<BusinessMission08>(Seed08);
                 int money = Game.Player.Money;
                 ToLaptop(play, m);
                 play.RunUntil(() => m.MissionCase == 6, 3000);
@@ -241,7 +230,7 @@ namespace TheGoochGarage.Tests
             using (Play play = NewPlay())
             using (new HackPlayer(play, wrong: 3))
             {
-                var m = StartFromComputer<BusinessMission08>(play, Seed08);
+                var m = play.StartBusinessMission<BusinessMission08>(Seed08);
                 ToLaptop(play, m);
                 play.RunUntil(() => play.Printed("Leave the ~y~Warehouse."), 5000);
 
@@ -261,20 +250,15 @@ namespace TheGoochGarage.Tests
         private static void BreachTheWall(Play play, BusinessMission09 m)
         {
             play.RunUntil(() => m.MissionCase == 1 && m.missionBlip != null, 1000);
-            GoTo(m.missionBlip.Position);
+            Play.GoTo(m.missionBlip.Position);
             play.RunUntil(() => m.MissionCase == 3, 2000);
-            play.Frames(5);
             Play.GoTo(2705f, -370f, -55f);
             play.RunUntil(() => m.MissionCase == 4, 500);
-            play.Frames(5);
-            Play.GoTo(2696.801f, -373.0124f, -54.78094f);
-            play.Frames(3);
-            StandIn.Press(Control.Context);
-            play.When(() => play.Printed("to trigger the bomb."), () => StandIn.Press(Control.Context));
+            play.UseAt(new Vector3(2696.801f, -373.0124f, -54.78094f), "Press ~INPUT_CONTEXT~ to plant the bomb.")
+                .When(() => play.Printed("to trigger the bomb."), () => StandIn.Press(Control.Context));
             play.RunUntil(() => m.MissionCase == 5, 5000);
             Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver);
             play.RunUntil(() => m.MissionCase == 6, 500);
-            play.Frames(3);
         }
 
         [Fact]
@@ -282,12 +266,11 @@ namespace TheGoochGarage.Tests
         {
             using (Play play = NewPlay())
             {
-                var m = StartFromComputer<BusinessMission09>(play, Seed09);
+                var m = play.StartBusinessMission<BusinessMission09>(Seed09);
                 int money = Game.Player.Money;
                 BreachTheWall(play, m);
                 Play.GoTo(2679.082f, -389.4421f, -55.38094f);
                 play.RunUntil(() => m.MissionCase == 7, 3000);
-                play.Frames(3);
                 Deliver(play);
 
                 Assert.True(m.Complete);
@@ -304,7 +287,7 @@ namespace TheGoochGarage.Tests
         {
             using (Play play = NewPlay())
             {
-                var m = StartFromComputer<BusinessMission09>(play, Seed09);
+                var m = play.StartBusinessMission<BusinessMission09>(Seed09);
                 int money = Game.Player.Money;
                 BreachTheWall(play, m);
 
@@ -328,23 +311,20 @@ namespace TheGoochGarage.Tests
         private static void ToPanel(Play play, BusinessMission10 m)
         {
             play.RunUntil(() => m.MissionCase == 1 && m.missionBlip != null, 1000);
-            GoTo(m.EclipsePos);
+            Play.GoTo(m.EclipsePos);
             play.RunUntil(() => m.MissionCase == 2 && m.missionBlip != null, 500);
             Vector3 panel = m.missionBlip.Position;
             Play.GoTo(panel.X, panel.Y - 0.5f, panel.Z);
-            play.Frames(3);
             StandIn.Press(Control.Context);
         }
 
         /// <summary>Into the garage and into the car.</summary>
         private static void TakeTheCar(Play play, BusinessMission10 m)
         {
-            play.Frames(3);
             Play.GoTo(-791.5665f, 336.8553f, 84.70052f);
             play.RunUntil(() => m.MissionCase == 4, 3000);
             Play.Player.SetIntoVehicle(m.missionVehicle, VehicleSeat.Driver);
             play.RunUntil(() => m.MissionCase == 5, 500);
-            play.Frames(3);
         }
 
         [Fact]
@@ -353,14 +333,13 @@ namespace TheGoochGarage.Tests
             using (Play play = NewPlay())
             using (new CircuitPlayer(play))
             {
-                var m = StartFromComputer<BusinessMission10>(play, Seed10);
+                var m = play.StartBusinessMission<BusinessMission10>(Seed10);
                 int money = Game.Player.Money;
                 ToPanel(play, m);
                 play.RunUntil(() => m.MissionCase == 3, 5000);
                 TakeTheCar(play, m);
                 Play.GoTo(231.7426f, -1005.14f, -98.99984f);
                 play.RunUntil(() => m.MissionCase == 6, 3000);
-                play.Frames(3);
                 Deliver(play);
 
                 Assert.True(m.Complete);
@@ -377,7 +356,7 @@ namespace TheGoochGarage.Tests
         {
             using (Play play = NewPlay())
             {
-                var m = StartFromComputer<BusinessMission10>(play, Seed10);
+                var m = play.StartBusinessMission<BusinessMission10>(Seed10);
                 ToPanel(play, m);
                 play.RunUntil(() => play.Printed("Enter the ~y~Garage."), 5000);
 
@@ -394,7 +373,7 @@ namespace TheGoochGarage.Tests
             using (Play play = NewPlay())
             using (new CircuitPlayer(play))
             {
-                var m = StartFromComputer<BusinessMission10>(play, Seed10);
+                var m = play.StartBusinessMission<BusinessMission10>(Seed10);
                 int money = Game.Player.Money;
                 ToPanel(play, m);
                 play.RunUntil(() => m.MissionCase == 3, 5000);

@@ -16,15 +16,12 @@ namespace TheGoochGarage.Tests
         private static readonly Vector3 Desk = new Vector3(1177.939f, -3252.726f, -48.96331f);
         private static readonly Vector3 TableSpot = new Vector3(1190.037f, -3258.699f, -48.99769f);
 
-        private static MainSaveData Owned(bool prep1 = false, bool prep2 = false, bool prep3 = false) =>
-            new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true, Prep1 = prep1, Prep2 = prep2, Prep3 = prep3 };
-
         private static bool Inside => Play.Player.Position.DistanceTo(new Vector3(1200f, -3250f, -50f)) < 50f;
 
         /// <summary>Walks up to a spot inside the garage and presses Context there.</summary>
         private static void UseAt(Play play, Vector3 spot)
         {
-            Play.GoTo(spot.X, spot.Y, spot.Z);
+            Play.GoTo(spot);
             play.Frames(5);
             StandIn.Press(Control.Context);
         }
@@ -44,19 +41,16 @@ namespace TheGoochGarage.Tests
 
         private static void SitAtTable(Play play)
         {
-            play.Frames(3);
             UseAt(play, TableSpot);
             play.RunUntil(() => HeistTable.OnTable, 400);
-            play.Frames(3);
         }
 
         [Fact]
         public void StreetDoorTakesThePlayerInAndTheExitMenuBackOut()
         {
-            using (Play play = new Play(Owned()))
+            using (Play play = new Play(Play.Owned()))
             {
-                play.Frames(3);
-                Play.GoTo(StreetDoor.X, StreetDoor.Y, StreetDoor.Z);
+                Play.GoTo(StreetDoor);
                 play.RunUntil(() => Inside && GarageBusinessInterior.PropsList.Count > 0 && GarageBusinessInterior.Gooch != null, 1000);
                 Assert.True(GarageBusinessInterior.Gooch.Exists());
 
@@ -73,9 +67,8 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void ComputerListsThreeVehiclesLeavesOnBackAndAPickStartsABusinessMission()
         {
-            using (Play play = new Play(Owned()))
+            using (Play play = new Play(Play.Owned()))
             {
-                play.Frames(3);
                 UseAt(play, Desk);
                 play.RunUntil(() => BusinessComputer.OnComputer, 300);
                 play.Frames(3);
@@ -89,7 +82,6 @@ namespace TheGoochGarage.Tests
 
                 StandIn.Press(Control.Context);
                 play.RunUntil(() => BusinessComputer.OnComputer, 300);
-                play.Frames(3);
                 // Seeded right before the accept, the pick (GetRandomIntInRange(0, 10)) is the first draw: 14 gives 0.
                 Pick(play, 2, () => BusinessComputerScaleform.CurrentSelection, 14);
                 Assert.IsType<BusinessMission01>(Story.ActiveMission);
@@ -100,7 +92,7 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void HeistTableShowsThePrepsAndStartsThePrepPickedOnTheBoard()
         {
-            using (Play play = new Play(Owned()))
+            using (Play play = new Play(Play.Owned()))
             {
                 SitAtTable(play);
                 Assert.Equal(3, StandIn.ScaleformCalls.Count(c => c == "SET_PREP"));
@@ -113,7 +105,7 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void DonePrepAndTheFinaleBeforeAllPrepsGiveTheErrorSoundAndAnOpenPrepStillStarts()
         {
-            using (Play play = new Play(Owned(prep1: true, prep2: true)))
+            using (Play play = new Play(Play.Owned(prep1: true, prep2: true)))
             {
                 SitAtTable(play);
                 Pick(play, 101, () => HeistTableScaleform.CurrentSelection);
@@ -132,7 +124,7 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void NothingOpensWhileAMissionIsActive()
         {
-            using (Play play = new Play(Owned()))
+            using (Play play = new Play(Play.Owned()))
             {
                 SitAtTable(play);
                 Pick(play, 101, () => HeistTableScaleform.CurrentSelection);
@@ -142,7 +134,7 @@ namespace TheGoochGarage.Tests
                 play.RunUntil(() => !Inside, 400);
                 play.Frames(60);
 
-                Play.GoTo(StreetDoor.X, StreetDoor.Y, StreetDoor.Z);
+                Play.GoTo(StreetDoor);
                 play.Frames(400);
                 Assert.True(Play.Player.Position.DistanceTo(StreetDoor) < 0.5f);
 

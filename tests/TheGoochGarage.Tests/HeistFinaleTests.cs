@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using GTA;
-using GTA.Math;
 using GTA.Native;
 using TheGoochGarage.GarageHeist;
 using TheGoochGarage.GarageHeist.Missions;
@@ -12,9 +11,6 @@ namespace TheGoochGarage.Tests
     /// <summary>The heist finale (board entry 104, "The Podium Gift Lift"), started from the planning table in the garage.</summary>
     public class HeistFinaleTests
     {
-        private static MainSaveData Save(bool prep3) =>
-            new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true, Prep1 = true, Prep2 = true, Prep3 = prep3 };
-
         private static bool PlayerHasControl => Function.Call<bool>(Hash.IS_PLAYER_CONTROL_ON, 0);
 
         private static Vehicle NearestVehicle => World.GetNearbyVehicles(Play.Player, 60f).OrderBy(v => v.Position.DistanceTo(Play.Player.Position)).First();
@@ -35,21 +31,15 @@ namespace TheGoochGarage.Tests
 
             public Steps WhenShown(string text, Action act) =>
                 When(() => play.Output.ToString().IndexOf(text, mark, StringComparison.Ordinal) >= 0, act);
-
-            /// <summary>Walks up to the planning table, looks at the board (its selection on the entry) and accepts the entry.</summary>
-            public Steps PickOnTheTable(int entry) =>
-                When(() => true, () => { StandIn.SetScaleformValue(entry); Play.GoTo(1190.04f, -3258.70f, -49.0f); })
-                .WhenShown("to look at the table", () => StandIn.Press(Control.Context))
-                .WhenShown("to leave the table", () => StandIn.Press(Control.FrontendAccept));
         }
 
         [Fact]
         public void FinaleFromTheTablePassesWithTheTakeAndResetsThePreps()
         {
-            using (Play play = new Play(Save(prep3: true), 1000))
+            using (Play play = new Play(Play.Owned(prep1: true, prep2: true, prep3: true), 1000))
             {
-                new Steps(play).PickOnTheTable(104)
-                    .WhenShown("Enter the back of the ~b~Post Op Van", () => { Play.GoTo(-1276.5f, -818f, 16.6f); StandIn.Press(Control.Enter); })
+                play.PickOnTable(104);
+                new Steps(play).WhenShown("Enter the back of the ~b~Post Op Van", () => { Play.GoTo(-1276.5f, -818f, 16.6f); StandIn.Press(Control.Enter); })
                     .WhenShown("Go to the ~y~Service Room", () => Play.GoTo(2493.809f, -267.1508f, -39.12287f))
                     .WhenShown("Open the storage facility", () => Play.GoTo(824.6f, -2211f, -49.7f))
                     .WhenShown("insert the access card", () => StandIn.Press(Control.Context))
@@ -58,7 +48,7 @@ namespace TheGoochGarage.Tests
                     .WhenShown("insert the access card", () => StandIn.Press(Control.Context))
                     .WhenShown("Enter the ~b~DR1", () => Play.Player.SetIntoVehicle(NearestVehicle, VehicleSeat.Driver))
                     .WhenShown("Exit the ~y~Storage", () => Play.GoTo(956.8093f, -2335.308f, -48.99962f))
-                    .WhenShown("Deliver the ~b~DR1", () => Play.GoTo(-1286.902f, -793.8145f, 17.59329f));
+                    .WhenShown("Deliver the ~b~DR1", () => Play.GoTo(Play.GarageDropOff));
 
                 play.RunUntil(() => Story.ActiveMission is HeistMission104, 2000);
                 play.RunUntil(() => Story.ActiveMission == null, 20000);
@@ -67,7 +57,7 @@ namespace TheGoochGarage.Tests
                 Assert.True(play.Printed("Your Final Take: $1,358,800"));
                 Assert.Equal(1000 + 1358800, Game.Player.Money);
                 Assert.False(HeistTable.Prep1 || HeistTable.Prep2 || HeistTable.Prep3);
-                MainSaveData saved = DataSaver.GetMainSaveData("TGGAssets", "SaveData").SaveData[0];
+                MainSaveData saved = Play.Saved();
                 Assert.False(saved.Prep1 || saved.Prep2 || saved.Prep3);
                 Assert.Equal(3, saved.StoryProgress);
             }
@@ -76,20 +66,20 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void WreckedPostOpVanFailsTheFinaleAndKeepsThePreps()
         {
-            using (Play play = new Play(Save(prep3: true), 1000))
+            using (Play play = new Play(Play.Owned(prep1: true, prep2: true, prep3: true), 1000))
             {
-                new Steps(play).PickOnTheTable(104)
-                    .WhenShown("Enter the back of the ~b~Post Op Van", () => NearestVehicle.Health = 0);
+                play.PickOnTable(104);
+                new Steps(play).WhenShown("Enter the back of the ~b~Post Op Van", () => NearestVehicle.Health = 0);
 
                 play.RunUntil(() => Story.ActiveMission is HeistMission104, 2000);
                 play.RunUntil(() => Story.ActiveMission == null, 5000);
                 // the fail screen fades out and the player is brought back into the garage
-                play.RunUntil(() => Play.Player.Position.DistanceTo(new Vector3(1211.244f, -3252.333f, -49.99777f)) < 2f, 1000);
+                play.RunUntil(() => Play.Player.Position.DistanceTo(Play.GarageInside) < 2f, 1000);
 
                 Assert.True(play.Printed("[shard] THE PODIUM GIFT LIFT / The Post Op Van Was Destroyed"));
                 Assert.False(play.Printed("HEIST PASSED"));
                 Assert.Equal(1000, Game.Player.Money);
-                MainSaveData saved = DataSaver.GetMainSaveData("TGGAssets", "SaveData").SaveData[0];
+                MainSaveData saved = Play.Saved();
                 Assert.True(HeistTable.Prep1 && HeistTable.Prep2 && HeistTable.Prep3);
                 Assert.True(saved.Prep1 && saved.Prep2 && saved.Prep3);
             }

@@ -14,31 +14,14 @@ namespace TheGoochGarage.Tests
     /// </summary>
     public class HeistPrepTests
     {
-        private static readonly Vector3 GoochGarage = new Vector3(-1286.902f, -793.8145f, 17.59329f);
-
-        private static MainSaveData StageThree() => new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true };
-
-        private static MainSaveData Saved() => DataSaver.GetMainSaveData("TGGAssets", "SaveData").SaveData[0];
-
-        private static void GoTo(Vector3 p) => Play.GoTo(p.X, p.Y, p.Z);
-
         private static HeistMission101 M101 => Story.ActiveMission as HeistMission101;
         private static HeistMission102 M102 => Story.ActiveMission as HeistMission102;
         private static HeistMission106 M106 => Story.ActiveMission as HeistMission106;
 
-        /// <summary>The player walks up to the heist table, looks at it, picks the entry on the board and accepts.</summary>
-        private static void PickOnTable(Play play, int entry)
-        {
-            play.When(() => true, () => Play.GoTo(1190.037f, -3258.699f, -48.99769f))
-                .When(() => play.Printed("Press ~INPUT_CONTEXT~ to look at the table."), () => StandIn.Press(Control.Context))
-                .When(() => HeistTable.OnTable, () => StandIn.SetScaleformValue(entry))
-                .When(() => HeistTableScaleform.CurrentSelection == entry, () => StandIn.Press(Control.FrontendAccept));
-        }
-
         /// <summary>Once the objective is on screen, the player heads for the blip it shows.</summary>
         private static void FollowBlip(Play play, string objective, System.Func<Blip> blip)
         {
-            play.When(() => play.Printed(objective) && blip() != null, () => GoTo(blip().Position));
+            play.When(() => play.Printed(objective) && blip() != null, () => Play.GoTo(blip().Position));
         }
 
         /// <summary>
@@ -47,14 +30,14 @@ namespace TheGoochGarage.Tests
         /// </summary>
         private static void RappelPrepUpToTheCar(Play play)
         {
-            PickOnTable(play, 101);
+            play.PickOnTable(101);
             FollowBlip(play, "Go to the ~y~Parking Lot.", () => M101?.missionBlip);
-            play.When(() => M101?.missionVehicle != null, () => GoTo(M101.missionVehicle.Position));
+            play.When(() => M101?.missionVehicle != null, () => Play.GoTo(M101.missionVehicle.Position));
             FollowBlip(play, "Sabotage the ~y~Yeti's Car.", () => M101?.missionBlip);
             play.When(() => play.Printed("Press ~INPUT_CONTEXT~ to sabotage the engine."), () => StandIn.Press(Control.Context));
             FollowBlip(play, "Go to the ~y~Stake Out Spot.", () => M101?.missionBlip);
             play.When(() => play.Printed("Wait for the ~b~Yeti~w~ to check his car."), () => M101.Yeti.Kill())
-                .When(() => play.Printed("Put the ~b~Yeti~w~ in the trunk of his car."), () => GoTo(M101.Yeti.Position))
+                .When(() => play.Printed("Put the ~b~Yeti~w~ in the trunk of his car."), () => Play.GoTo(M101.Yeti.Position))
                 .When(() => play.Printed("Press ~INPUT_CONTEXT~ to pick up the Yeti's Bitch Ass."), () => StandIn.Press(Control.Context))
                 .When(() => play.Printed("Enter the ~b~Yeti's Car."), () => Play.Player.SetIntoVehicle(M101.missionVehicle, VehicleSeat.Driver));
         }
@@ -62,21 +45,21 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void RappelPrepFromTheTableToTheGarageSavesPrepOne()
         {
-            using (Play play = new Play(StageThree()))
+            using (Play play = new Play(Play.Owned()))
             {
                 RappelPrepUpToTheCar(play);
-                play.When(() => play.Printed("Deliver the ~b~Yeti's Car~w~ to the ~y~Gooch Garage."), () => GoTo(GoochGarage));
+                play.When(() => play.Printed("Deliver the ~b~Yeti's Car~w~ to the ~y~Gooch Garage."), () => Play.GoTo(Play.GarageDropOff));
                 // The blip of the Yeti's garage is on its door: the player walks right in.
                 FollowBlip(play, "Go to the ~y~Yeti's Garage.", () => M101?.missionBlip);
-                play.When(() => play.Printed("Find the ~g~Rappeling Equipment."), () => GoTo(M101.RappEquip.Position))
+                play.When(() => play.Printed("Find the ~g~Rappeling Equipment."), () => Play.GoTo(M101.RappEquip.Position))
                     .When(() => play.Printed("Press ~INPUT_CONTEXT~ to grab the Rappel Gear."), () => StandIn.Press(Control.Context));
                 FollowBlip(play, "Leave the ~y~Yeti's Garage.", () => M101?.missionBlip);
-                play.When(() => play.Printed("Deliver the ~g~Rappeling Equipment~w~ to the ~y~Gooch Garage."), () => GoTo(GoochGarage));
+                play.When(() => play.Printed("Deliver the ~g~Rappeling Equipment~w~ to the ~y~Gooch Garage."), () => Play.GoTo(Play.GarageDropOff));
                 play.RunUntil(() => HeistTable.Prep1, 6000);
 
                 Assert.True(play.Printed("[shard] HEIST PREP COMPLETE / Rappeling Equipment Acquired."));
-                Assert.True(Saved().Prep1);
-                Assert.False(Saved().Prep2 || Saved().Prep3);
+                Assert.True(Play.Saved().Prep1);
+                Assert.False(Play.Saved().Prep2 || Play.Saved().Prep3);
                 Assert.Null(Story.ActiveMission);
             }
         }
@@ -84,7 +67,7 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void RappelPrepFailsWhenTheYetisCarIsDestroyed()
         {
-            using (Play play = new Play(StageThree()))
+            using (Play play = new Play(Play.Owned()))
             {
                 RappelPrepUpToTheCar(play);
                 play.RunUntil(() => play.Printed("Deliver the ~b~Yeti's Car~w~ to the ~y~Gooch Garage."), 4000);
@@ -98,14 +81,14 @@ namespace TheGoochGarage.Tests
                 Assert.True(mission.Failed);
                 Assert.False(car.Exists());
                 Assert.False(HeistTable.Prep1);
-                Assert.False(Saved().Prep1);
+                Assert.False(Play.Saved().Prep1);
             }
         }
 
         /// <summary>Prep 102 up to the roof: the player drives to the casino, goes in through its garage and takes the elevator up.</summary>
         private static void CasinoPrepUpToTheRoof(Play play)
         {
-            PickOnTable(play, 102);
+            play.PickOnTable(102);
             // The casino's blip is on its garage door: the player goes right in.
             FollowBlip(play, "Go to the ~y~Casino.", () => M102?.missionBlip);
             FollowBlip(play, "Take the elevator to the ~y~Roof Terrace.", () => M102?.missionBlip);
@@ -114,12 +97,12 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void CasinoPrepFromTheTableToLeavingTheAreaSavesPrepTwo()
         {
-            using (Play play = new Play(StageThree()))
+            using (Play play = new Play(Play.Owned()))
             {
                 CasinoPrepUpToTheRoof(play);
                 play.When(() => play.Printed("Climb up to the ~y~Roof."), () => Play.GoTo(959.4f, 31.8f, 123.5f));
                 FollowBlip(play, "Enter the ~y~Casino's Utility Room.", () => M102?.missionBlip);
-                play.When(() => M102?.JunctionBox != null, () => GoTo(M102.JunctionBox.Position))
+                play.When(() => M102?.JunctionBox != null, () => Play.GoTo(M102.JunctionBox.Position))
                     .When(() => play.Printed("Press ~INPUT_CONTEXT~ to re-route the phone lines."), () => StandIn.Press(Control.Context));
                 for (int tap = 0; tap < 25; tap++)
                 {
@@ -128,12 +111,12 @@ namespace TheGoochGarage.Tests
                 FollowBlip(play, "Exit the ~y~Casino's Utility Room.", () => M102?.missionBlip);
                 FollowBlip(play, "Exit the ~y~Roof Terrace.", () => M102?.missionBlip);
                 FollowBlip(play, "Exit the ~y~Casino's Parking Garage.", () => M102?.missionBlip);
-                play.When(() => play.Printed("Leave the Area."), () => GoTo(GoochGarage));
+                play.When(() => play.Printed("Leave the Area."), () => Play.GoTo(Play.GarageDropOff));
                 play.RunUntil(() => HeistTable.Prep2, 6000);
 
                 Assert.True(play.Printed("[shard] HEIST PREP COMPLETE / Casino Service Sabotaged."));
-                Assert.True(Saved().Prep2);
-                Assert.False(Saved().Prep1 || Saved().Prep3);
+                Assert.True(Play.Saved().Prep2);
+                Assert.False(Play.Saved().Prep1 || Play.Saved().Prep3);
                 Assert.Null(Story.ActiveMission);
             }
         }
@@ -141,7 +124,7 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void CasinoPrepFailsWhenTheRoofSecurityHearsAShot()
         {
-            using (Play play = new Play(StageThree()))
+            using (Play play = new Play(Play.Owned()))
             {
                 CasinoPrepUpToTheRoof(play);
                 play.RunUntil(() => play.Printed("Climb up to the ~y~Roof."), 4000);
@@ -158,16 +141,16 @@ namespace TheGoochGarage.Tests
                 Assert.True(mission.Failed);
                 Assert.False(guard.Exists());
                 Assert.True(Play.Player.Position.DistanceTo(new Vector3(932.4196f, -3.543252f, 77.76402f)) < 1f);
-                Assert.False(Saved().Prep2);
+                Assert.False(Play.Saved().Prep2);
             }
         }
 
         /// <summary>Prep 106 up to the swat vans: the player drives to Mirror Park and walks up to the vans.</summary>
         private static void AccessCardPrepUpToTheVans(Play play)
         {
-            PickOnTable(play, 106);
+            play.PickOnTable(106);
             FollowBlip(play, "Go to ~y~Mirror Park.", () => M106?.missionBlip);
-            play.When(() => play.Printed("Find the ~y~Valet's Home."), () => GoTo(M106.SwatVans[0].SwatVan.Position));
+            play.When(() => play.Printed("Find the ~y~Valet's Home."), () => Play.GoTo(M106.SwatVans[0].SwatVan.Position));
             play.RunUntil(() => play.Printed("Search the ~b~Swat Vans~w~ for the ~g~Access Card."), 4000);
         }
 
@@ -176,7 +159,7 @@ namespace TheGoochGarage.Tests
         {
             foreach (SwatVanCheck van in M106.SwatVans.ToList())
             {
-                GoTo(van.SwatVan.GetOffsetPosition(new Vector3(0f, -3.2f, 0f)));
+                Play.GoTo(van.SwatVan.GetOffsetPosition(new Vector3(0f, -3.2f, 0f)));
                 play.RunUntil(() => play.Printed("Press ~INPUT_CONTEXT~ to search the swat van."), 10);
                 StandIn.Press(Control.Context);
                 play.RunUntil(() => !van.CanCheck, 400);
@@ -191,18 +174,18 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void AccessCardPrepFromTheTableToTheGarageSavesPrepThree()
         {
-            using (Play play = new Play(StageThree()))
+            using (Play play = new Play(Play.Owned()))
             {
                 AccessCardPrepUpToTheVans(play);
                 SearchTheVansForTheCard(play);
                 Vehicle cardVan = M106.SwatVans.Single(v => v.SwatVanBlip != null).SwatVan;
                 Play.Player.SetIntoVehicle(cardVan, VehicleSeat.Driver);
-                play.When(() => play.Printed("Lose the Cops."), () => GoTo(GoochGarage));
+                play.When(() => play.Printed("Lose the Cops."), () => Play.GoTo(Play.GarageDropOff));
                 play.RunUntil(() => HeistTable.Prep3, 2000);
 
                 Assert.True(play.Printed("[shard] HEIST PREP COMPLETE / Access Card Acquired."));
-                Assert.True(Saved().Prep3);
-                Assert.False(Saved().Prep1 || Saved().Prep2);
+                Assert.True(Play.Saved().Prep3);
+                Assert.False(Play.Saved().Prep1 || Play.Saved().Prep2);
                 Assert.Null(Story.ActiveMission);
                 Assert.False(cardVan.Exists());
             }
@@ -211,13 +194,12 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void AccessCardPrepFailsWhenTheCardVanIsDestroyed()
         {
-            using (Play play = new Play(StageThree()))
+            using (Play play = new Play(Play.Owned()))
             {
                 AccessCardPrepUpToTheVans(play);
                 HeistMission106 mission = M106;
                 Vehicle[] vans = mission.SwatVans.Select(v => v.SwatVan).ToArray();
 
-                // The player blows the vans up.
                 foreach (Vehicle van in vans)
                 {
                     van.Health = 0;
@@ -227,7 +209,7 @@ namespace TheGoochGarage.Tests
                 Assert.True(play.Printed("[shard] HEIST PREP FAILED / The Swat Van Was Destroyed"));
                 Assert.True(mission.Failed);
                 Assert.All(vans, v => Assert.False(v.Exists()));
-                Assert.False(Saved().Prep3);
+                Assert.False(Play.Saved().Prep3);
             }
         }
     }

@@ -127,6 +127,40 @@ namespace TheGoochGarage.Tests
             }
         }
 
+        public static void GoTo(Vector3 p) => GoTo(p.X, p.Y, p.Z);
+
+        /// <summary>The drop-off in front of the garage, where cars and prep goods are delivered.</summary>
+        public static readonly Vector3 GarageDropOff = new Vector3(-1286.902f, -793.8145f, 17.59329f);
+
+        /// <summary>Where the player is put inside the garage once a delivered car is sold.</summary>
+        public static readonly Vector3 GarageInside = new Vector3(1211.244f, -3252.333f, -49.99777f);
+
+        /// <summary>A save at story stage 3 with the business owned and set up, and the heist preps given.</summary>
+        public static MainSaveData Owned(bool prep1 = false, bool prep2 = false, bool prep3 = false) =>
+            new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true, Prep1 = prep1, Prep2 = prep2, Prep3 = prep3 };
+
+        /// <summary>The save as the mod last wrote it.</summary>
+        public static MainSaveData Saved() => DataSaver.GetMainSaveData("TGGAssets", "SaveData").SaveData[0];
+
+        /// <summary>The player's half of a sold car's value, before damage.</summary>
+        public static int PlayersHalf(GarageBusiness.VehicleComputerData car) => (int)Math.Round(50 * car.Value / 100.0);
+
+        /// <summary>Queues: the player walks to spot and presses Context once prompt shows after arriving.</summary>
+        public Play UseAt(Vector3 spot, string prompt)
+        {
+            int mark = 0;
+            return When(() => true, () => { mark = Output.ToString().Length; GoTo(spot); })
+                .When(() => Output.ToString().IndexOf(prompt, mark, StringComparison.Ordinal) >= 0, () => StandIn.Press(Control.Context));
+        }
+
+        /// <summary>Queues: the player walks up to the heist table, looks at it, picks the entry on the board and accepts.</summary>
+        public Play PickOnTable(int entry)
+        {
+            return UseAt(new Vector3(1190.037f, -3258.699f, -48.99769f), "Press ~INPUT_CONTEXT~ to look at the table.")
+                .When(() => GarageHeist.HeistTable.OnTable, () => StandIn.SetScaleformValue(entry))
+                .When(() => GarageHeist.HeistTableScaleform.CurrentSelection == entry, () => StandIn.Press(Control.FrontendAccept));
+        }
+
         private void OnFrame()
         {
             if (--frameBudget < 0)

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using GTA;
 using GTA.Math;
 using GTA.Native;
@@ -28,7 +27,7 @@ namespace TheGoochGarage.Tests
         [Fact]
         public void StartWithSaveRestoresStoryBusinessAndHeist()
         {
-            MainSaveData save = new MainSaveData { StoryProgress = 3, BusinessOwned = true, BusinessTutComplete = true, Prep2 = true };
+            MainSaveData save = Play.Owned(prep2: true);
             using (new Play(save))
             {
                 Assert.Equal(3, Story.StoryProgress);
@@ -46,38 +45,14 @@ namespace TheGoochGarage.Tests
         private const string PurchasePrompt = "Press ~INPUT_CONTEXT~ to Purchase The Gooch Garage. - $1,600,000";
         private const string SetupPrompt = "Press ~INPUT_CONTEXT~ to setup the Garage.";
 
-        private static MainSaveData Saved() => DataSaver.GetMainSaveData("TGGAssets", "SaveData").SaveData[0];
-
         private static MainSaveData StageOne(bool owned) => new MainSaveData { StoryProgress = 1, BusinessOwned = owned };
 
-        private static int Count(Play play, string text) => Regex.Matches(play.Output.ToString(), Regex.Escape(text)).Count;
-
         private static Vehicle Truck() => World.GetNearbyVehicles(TruckArea, 50f, VehicleHash.Pounder2).FirstOrDefault();
-
-        /// <summary>The player walks up to the seller and waits for the purchase prompt, then presses Context.</summary>
-        private static void WalkUpAndBuy(Play play)
-        {
-            play.When(() => true, () => Play.GoTo(NearSeller.X, NearSeller.Y, NearSeller.Z));
-            PressContextAt(play, PurchasePrompt);
-        }
-
-        /// <summary>The player presses Context once the prompt has shown (the given number of times).</summary>
-        private static void PressContextAt(Play play, string prompt, int shownTimes = 1)
-        {
-            play.When(() => Count(play, prompt) >= shownTimes, () => StandIn.Press(Control.Context));
-        }
-
-        /// <summary>The player walks onto the setup marker in the garage and presses Context at the prompt.</summary>
-        private static void StartSetup(Play play)
-        {
-            play.When(() => true, () => Play.GoTo(SetupMarker.X, SetupMarker.Y, SetupMarker.Z));
-            PressContextAt(play, SetupPrompt);
-        }
 
         /// <summary>From the setup's start: on to the truck area, and into the truck once it stands there.</summary>
         private static void GetIntoTheTruck(Play play)
         {
-            play.When(() => play.Printed("Go to the ~b~Pounder's Position."), () => Play.GoTo(TruckArea.X, TruckArea.Y, TruckArea.Z))
+            play.When(() => play.Printed("Go to the ~b~Pounder's Position."), () => Play.GoTo(TruckArea))
                 .When(() => Truck() != null, () => Play.Player.SetIntoVehicle(Truck(), VehicleSeat.Driver));
         }
 
@@ -86,8 +61,8 @@ namespace TheGoochGarage.Tests
         {
             using (Play play = new Play(StageOne(owned: true)))
             {
-                StartSetup(play);
-                play.When(() => play.Printed("Go to the ~b~Pounder's Position."), () => Play.GoTo(TruckArea.X, TruckArea.Y, TruckArea.Z));
+                play.UseAt(SetupMarker, SetupPrompt);
+                play.When(() => play.Printed("Go to the ~b~Pounder's Position."), () => Play.GoTo(TruckArea));
                 play.RunUntil(() => Truck() != null, 2000);
                 Play.GoTo(0f, 0f, 0f);
                 Play.Player.Kill();
@@ -106,14 +81,14 @@ namespace TheGoochGarage.Tests
             {
                 Mission intro = null;
                 play.When(() => Story.ActiveMission is TggInt, () => intro = Story.ActiveMission)
-                    .When(() => play.Printed("Go to the ~y~garage for sale."), () => Play.GoTo(Garage.X, Garage.Y, Garage.Z));
+                    .When(() => play.Printed("Go to the ~y~garage for sale."), () => Play.GoTo(Garage));
                 play.RunUntil(() => Story.StoryProgress == 1, 2000);
 
                 Assert.True(play.Printed("[shard] THE GOOCH GARAGE / A garage is up for sale."));
                 Assert.True(intro.Complete);
                 Assert.Null(Story.ActiveMission);
-                Assert.Equal(1, Saved().StoryProgress);
-                Assert.False(Saved().BusinessOwned);
+                Assert.Equal(1, Play.Saved().StoryProgress);
+                Assert.False(Play.Saved().BusinessOwned);
             }
         }
 
@@ -127,7 +102,7 @@ namespace TheGoochGarage.Tests
                 Assert.True(PurchaseBusiness.BusinessBlipDollar.Exists());
                 Assert.Null(PurchaseBusiness.BusinessSeller);
 
-                WalkUpAndBuy(play);
+                play.UseAt(NearSeller, PurchasePrompt);
                 bool sceneShown = false;
                 play.When(() => World.RenderingCamera != null, () => sceneShown = true);
                 play.RunUntil(() => PurchaseBusiness.BusinessSeller != null, 100);
@@ -141,8 +116,8 @@ namespace TheGoochGarage.Tests
                 Assert.Null(PurchaseBusiness.BusinessBlip);
                 Assert.True(Play.Player.Position.DistanceTo(new Vector3(1209.969f, -3252.561f, -49.99777f)) < 1f);
                 Assert.Null(World.RenderingCamera);
-                Assert.True(Saved().BusinessOwned);
-                Assert.Equal(1, Saved().StoryProgress);
+                Assert.True(Play.Saved().BusinessOwned);
+                Assert.Equal(1, Play.Saved().StoryProgress);
             }
         }
 
@@ -151,7 +126,7 @@ namespace TheGoochGarage.Tests
         {
             using (Play play = new Play(StageOne(true)))
             {
-                StartSetup(play);
+                play.UseAt(SetupMarker, SetupPrompt);
                 GetIntoTheTruck(play);
                 play.When(() => play.Printed("Deliver the ~b~Garage Gear."), () => Play.GoTo(-1294.2f, -800.0f, 17.6f));
                 play.RunUntil(() => Story.StoryProgress == 2, 6000);
@@ -159,8 +134,8 @@ namespace TheGoochGarage.Tests
                 Assert.True(play.Printed("[shard] GARAGE SETUP COMPLETE / Garage Gear Delivered."));
                 Assert.Null(Story.ActiveMission);
                 Assert.True(GarageBusinessControl.BusinessTutComplete);
-                Assert.Equal(2, Saved().StoryProgress);
-                Assert.True(Saved().BusinessTutComplete);
+                Assert.Equal(2, Play.Saved().StoryProgress);
+                Assert.True(Play.Saved().BusinessTutComplete);
             }
         }
 
@@ -182,7 +157,7 @@ namespace TheGoochGarage.Tests
                     "select a vehicle you'd like to 'Import', and then go out and get it for profits.",
                 };
                 Assert.All(texts, t => Assert.True(play.Printed(t), t));
-                Assert.Equal(3, Saved().StoryProgress);
+                Assert.Equal(3, Play.Saved().StoryProgress);
                 Assert.False(controlDuringTour);
                 Assert.True(Function.Call<bool>(Hash.IS_PLAYER_CONTROL_ON, Game.Player));
                 Assert.True(Play.Player.IsVisible);
@@ -196,7 +171,7 @@ namespace TheGoochGarage.Tests
         {
             using (Play play = new Play(StageOne(true)))
             {
-                StartSetup(play);
+                play.UseAt(SetupMarker, SetupPrompt);
                 GetIntoTheTruck(play);
                 play.RunUntil(() => play.Printed("Deliver the ~b~Garage Gear."), 6000);
                 Vehicle truck = Truck();
@@ -229,7 +204,7 @@ namespace TheGoochGarage.Tests
                 Assert.All(cameras, c => Assert.False(c.Exists()));
                 Assert.Null(World.RenderingCamera);
                 Assert.False(play.Printed("Or if you actually want to run the business"));
-                Assert.Equal(2, Saved().StoryProgress);
+                Assert.Equal(2, Play.Saved().StoryProgress);
             }
         }
 
@@ -239,25 +214,25 @@ namespace TheGoochGarage.Tests
             MainSaveData afterIntro, afterPurchase;
             using (Play play = new Play())
             {
-                play.When(() => play.Printed("Go to the ~y~garage for sale."), () => Play.GoTo(Garage.X, Garage.Y, Garage.Z));
+                play.When(() => play.Printed("Go to the ~y~garage for sale."), () => Play.GoTo(Garage));
                 play.RunUntil(() => Story.StoryProgress == 1, 2000);
-                afterIntro = Saved();
+                afterIntro = Play.Saved();
             }
             using (Play play = new Play(afterIntro))
             {
-                WalkUpAndBuy(play);
+                play.UseAt(NearSeller, PurchasePrompt);
                 play.RunUntil(() => GarageBusinessControl.BusinessOwned, 1000);
                 Assert.False(play.Printed("THE GOOCH GARAGE / A garage is up for sale."));
-                afterPurchase = Saved();
+                afterPurchase = Play.Saved();
             }
             using (Play play = new Play(afterPurchase))
             {
-                play.When(() => true, () => Play.GoTo(NearSeller.X, NearSeller.Y, NearSeller.Z));
+                play.When(() => true, () => Play.GoTo(NearSeller));
                 play.Frames(30);
                 Assert.Null(PurchaseBusiness.BusinessSeller);
                 Assert.False(play.Printed(PurchasePrompt));
 
-                StartSetup(play);
+                play.UseAt(SetupMarker, SetupPrompt);
                 play.RunUntil(() => Story.ActiveMission is TggGarInt, 100);
                 Assert.Equal(1, Story.StoryProgress);
             }
@@ -268,19 +243,19 @@ namespace TheGoochGarage.Tests
         {
             using (Play play = new Play(StageOne(true)))
             {
-                StartSetup(play);
+                play.UseAt(SetupMarker, SetupPrompt);
                 GetIntoTheTruck(play);
                 play.When(() => play.Printed("Deliver the ~b~Garage Gear."), () => Play.Player.CurrentVehicle.Health = 0);
                 play.RunUntil(() => play.Printed("GARAGE SETUP FAILED") && Story.ActiveMission == null, 6000);
 
                 Assert.True(play.Printed("[shard] GARAGE SETUP FAILED / The Garage Gear was Destroyed."));
                 Assert.Equal(1, Story.StoryProgress);
-                Assert.Equal(1, Saved().StoryProgress);
+                Assert.Equal(1, Play.Saved().StoryProgress);
                 Assert.False(GarageBusinessControl.BusinessTutComplete);
 
                 play.When(() => true, () => Play.Player.Task.LeaveVehicle())
-                    .When(() => Play.Player.CurrentVehicle == null, () => Play.GoTo(SetupMarker.X, SetupMarker.Y, SetupMarker.Z));
-                PressContextAt(play, SetupPrompt, 2);
+                    .When(() => Play.Player.CurrentVehicle == null, () => { })
+                    .UseAt(SetupMarker, SetupPrompt);
                 play.RunUntil(() => Story.ActiveMission is TggGarInt, 100);
             }
         }
@@ -290,20 +265,20 @@ namespace TheGoochGarage.Tests
         {
             using (Play play = new Play(StageOne(false), 1000000))
             {
-                WalkUpAndBuy(play);
+                play.UseAt(NearSeller, PurchasePrompt);
                 play.RunUntil(() => play.Printed("[notification] Not Enough Cash."), 100);
                 play.Frames(10);
                 Assert.False(GarageBusinessControl.BusinessOwned);
                 Assert.Equal(1000000, Game.Player.Money);
                 Assert.NotNull(PurchaseBusiness.BusinessBlip);
-                Assert.False(Saved().BusinessOwned);
+                Assert.False(Play.Saved().BusinessOwned);
 
                 // Another character model than Michael, Franklin or Trevor takes the garage for nothing.
                 Function.Call(Hash.SET_PLAYER_MODEL, Game.Player, PedHash.FreemodeMale01);
                 StandIn.Press(Control.Context);
                 play.RunUntil(() => GarageBusinessControl.BusinessOwned, 1000);
                 Assert.Equal(1000000, Game.Player.Money);
-                Assert.True(Saved().BusinessOwned);
+                Assert.True(Play.Saved().BusinessOwned);
             }
         }
     }

@@ -9,11 +9,10 @@ namespace CruelMasterMC.Common.CAudio
 {
     /// <summary>
     /// Plays a WAV file (a voice line) without blocking the script, and tells when it has ended.
-    /// The length is read from the file's WAV header, and <see cref="Finished"/> is measured on the GAME clock
-    /// (Game.GameTime), not on the wall clock: the script waits in game frames, so the line ends in step with the
-    /// game (and a host that runs frames faster or slower than real time still sees it end after its length).
-    /// The sound itself goes through System.Media.SoundPlayer on a background thread that swallows every error; where
-    /// there is no audio device (e.g. Mono on a machine without sound) nothing is heard and the clock alone decides.
+    /// The length is read from the file's WAV header, and <see cref="Finished"/> is measured on the game clock
+    /// (Game.GameTime), not on the wall clock, so the line ends in step with the script's waits in game frames.
+    /// The sound itself goes through System.Media.SoundPlayer on a background thread that swallows every error;
+    /// without an audio device nothing is heard and the clock alone decides.
     /// </summary>
     public class SoundPlayerEx
     {
@@ -29,7 +28,7 @@ namespace CruelMasterMC.Common.CAudio
         public SoundPlayerEx(string path)
         {
             SoundLocation = path;
-            durationMs = ReadDurationMs(LocalPath(path));
+            durationMs = ReadDurationMs(Shared.LocalPath(path));
         }
 
         /// <summary>True once the file's length has passed on the game clock since <see cref="PlayAsync"/>, or after <see cref="Stop"/>.</summary>
@@ -41,7 +40,7 @@ namespace CruelMasterMC.Common.CAudio
             started = true;
             stopped = false;
             startTime = Game.GameTime;
-            string file = Path.GetFullPath(LocalPath(SoundLocation));
+            string file = Path.GetFullPath(Shared.LocalPath(SoundLocation));
             if (!File.Exists(file))
                 return;
             var thread = new Thread(() =>
@@ -74,8 +73,6 @@ namespace CruelMasterMC.Common.CAudio
             {
             }
         }
-
-        private static string LocalPath(string path) => path.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
 
         /// <summary>Length of a RIFF/WAVE file in ms: the "data" chunk size over the "fmt " chunk's byte rate (0 if unreadable).</summary>
         private static int ReadDurationMs(string file)

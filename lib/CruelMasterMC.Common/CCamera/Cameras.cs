@@ -87,7 +87,7 @@ namespace CruelMasterMC.Common.CCamera
                 case "DeathFail": name = "DEATH_FAIL_IN_EFFECT_SHAKE"; break;
                 default: return;
             }
-            Function.Call(Hash.SHAKE_CAM, cam.Handle, name, amplitude);
+            ShakeCam(cam, name, amplitude);
         }
 
         public static void ShakeCam(Camera cam, string shakeName, float amplitude) => Function.Call(Hash.SHAKE_CAM, cam.Handle, shakeName, amplitude);

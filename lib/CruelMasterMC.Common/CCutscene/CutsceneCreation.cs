@@ -23,10 +23,8 @@ namespace CruelMasterMC.Common.CCutscene
         }
 
         private readonly List<Registration> registrations = new List<Registration>();
+        private readonly string name;
         private readonly bool setOrigin, copyOutfits, clearArea, hideWeapon, waitUntilPlaying;
-
-        /// <summary>The cutscene's name.</summary>
-        public string Name { get; }
 
         /// <summary>Origin the cutscene plays at (callers re-apply it each frame through Cutscenes.SetCutsceneOriginAndRotation).</summary>
         public Vector3 Pos { get; }
@@ -44,7 +42,7 @@ namespace CruelMasterMC.Common.CCutscene
         /// <param name="waitUntilPlaying">StartCutscene returns only once the cutscene is playing.</param>
         public CutsceneCreation(string name, Vector3 pos, Vector3 rot, bool setOrigin, bool copyOutfits = true, bool clearArea = true, bool hideWeapon = true, bool waitUntilPlaying = true)
         {
-            Name = name;
+            this.name = name;
             Pos = pos;
             Rot = rot;
             this.setOrigin = setOrigin;
@@ -89,7 +87,7 @@ namespace CruelMasterMC.Common.CCutscene
 
             bool moved = setOrigin && !(Pos.X == 0f && Pos.Y == 0f && Pos.Z == 0f && Rot.X == 0f && Rot.Y == 0f && Rot.Z == 0f);
             if (moved)
-                Cutscenes.SetCutsceneOriginAndRotation(Name, Pos, Rot);
+                Cutscenes.SetCutsceneOriginAndRotation(name, Pos, Rot);
             if (clearArea)
             {
                 Vector3 at = moved ? Pos : Game.Player.Character.Position;

@@ -24,7 +24,8 @@ namespace CruelMasterMC.Common.CCutscene
             OTHER3 = 3,
         }
 
-        /// <summary>Moves the playing cutscene <paramref name="cutsceneName"/> to an origin and rotation (called each frame while it plays).</summary>
+        /// <summary>Moves the loaded cutscene to an origin and rotation (called each frame while it plays). The game holds one
+        /// cutscene at a time, so the native needs no name: <paramref name="cutsceneName"/> only says which one the caller means.</summary>
         public static void SetCutsceneOriginAndRotation(string cutsceneName, Vector3 pos, Vector3 rot)
             => Function.Call(Hash.SET_CUTSCENE_ORIGIN_AND_ORIENTATION, pos.X, pos.Y, pos.Z, rot.X, rot.Y, rot.Z, 0);
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CruelMasterMC.Common.CStreaming;
 using GTA;
 using GTA.Native;
 
@@ -39,16 +40,12 @@ namespace CruelMasterMC.Common.CDEBUG
         /// <summary>Requests a model by hash and waits (up to 5 s of game time) until it has loaded.</summary>
         public static Model RequestModel(int hash)
         {
-            var model = new Model(hash);
-            Function.Call(Hash.REQUEST_MODEL, hash);
-            int end = Game.GameTime + 5000;
-            while (!Function.Call<bool>(Hash.HAS_MODEL_LOADED, hash) && Game.GameTime < end)
-                Script.Wait(0);
-            return model;
+            Streamings.LoadModel(hash);
+            return new Model(hash);
         }
 
         /// <summary>Requests a model by name and waits (up to 5 s of game time) until it has loaded.</summary>
-        public static Model RequestModel(string name) => RequestModel(unchecked((int)(uint)(ulong)joaat(name)));
+        public static Model RequestModel(string name) => RequestModel(Shared.Id(joaat(name)));
 
         /// <summary>Shows a number (e.g. the selected item of a screen) as debug text in the top-left corner this frame.</summary>
         public static void DisplayUiTextPromptDebug(int value)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using GTA;
 using GTA.Math;
 using GTA.Native;
@@ -100,18 +101,50 @@ namespace CruelMasterMC.Common.CEntity
             => Function.Call(Hash.CREATE_MODEL_HIDE, pos.X, pos.Y, pos.Z, radius, model, surviveMapReload);
 
         public static void CreateModelHide(Vector3 pos, float radius, Hash model, bool surviveMapReload)
-            => CreateModelHide(pos, radius, unchecked((int)model), surviveMapReload);
+            => CreateModelHide(pos, radius, Shared.Id(model), surviveMapReload);
 
         public static void RemoveModelHide(Vector3 pos, float radius, int model, bool p5)
             => Function.Call(Hash.REMOVE_MODEL_HIDE, pos.X, pos.Y, pos.Z, radius, model, p5);
 
         public static void RemoveModelHide(Vector3 pos, float radius, Hash model, bool p5)
-            => RemoveModelHide(pos, radius, unchecked((int)model), p5);
+            => RemoveModelHide(pos, radius, Shared.Id(model), p5);
 
         public static void CreateModelSwap(Vector3 pos, float radius, Hash originalModel, Hash newModel, bool surviveMapReload)
-            => Function.Call(Hash.CREATE_MODEL_SWAP, pos.X, pos.Y, pos.Z, radius, unchecked((int)originalModel), unchecked((int)newModel), surviveMapReload);
+            => Function.Call(Hash.CREATE_MODEL_SWAP, pos.X, pos.Y, pos.Z, radius, Shared.Id(originalModel), Shared.Id(newModel), surviveMapReload);
 
         public static void RemoveModelSwap(Vector3 pos, float radius, Hash originalModel, Hash newModel, bool p6)
-            => Function.Call(Hash.REMOVE_MODEL_SWAP, pos.X, pos.Y, pos.Z, radius, unchecked((int)originalModel), unchecked((int)newModel), p6);
+            => Function.Call(Hash.REMOVE_MODEL_SWAP, pos.X, pos.Y, pos.Z, radius, Shared.Id(originalModel), Shared.Id(newModel), p6);
+
+        /// <summary>Deletes every entity of the list and empties it.</summary>
+        internal static void DeleteList<T>(List<T> list) where T : Entity
+        {
+            foreach (T entity in list)
+            {
+                if (entity != null && entity.Exists())
+                {
+                    entity.Delete();
+                }
+            }
+            list.Clear();
+        }
+
+        /// <summary>Drops from the list the entities that are gone or dead (a dead one loses its blip and is left to the game).</summary>
+        internal static void CheckList<T>(List<T> list) where T : Entity
+        {
+            for (int i = list.Count - 1; i >= 0; i--)
+            {
+                T entity = list[i];
+                if (entity == null || !entity.Exists())
+                {
+                    list.RemoveAt(i);
+                }
+                else if (entity.IsDead)
+                {
+                    entity.AttachedBlip?.Delete();
+                    entity.MarkAsNoLongerNeeded();
+                    list.RemoveAt(i);
+                }
+            }
+        }
     }
 }

@@ -101,9 +101,6 @@ namespace CruelMasterMC.Common.CGraphic
                     case uint u:
                         Function.Call(Hash.PUSH_SCALEFORM_MOVIE_FUNCTION_PARAMETER_INT, unchecked((int)u));
                         break;
-                    case Enum e:
-                        Function.Call(Hash.PUSH_SCALEFORM_MOVIE_FUNCTION_PARAMETER_INT, Convert.ToInt32(e));
-                        break;
                     default:
                         Function.Call(Hash.PUSH_SCALEFORM_MOVIE_FUNCTION_PARAMETER_INT, Convert.ToInt32(arg));
                         break;

@@ -1,5 +1,6 @@
 using GTA;
 using GTA.Native;
+using CruelMasterMC.Common.CGraphic;
 using CruelMasterMC.Common.CPad;
 
 namespace CruelMasterMC.Common.CHackingMinigames
@@ -281,7 +282,7 @@ namespace CruelMasterMC.Common.CHackingMinigames
             float x0 = 0.5f - cols * cw / 2f + cw / 2f;
             float y0 = 0.5f - rows * ch / 2f + ch / 2f;
 
-            Rect(0.5f, 0.5f, 1f, 1f, 5, 20, 10, 235);
+            Graphics.DrawRect(0.5f, 0.5f, 1f, 1f, 5, 20, 10, 235);
             for (int y = 0; y < rows; y++)
             {
                 for (int x = 0; x < cols; x++)
@@ -290,35 +291,32 @@ namespace CruelMasterMC.Common.CHackingMinigames
                     char c = b[y][x];
                     if (c == '#')
                     {
-                        Rect(px, py, cw, ch, 20, 90, 40, 255);
+                        Graphics.DrawRect(px, py, cw, ch, 20, 90, 40, 255);
                     }
                     else if (c == 'G')
                     {
-                        Rect(px, py, cw * 0.8f, ch * 0.8f, 60, 255, 60, 255);
+                        Graphics.DrawRect(px, py, cw * 0.8f, ch * 0.8f, 60, 255, 60, 255);
                     }
                     if (trail != null && trail[x, y])
                     {
                         bool head = x == headX && y == headY;
-                        Rect(px, py, cw * 0.5f, ch * 0.5f, head ? 255 : 40, head ? 255 : 200, 255, 255);
+                        Graphics.DrawRect(px, py, cw * 0.5f, ch * 0.5f, head ? 255 : 40, head ? 255 : 200, 255, 255);
                     }
                 }
             }
 
             if (state == State.Result)
             {
-                Rect(0.5f, 0.5f, 0.4f, 0.1f, passed ? 30 : 200, passed ? 200 : 30, 30, 230);
+                Graphics.DrawRect(0.5f, 0.5f, 0.4f, 0.1f, passed ? 30 : 200, passed ? 200 : 30, 30, 230);
             }
 
             for (int i = 0; i < StartLives; i++)
             {
-                Rect(0.2f + i * 0.03f, 0.12f, 0.02f, 0.03f, i < lives ? 60 : 40, i < lives ? 255 : 40, i < lives ? 60 : 40, 255);
+                Graphics.DrawRect(0.2f + i * 0.03f, 0.12f, 0.02f, 0.03f, i < lives ? 60 : 40, i < lives ? 255 : 40, i < lives ? 60 : 40, 255);
             }
             float left = System.Math.Max(0f, (deadline - Game.GameTime) / (float)TimeLimit);
-            Rect(0.5f, 0.88f, 0.6f, 0.015f, 40, 40, 40, 255);
-            Rect(0.2f + 0.3f * left, 0.88f, 0.6f * left, 0.015f, 255, 200, 40, 255);
+            Graphics.DrawRect(0.5f, 0.88f, 0.6f, 0.015f, 40, 40, 40, 255);
+            Graphics.DrawRect(0.2f + 0.3f * left, 0.88f, 0.6f * left, 0.015f, 255, 200, 40, 255);
         }
-
-        private static void Rect(float x, float y, float w, float h, int r, int g, int b, int a)
-            => Function.Call(Hash.DRAW_RECT, x, y, w, h, r, g, b, a, false);
     }
 }

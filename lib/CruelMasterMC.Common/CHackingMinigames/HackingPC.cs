@@ -19,10 +19,9 @@ namespace CruelMasterMC.Common.CHackingMinigames
             SaintsMC = 8,
         }
 
-        /// <summary>BruteForce: the first password of the list; RandomOut: a password picked at random out of the list.</summary>
+        /// <summary>How the password is chosen: RandomOut picks one at random out of the list.</summary>
         public enum HackTypes
         {
-            BruteForce,
             RandomOut,
         }
 
@@ -37,7 +36,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
 
         private enum State { Desktop, Running, Passed, Failed }
 
-        private readonly HackTypes type;
         private readonly bool fullscreen;
         private readonly string[] passwords;
         private int scaleID;
@@ -58,7 +56,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
         /// <param name="passwords">the passwords (letters A-Z)</param>
         public HackingPC(DesktopBGs background, HackTypes type, bool fullscreen, bool skipDesktop, string[] passwords)
         {
-            this.type = type;
             this.fullscreen = fullscreen;
             this.passwords = passwords != null && passwords.Length > 0 ? passwords : new[] { "PASSWORD" };
 
@@ -137,7 +134,7 @@ namespace CruelMasterMC.Common.CHackingMinigames
 
         private void StartApp()
         {
-            int pick = type == HackTypes.RandomOut ? Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, passwords.Length) : 0;
+            int pick = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, passwords.Length);
             if (pick < 0 || pick >= passwords.Length)
             {
                 pick = 0;

@@ -23,7 +23,5 @@ namespace CruelMasterMC.Common.CMath
         }
 
         public static Vector4 Zero => new Vector4();
-
-        public override string ToString() => $"X:{X} Y:{Y} Z:{Z} H:{H}";
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CruelMasterMC.Common.CEntity;
 using CruelMasterMC.Common.CStreaming;
 using GTA;
 using GTA.Math;
@@ -23,17 +24,7 @@ namespace CruelMasterMC.Common.CObject
         }
 
         /// <summary>Deletes every prop of the list and empties it.</summary>
-        public static void DeletePropsList(List<Prop> props)
-        {
-            foreach (Prop prop in props)
-            {
-                if (prop != null && prop.Exists())
-                {
-                    prop.Delete();
-                }
-            }
-            props.Clear();
-        }
+        public static void DeletePropsList(List<Prop> props) => Entities.DeleteList(props);
 
         /// <summary>Moves the prop one step towards the target at the given speed; true once it has arrived.</summary>
         public static bool SlideObject(Prop prop, Vector3 to, Vector3 speed, bool collision)

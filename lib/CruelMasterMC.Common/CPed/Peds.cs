@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CruelMasterMC.Common.CEntity;
 using CruelMasterMC.Common.CMath;
 using GTA;
 using GTA.Math;
@@ -132,8 +133,6 @@ namespace CruelMasterMC.Common.CPed
             Pedestrians = 255
         }
 
-        static int Id(Hash hash) => unchecked((int)(long)hash);
-
         #region Mission ped lists
         /// <summary>Creates a ped at pos (H is the heading) and adds it to the list.</summary>
         public static void CreatePedForList(List<Ped> list, PedHash model, Vector4 pos)
@@ -160,22 +159,7 @@ namespace CruelMasterMC.Common.CPed
         }
 
         /// <summary>Drops dead or removed peds from the list; dead ones lose their blip and are released to the game.</summary>
-        public static void CheckPedsList(List<Ped> list)
-        {
-            for (int i = list.Count - 1; i >= 0; i--)
-            {
-                Ped ped = list[i];
-                bool exists = ped != null && ped.Exists();
-                if (exists && !ped.IsDead)
-                    continue;
-                if (exists)
-                {
-                    ped.AttachedBlip?.Delete();
-                    ped.MarkAsNoLongerNeeded();
-                }
-                list.RemoveAt(i);
-            }
-        }
+        public static void CheckPedsList(List<Ped> list) => Entities.CheckList(list);
 
         /// <summary>Deletes every ped of the list with its blip, then empties the list.</summary>
         public static void DeletePedsList(List<Ped> list)
@@ -213,17 +197,17 @@ namespace CruelMasterMC.Common.CPed
         #region Relationships and groups
         public static void AddRelationshipGroup(string name, OutputArgument group) => Function.Call(Hash.ADD_RELATIONSHIP_GROUP, name, group);
 
-        public static bool DoesRelationshipGroupExist(Hash group) => Function.Call<bool>(Hash.DOES_RELATIONSHIP_GROUP_EXIST, Id(group));
+        public static bool DoesRelationshipGroupExist(Hash group) => Function.Call<bool>(Hash.DOES_RELATIONSHIP_GROUP_EXIST, Shared.Id(group));
 
-        public static void RemoveRelationshipGroup(Hash group) => Function.Call(Hash.REMOVE_RELATIONSHIP_GROUP, Id(group));
+        public static void RemoveRelationshipGroup(Hash group) => Function.Call(Hash.REMOVE_RELATIONSHIP_GROUP, Shared.Id(group));
 
         public static void SetRelationshipBetweenGroups(RelationshipTypes relationship, int group1, int group2)
             => Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, (int)relationship, group1, group2);
 
         public static void SetRelationshipBetweenGroups(RelationshipTypes relationship, Hash group1, Hash group2)
-            => SetRelationshipBetweenGroups(relationship, Id(group1), Id(group2));
+            => SetRelationshipBetweenGroups(relationship, Shared.Id(group1), Shared.Id(group2));
 
-        public static void SetPedRelationshipGroupHash(Ped ped, Hash group) => Function.Call(Hash.SET_PED_RELATIONSHIP_GROUP_HASH, ped, Id(group));
+        public static void SetPedRelationshipGroupHash(Ped ped, Hash group) => Function.Call(Hash.SET_PED_RELATIONSHIP_GROUP_HASH, ped, Shared.Id(group));
 
         public static int GetPedGroupIndex(Ped ped) => Function.Call<int>(Hash.GET_PED_GROUP_INDEX, ped);
 

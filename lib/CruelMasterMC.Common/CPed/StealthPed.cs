@@ -8,8 +8,8 @@ namespace CruelMasterMC.Common.CPed
 {
     /// <summary>
     /// A guard for stealth sections. It sees the player within its seeing range in front of it, within
-    /// its (shorter) peripheral range to the sides, and hears him within its hearing range when he makes
-    /// noise or shoots. CheckPed (every tick) raises Alerted once the guard notices the player, and the
+    /// its peripheral range to the sides, and hears him within its hearing range when he makes
+    /// noise or shoots. CheckPed (every tick) sets Alerted once the guard notices the player, and the
     /// guard then attacks him.
     /// </summary>
     public class StealthPed
@@ -22,12 +22,12 @@ namespace CruelMasterMC.Common.CPed
         /// <summary>The guard's ped; null when it could not be created or after Dispose.</summary>
         public Ped handle;
 
-        public float SeeingRange { get; }
-        /// <summary>A negative hearing range means the guard hears nothing.</summary>
-        public float HearingRange { get; }
-        public float PeripheralRange { get; }
+        float SeeingRange { get; }
+        /// <summary>A hearing range of 0 or less means the guard hears nothing.</summary>
+        float HearingRange { get; }
+        float PeripheralRange { get; }
         /// <summary>A highly perceptive guard has no blind spot: it sees all around within its ranges.</summary>
-        public bool IsHighlyPerceptive { get; }
+        bool IsHighlyPerceptive { get; }
 
         /// <summary>True once the guard has noticed the player; it stays true.</summary>
         public bool Alerted { get; private set; }

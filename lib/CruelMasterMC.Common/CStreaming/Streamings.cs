@@ -59,11 +59,12 @@ namespace CruelMasterMC.Common.CStreaming
 
         public static void RequestCollisionAtCoord(Vector3 pos) => Function.Call(Hash.REQUEST_COLLISION_AT_COORD, pos.X, pos.Y, pos.Z);
 
-        /// <summary>Requests a model and waits until it is loaded (used by the creators of this library).</summary>
+        /// <summary>Requests a model and waits (up to 5 s of game time) until it is loaded.</summary>
         internal static void LoadModel(int model)
         {
             Function.Call(Hash.REQUEST_MODEL, model);
-            while (!Function.Call<bool>(Hash.HAS_MODEL_LOADED, model))
+            int end = Game.GameTime + 5000;
+            while (!Function.Call<bool>(Hash.HAS_MODEL_LOADED, model) && Game.GameTime < end)
             {
                 Script.Wait(0);
             }

@@ -1,3 +1,4 @@
+using CruelMasterMC.Common.CStreaming;
 using GTA;
 using GTA.Math;
 using GTA.Native;
@@ -65,14 +66,7 @@ namespace CruelMasterMC.Common.CTask
         }
 
         /// <summary>Requests an anim dictionary and waits until it is loaded.</summary>
-        public static void LoadDict(string dict)
-        {
-            Function.Call(Hash.REQUEST_ANIM_DICT, dict);
-            while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, dict))
-            {
-                Script.Wait(0);
-            }
-        }
+        public static void LoadDict(string dict) => Streamings.RequestAnimDict(dict);
 
         public static void TaskSynchronizedScene(Ped ped, int scene, string animDict, string animName, float blendIn, float blendOut,
             int flags, int ragdollBlockingFlags, float moverBlendDelta, int ikFlags = 0)
@@ -109,7 +103,7 @@ namespace CruelMasterMC.Common.CTask
         public static int GetSequenceProgress(Ped ped) => Function.Call<int>(Hash.GET_SEQUENCE_PROGRESS, ped.Handle);
 
         /// <summary>The status of a script task on the ped (0 waiting to start, 1 running, 7 finished or not given).</summary>
-        public static int GetScriptTaskStatus(Ped ped, Hash taskHash) => Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, ped.Handle, unchecked((int)taskHash));
+        public static int GetScriptTaskStatus(Ped ped, Hash taskHash) => Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, ped.Handle, Shared.Id(taskHash));
 
         public static unsafe void OpenSequenceTask(int* sequence) => Function.Call(Hash.OPEN_SEQUENCE_TASK, sequence);
 

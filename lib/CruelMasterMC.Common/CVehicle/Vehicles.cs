@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CruelMasterMC.Common.CEntity;
 using CruelMasterMC.Common.CMath;
 using CruelMasterMC.Common.CStreaming;
 using GTA;
@@ -71,36 +72,10 @@ namespace CruelMasterMC.Common.CVehicle
         }
 
         /// <summary>Drops from the list the vehicles that are gone or destroyed (a destroyed one loses its blip and is left to the game).</summary>
-        public static void CheckVehsList(List<Vehicle> vehicles)
-        {
-            for (int i = vehicles.Count - 1; i >= 0; i--)
-            {
-                Vehicle vehicle = vehicles[i];
-                if (vehicle == null || !vehicle.Exists())
-                {
-                    vehicles.RemoveAt(i);
-                }
-                else if (vehicle.IsDead)
-                {
-                    vehicle.AttachedBlip?.Delete();
-                    vehicle.MarkAsNoLongerNeeded();
-                    vehicles.RemoveAt(i);
-                }
-            }
-        }
+        public static void CheckVehsList(List<Vehicle> vehicles) => Entities.CheckList(vehicles);
 
         /// <summary>Deletes every vehicle of the list and empties it.</summary>
-        public static void DeleteVehsList(List<Vehicle> vehicles)
-        {
-            foreach (Vehicle vehicle in vehicles)
-            {
-                if (vehicle != null && vehicle.Exists())
-                {
-                    vehicle.Delete();
-                }
-            }
-            vehicles.Clear();
-        }
+        public static void DeleteVehsList(List<Vehicle> vehicles) => Entities.DeleteList(vehicles);
 
         public static bool IsVehicleDriveable(Vehicle vehicle, bool isOnFireCheck = false) => Function.Call<bool>(Hash.IS_VEHICLE_DRIVEABLE, vehicle.Handle, isOnFireCheck);
 

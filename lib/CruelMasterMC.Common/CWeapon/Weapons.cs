@@ -7,24 +7,23 @@ namespace CruelMasterMC.Common.CWeapon
     public static class Weapons
     {
         static int Id(WeaponHash weapon) => unchecked((int)(long)weapon);
-        static int Id(Hash weapon) => unchecked((int)(long)weapon);
 
         public static void GiveWeaponToPed(Ped ped, WeaponHash weapon, int ammo, bool isHidden = false, bool equipNow = true)
             => Give(ped, Id(weapon), ammo, isHidden, equipNow);
 
         public static void GiveWeaponToPed(Ped ped, Hash weapon, int ammo, bool isHidden = false, bool equipNow = true)
-            => Give(ped, Id(weapon), ammo, isHidden, equipNow);
+            => Give(ped, Shared.Id(weapon), ammo, isHidden, equipNow);
 
         static void Give(Ped ped, int weapon, int ammo, bool isHidden, bool equipNow)
             => Function.Call(Hash.GIVE_WEAPON_TO_PED, ped, weapon, ammo, isHidden, equipNow);
 
-        public static void RemoveWeaponFromPed(Ped ped, Hash weapon) => Function.Call(Hash.REMOVE_WEAPON_FROM_PED, ped, Id(weapon));
+        public static void RemoveWeaponFromPed(Ped ped, Hash weapon) => Function.Call(Hash.REMOVE_WEAPON_FROM_PED, ped, Shared.Id(weapon));
 
         public static void SetCurrentPedWeapon(Ped ped, WeaponHash weapon, bool equipNow)
             => Function.Call(Hash.SET_CURRENT_PED_WEAPON, ped, Id(weapon), equipNow);
 
         public static void SetCurrentPedWeapon(Ped ped, Hash weapon, bool equipNow)
-            => Function.Call(Hash.SET_CURRENT_PED_WEAPON, ped, Id(weapon), equipNow);
+            => Function.Call(Hash.SET_CURRENT_PED_WEAPON, ped, Shared.Id(weapon), equipNow);
 
         /// <summary>True when the ped holds a weapon; its hash goes to weapon.</summary>
         public static bool GetCurrentPedWeapon(Ped ped, OutputArgument weapon, bool p2)
@@ -46,7 +45,7 @@ namespace CruelMasterMC.Common.CWeapon
             => Function.Call<bool>(Hash.HAS_ENTITY_BEEN_DAMAGED_BY_WEAPON, entity, weapon, weaponType);
 
         public static bool HasEntityBeenDamagedByWeapon(Entity entity, Hash weapon, int weaponType)
-            => HasEntityBeenDamagedByWeapon(entity, Id(weapon), weaponType);
+            => HasEntityBeenDamagedByWeapon(entity, Shared.Id(weapon), weaponType);
 
         public static unsafe bool GetAmmoInClip(Ped ped, WeaponHash weapon, int* ammo)
             => Function.Call<bool>(Hash.GET_AMMO_IN_CLIP, ped, Id(weapon), ammo);

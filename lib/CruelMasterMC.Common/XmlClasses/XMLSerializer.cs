@@ -9,7 +9,7 @@ namespace CruelMasterMC.Common.XmlClasses
         /// <summary>Writes <paramref name="obj"/> to <paramref name="path"/>, creating its folder; an existing file is replaced.</summary>
         public static void SaveToXML<T>(T obj, string path)
         {
-            path = LocalPath(path);
+            path = Shared.LocalPath(path);
             string folder = Path.GetDirectoryName(path);
             if (!string.IsNullOrEmpty(folder))
                 Directory.CreateDirectory(folder);
@@ -21,15 +21,12 @@ namespace CruelMasterMC.Common.XmlClasses
         /// <summary>Reads a <typeparamref name="T"/> from <paramref name="path"/>; default (null) when the file does not exist.</summary>
         public static T DeserializeXML<T>(string path)
         {
-            path = LocalPath(path);
+            path = Shared.LocalPath(path);
             if (!File.Exists(path))
                 return default(T);
             var serializer = new XmlSerializer(typeof(T));
             using (var stream = File.OpenRead(path))
                 return (T)serializer.Deserialize(stream);
         }
-
-        /// <summary>The mod writes paths with backslashes; use the platform's separator.</summary>
-        internal static string LocalPath(string path) => path.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
     }
 }

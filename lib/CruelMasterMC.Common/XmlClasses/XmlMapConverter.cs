@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 using CruelMasterMC.Common.CDEBUG;
+using CruelMasterMC.Common.CEntity;
 using GTA;
 using GTA.Math;
 
@@ -33,7 +34,7 @@ namespace CruelMasterMC.Common.XmlClasses
         public XmlMapConverter(string path)
         {
             var doc = new XmlDocument();
-            doc.Load(XMLSerializer.LocalPath(path));
+            doc.Load(Shared.LocalPath(path));
             foreach (XmlElement e in doc.SelectNodes("/Map/Props/Prop"))
             {
                 var prop = World.CreatePropNoOffset(ModelOf(e), Position(e), new Vector3(Num(e, "RotX"), Num(e, "RotY"), Num(e, "RotZ")), false);
@@ -51,15 +52,9 @@ namespace CruelMasterMC.Common.XmlClasses
         /// <summary>Deletes every entity the scene created and empties the lists.</summary>
         public void DisposeScene()
         {
-            foreach (var p in Scenery)
-                if (p != null && p.Exists()) p.Delete();
-            foreach (var p in NPCs)
-                if (p != null && p.Exists()) p.Delete();
-            foreach (var v in Vehs)
-                if (v != null && v.Exists()) v.Delete();
-            Scenery.Clear();
-            NPCs.Clear();
-            Vehs.Clear();
+            Entities.DeleteList(Scenery);
+            Entities.DeleteList(NPCs);
+            Entities.DeleteList(Vehs);
             SceneCreated = false;
         }
 
@@ -71,7 +66,7 @@ namespace CruelMasterMC.Common.XmlClasses
                 return new Model(unchecked((int)hex));
             if (long.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out long number))
                 return new Model(unchecked((int)number));
-            return new Model(unchecked((int)(uint)(ulong)GTA5DEBUG.joaat(s)));
+            return new Model(Shared.Id(GTA5DEBUG.joaat(s)));
         }
 
         private static Vector3 Position(XmlElement e) => new Vector3(Num(e, "X"), Num(e, "Y"), Num(e, "Z"));

@@ -8,8 +8,8 @@ namespace LemonUI.Elements
     /// </summary>
     public abstract class BaseElement : I2Dimensional
     {
-        public PointF Position { get; set; }
-        public SizeF Size { get; set; }
+        public PointF Position { get; }
+        public SizeF Size { get; }
 
         protected BaseElement(PointF position, SizeF size)
         {

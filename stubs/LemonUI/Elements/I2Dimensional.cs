@@ -8,7 +8,7 @@ namespace LemonUI.Elements
     /// </summary>
     public interface I2Dimensional
     {
-        PointF Position { get; set; }
-        SizeF Size { get; set; }
+        PointF Position { get; }
+        SizeF Size { get; }
     }
 }

@@ -4,17 +4,12 @@ using System.Drawing;
 namespace LemonUI.Elements
 {
     /// <summary>
-    /// A texture (dictionary and name) drawn at a position with a size.
+    /// A texture (dictionary and name) drawn at a position with a size; nothing is drawn here, so only the position and size are kept.
     /// </summary>
     public class ScaledTexture : BaseElement
     {
-        public string Dictionary { get; set; }
-        public string Texture { get; set; }
-
         public ScaledTexture(PointF position, SizeF size, string dictionary, string texture) : base(position, size)
         {
-            Dictionary = dictionary;
-            Texture = texture;
         }
     }
 }

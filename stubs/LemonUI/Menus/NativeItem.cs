@@ -8,8 +8,7 @@ namespace LemonUI.Menus
     /// </summary>
     public class NativeItem
     {
-        public string Title { get; set; }
-        public string Description { get; set; }
+        internal string Title { get; }
 
         /// <summary>
         /// Raised when the item is accepted in its menu; the sender is the menu.
@@ -19,7 +18,6 @@ namespace LemonUI.Menus
         public NativeItem(string title, string description)
         {
             Title = title ?? "";
-            Description = description ?? "";
         }
 
         internal void OnActivated(NativeMenu sender)

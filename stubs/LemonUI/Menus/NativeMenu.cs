@@ -19,8 +19,8 @@ namespace LemonUI.Menus
         private bool redraw;
         private int selectedIndex;
 
-        public string Title { get; set; }
-        public string Subtitle { get; set; }
+        private readonly string title;
+        private readonly string subtitle;
 
         /// <summary>
         /// The banner drawn at the top of the menu (by default the game's menu background texture).
@@ -38,8 +38,8 @@ namespace LemonUI.Menus
 
         public NativeMenu(string title, string subtitle)
         {
-            Title = title ?? "";
-            Subtitle = subtitle ?? "";
+            this.title = title ?? "";
+            this.subtitle = subtitle ?? "";
         }
 
         public bool Visible
@@ -101,7 +101,7 @@ namespace LemonUI.Menus
         private void Draw()
         {
             redraw = false;
-            string header = Title.Length == 0 ? Subtitle : Subtitle.Length == 0 ? Title : Title + " - " + Subtitle;
+            string header = title.Length == 0 ? subtitle : subtitle.Length == 0 ? title : title + " - " + subtitle;
             StandIn.Print("[menu] " + header);
             for (int i = 0; i < items.Count; i++)
             {

@@ -6,11 +6,5 @@ namespace LemonUI.Scaleform
     /// </summary>
     public abstract class BaseScaleform
     {
-        public string Name { get; }
-
-        protected BaseScaleform(string name)
-        {
-            Name = name;
-        }
     }
 }

@@ -4,17 +4,12 @@ using GTA;
 namespace LemonUI.Scaleform
 {
     /// <summary>
-    /// A label shown next to the icon of a control in the instructional buttons.
+    /// A label shown next to the icon of a control in the instructional buttons; nothing is drawn here, so nothing is kept.
     /// </summary>
     public struct InstructionalButton
     {
-        public string Description { get; }
-        public Control Control { get; }
-
         public InstructionalButton(string description, Control control)
         {
-            Description = description;
-            Control = control;
         }
     }
 }

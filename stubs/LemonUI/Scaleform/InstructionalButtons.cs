@@ -10,9 +10,7 @@ namespace LemonUI.Scaleform
     {
         private readonly List<InstructionalButton> buttons = new List<InstructionalButton>();
 
-        public IReadOnlyList<InstructionalButton> Buttons => buttons;
-
-        public InstructionalButtons(params InstructionalButton[] buttons) : base("instructional_buttons")
+        public InstructionalButtons(params InstructionalButton[] buttons)
         {
             this.buttons.AddRange(buttons);
         }

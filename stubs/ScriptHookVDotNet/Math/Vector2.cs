@@ -11,19 +11,6 @@ namespace GTA.Math
 
         public Vector2(float x, float y) { X = x; Y = y; }
 
-        public static Vector2 Zero => new Vector2(0f, 0f);
-
-        public float Length() => (float)System.Math.Sqrt(X * X + Y * Y);
-        public float LengthSquared() => X * X + Y * Y;
-        public float DistanceTo(Vector2 position) => (position - this).Length();
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).Length();
-
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.X + b.X, a.Y + b.Y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.X - b.X, a.Y - b.Y);
-        public static Vector2 operator *(Vector2 a, float s) => new Vector2(a.X * s, a.Y * s);
-        public static bool operator ==(Vector2 a, Vector2 b) => a.Equals(b);
-        public static bool operator !=(Vector2 a, Vector2 b) => !a.Equals(b);
-
         public static explicit operator Vector3(Vector2 v) => new Vector3(v.X, v.Y, 0f);
 
         public bool Equals(Vector2 other) => X == other.X && Y == other.Y;

@@ -13,48 +13,22 @@ namespace GTA.Math
         public Vector3(float x, float y, float z) { X = x; Y = y; Z = z; }
 
         public static Vector3 Zero => new Vector3(0f, 0f, 0f);
-        public static Vector3 WorldUp => new Vector3(0f, 0f, 1f);
-        public static Vector3 WorldNorth => new Vector3(0f, 1f, 0f);
-        public static Vector3 RelativeFront => new Vector3(0f, 1f, 0f);
 
         public float Length() => (float)System.Math.Sqrt(X * X + Y * Y + Z * Z);
         public float LengthSquared() => X * X + Y * Y + Z * Z;
-
-        public void Normalize()
-        {
-            float l = Length();
-            if (l == 0f) return;
-            X /= l; Y /= l; Z /= l;
-        }
-
-        public Vector3 Normalized { get { Vector3 v = this; v.Normalize(); return v; } }
 
         public float DistanceTo(Vector3 position) => (position - this).Length();
         public float DistanceToSquared(Vector3 position) => (position - this).LengthSquared();
         public float DistanceTo2D(Vector3 position) { float dx = position.X - X, dy = position.Y - Y; return (float)System.Math.Sqrt(dx * dx + dy * dy); }
         public float DistanceToSquared2D(Vector3 position) { float dx = position.X - X, dy = position.Y - Y; return dx * dx + dy * dy; }
 
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).Length();
-        public static float DistanceSquared(Vector3 a, Vector3 b) => (a - b).LengthSquared();
-        public static float Distance2D(Vector3 a, Vector3 b) => a.DistanceTo2D(b);
-        public static float Dot(Vector3 a, Vector3 b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
-        public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => new Vector3(a.X + (b.X - a.X) * t, a.Y + (b.Y - a.Y) * t, a.Z + (b.Z - a.Z) * t);
-        public static Vector3 Normalize(Vector3 v) => v.Normalized;
-        public static Vector3 Add(Vector3 a, Vector3 b) => a + b;
-        public static Vector3 Subtract(Vector3 a, Vector3 b) => a - b;
-        public static Vector3 Multiply(Vector3 a, float s) => a * s;
         public static Vector3 Multiply(Vector3 a, Vector3 b) => new Vector3(a.X * b.X, a.Y * b.Y, a.Z * b.Z);
-        public static Vector3 Divide(Vector3 a, float s) => a / s;
 
-        /// <summary>A point at the given distance from this one, in a random direction on the XY plane.</summary>
-        public Vector3 Around(float distance) => this + RandomXY() * distance;
-
-        /// <summary>A random unit vector on the XY plane (uses the game's random generator).</summary>
-        public static Vector3 RandomXY()
+        /// <summary>A point at the given distance from this one, in a random direction on the XY plane (uses the game's random generator).</summary>
+        public Vector3 Around(float distance)
         {
             double a = StandIn.Random.NextDouble() * 2.0 * System.Math.PI;
-            return new Vector3((float)System.Math.Cos(a), (float)System.Math.Sin(a), 0f);
+            return new Vector3(X + (float)System.Math.Cos(a) * distance, Y + (float)System.Math.Sin(a) * distance, Z);
         }
 
         /// <summary>Heading in degrees (0 = north, counter-clockwise), as the game measures it.</summary>
@@ -67,12 +41,6 @@ namespace GTA.Math
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.X, -a.Y, -a.Z);
-        public static Vector3 operator *(Vector3 a, float s) => new Vector3(a.X * s, a.Y * s, a.Z * s);
-        public static Vector3 operator *(float s, Vector3 a) => new Vector3(a.X * s, a.Y * s, a.Z * s);
-        public static Vector3 operator /(Vector3 a, float s) => new Vector3(a.X / s, a.Y / s, a.Z / s);
-        public static bool operator ==(Vector3 a, Vector3 b) => a.Equals(b);
-        public static bool operator !=(Vector3 a, Vector3 b) => !a.Equals(b);
 
         public bool Equals(Vector3 other) => X == other.X && Y == other.Y && Z == other.Z;
         public override bool Equals(object obj) => obj is Vector3 v && Equals(v);

@@ -18,37 +18,26 @@ namespace GTA.Native
 
         internal InputArgument(object value) { Value = value; }
 
-        public InputArgument(ulong value) { Value = unchecked((long)value); }
-
         public static implicit operator InputArgument(bool value) => new InputArgument(value);
         public static implicit operator InputArgument(int value) => new InputArgument((long)value);
         public static implicit operator InputArgument(uint value) => new InputArgument((long)value);
-        public static implicit operator InputArgument(long value) => new InputArgument(value);
-        public static implicit operator InputArgument(ulong value) => new InputArgument(unchecked((long)value));
         public static implicit operator InputArgument(float value) => new InputArgument(value);
-        public static implicit operator InputArgument(double value) => new InputArgument((float)value);
         public static implicit operator InputArgument(string value) => new InputArgument((object)value);
         public static implicit operator InputArgument(Enum value) => new InputArgument(NativeValue.Number(value));
-        public static implicit operator InputArgument(Vector3 value) => new InputArgument((object)value);
-        public static implicit operator InputArgument(Model value) => new InputArgument((long)value.Hash);
-        public static implicit operator InputArgument(RelationshipGroup value) => new InputArgument((long)value.Hash);
         public static implicit operator InputArgument(PoolObject value) => new InputArgument(value == null ? 0L : (long)value.Handle);
         public static implicit operator InputArgument(Player value) => new InputArgument(value == null ? 0L : (long)value.Handle);
         public static unsafe implicit operator InputArgument(void* value) => new InputArgument(new IntPtr(value));
-        public static implicit operator InputArgument(IntPtr value) => new InputArgument((object)value);
 
         public override string ToString() => Value?.ToString() ?? "null";
     }
 
-    public class OutputArgument : InputArgument, IDisposable
+    public class OutputArgument : InputArgument
     {
         internal object Result;
 
         public OutputArgument() : base(null) { }
 
         public T GetResult<T>() => NativeValue.To<T>(Result);
-
-        public void Dispose() { }
     }
 
     /// <summary>Conversions between the values natives take/return and the types callers ask for.</summary>
@@ -70,8 +59,6 @@ namespace GTA.Native
                 case Enum e:
                     Type u2 = Enum.GetUnderlyingType(e.GetType());
                     return u2 == typeof(ulong) ? unchecked((long)Convert.ToUInt64(e)) : Convert.ToInt64(e);
-                case PoolObject o: return o.Handle;
-                case Model m: return m.Hash;
                 case OutputArgument o: return Number(o.Result);
                 default: return 0;
             }
@@ -93,7 +80,6 @@ namespace GTA.Native
         internal static object To(Type t, object v)
         {
             if (v != null && t.IsInstanceOfType(v)) return v;
-            if (t == typeof(object)) return v;
             if (t.IsEnum)
             {
                 Type u = Enum.GetUnderlyingType(t);
@@ -105,32 +91,14 @@ namespace GTA.Native
             }
             if (t == typeof(int)) return unchecked((int)Number(v));
             if (t == typeof(uint)) return unchecked((uint)Number(v));
-            if (t == typeof(long)) return Number(v);
-            if (t == typeof(ulong)) return unchecked((ulong)Number(v));
-            if (t == typeof(short)) return unchecked((short)Number(v));
-            if (t == typeof(byte)) return unchecked((byte)Number(v));
             if (t == typeof(float)) return Float(v);
-            if (t == typeof(double)) return (double)Float(v);
-            if (t == typeof(bool)) return v is bool b ? b : Number(v) != 0;
+            if (t == typeof(bool)) return Number(v) != 0;
             if (t == typeof(string)) return v?.ToString();
-            if (t == typeof(Vector3)) return v is Vector3 vec ? vec : Vector3.Zero;
-            if (t == typeof(IntPtr)) return new IntPtr(Number(v));
-            int h = unchecked((int)Number(v));
-            if (t == typeof(Ped)) return h == 0 ? null : new Ped(h);
-            if (t == typeof(Vehicle)) return h == 0 ? null : new Vehicle(h);
-            if (t == typeof(Prop)) return h == 0 ? null : new Prop(h);
-            if (t == typeof(Entity)) return Entity.FromHandle(h);
-            if (t == typeof(Blip)) return h == 0 ? null : new Blip(h);
-            if (t == typeof(Camera)) return h == 0 ? null : new Camera(h);
-            if (t == typeof(Pickup)) return h == 0 ? null : new Pickup(h);
-            if (t == typeof(Player)) return Game.Player;
-            if (t == typeof(Model)) return new Model(h);
-            if (t == typeof(RelationshipGroup)) return new RelationshipGroup(h);
             return t.IsValueType ? Activator.CreateInstance(t) : null;
         }
     }
 
-    /// <summary>The arguments one native call got, already flattened (a Vector3 counts as three floats).</summary>
+    /// <summary>The arguments one native call got.</summary>
     internal sealed class NativeArgs
     {
         private readonly List<object> values = new List<object>();
@@ -142,7 +110,6 @@ namespace GTA.Native
             {
                 if (a == null) values.Add(0L);
                 else if (a is OutputArgument) values.Add(a);
-                else if (a.Value is Vector3 v) { values.Add(v.X); values.Add(v.Y); values.Add(v.Z); }
                 else values.Add(a.Value);
             }
         }

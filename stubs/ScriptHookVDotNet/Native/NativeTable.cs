@@ -1,5 +1,5 @@
 // Stand-in for the game's script-hook API: the native table. One handler per native hash; natives the code waits or branches on
-// answer from the world model, every other native does nothing and returns the default.
+// answer from the world model, loading queries answer true (Generic), every other native does nothing and returns the default.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,14 +24,8 @@ namespace GTA.Native
         private static Row V(NativeArgs a, int i) => State.Of(RowKind.Vehicle, a.Int(i));
         private static Row B(NativeArgs a, int i) => State.Of(RowKind.Blip, a.Int(i));
         private static Row C(NativeArgs a, int i) => State.Of(RowKind.Camera, a.Int(i));
+        private static WeaponCollection W(NativeArgs a) => P(a, 0) is Row p ? new Ped(p.Handle).Weapons : null;
         private static int Now => State.Time;
-
-        /// <summary>Deletes what a handle (or a pointer to one) names, and zeroes the pointer.</summary>
-        private static void Delete(NativeArgs a)
-        {
-            State.Delete(a.Int(0));
-            if (a.Raw(0) is IntPtr || a.Raw(0) is OutputArgument) a.Out(0, 0);
-        }
 
         static NativeTable()
         {
@@ -44,7 +38,7 @@ namespace GTA.Native
             Cameras();
             Streaming();
             Scenes();
-            Screen();
+            Input();
             Text();
             Scaleforms();
             Audio();
@@ -54,106 +48,26 @@ namespace GTA.Native
 
         private static void Entities()
         {
-            On(Hash.CREATE_PED, a => State.Create(RowKind.Ped, a.Int(1), a.Vec(2), a.Float(5)).Handle);
             On(Hash.CREATE_VEHICLE, a => State.Create(RowKind.Vehicle, a.Int(0), a.Vec(1), a.Float(4)).Handle);
-            On(Hash.CREATE_OBJECT, a => State.Create(RowKind.Prop, a.Int(0), a.Vec(1), 0f).Handle);
             On(Hash.CREATE_OBJECT_NO_OFFSET, a => State.Create(RowKind.Prop, a.Int(0), a.Vec(1), 0f).Handle);
-            On(Hash.CREATE_PED_INSIDE_VEHICLE, a =>
-            {
-                Row v = V(a, 0);
-                Row p = State.Create(RowKind.Ped, a.Int(2), v?.Position ?? Vector3.Zero, v?.Rotation.Z ?? 0f);
-                State.PutIntoVehicle(p, v, a.Int(3));
-                return p.Handle;
-            });
-            On(Hash.CREATE_PICKUP, a => Pickup(a.Int(0), a.Vec(1), Vector3.Zero, a.Int(7)));
-            On(Hash.CREATE_PICKUP_ROTATE, a => Pickup(a.Int(0), a.Vec(1), a.Vec(4), a.Int(11)));
-            On(Hash.CREATE_AMBIENT_PICKUP, a => State.Create(RowKind.Prop, a.Int(6), a.Vec(1), 0f).Handle);
-            On(Hash.DOES_PICKUP_EXIST, a => State.Of(RowKind.Pickup, a.Int(0)) != null);
-            On(Hash.DOES_PICKUP_OBJECT_EXIST, a => State.Of(RowKind.Pickup, a.Int(0)) is Row r && !r.Collected);
-            On(Hash.HAS_PICKUP_BEEN_COLLECTED, a => State.Of(RowKind.Pickup, a.Int(0))?.Collected ?? true);
-            On(Hash.GET_PICKUP_OBJECT, a => State.Of(RowKind.Pickup, a.Int(0)) is Row r && !r.Collected ? r.Handle : 0);
-            Do(Hash.REMOVE_PICKUP, a => State.Delete(a.Int(0)));
 
-            Do(Hash.DELETE_ENTITY, Delete);
-            Do(Hash.DELETE_PED, Delete);
-            Do(Hash.DELETE_VEHICLE, Delete);
-            Do(Hash.DELETE_OBJECT, Delete);
-            Do(Hash.SET_ENTITY_AS_NO_LONGER_NEEDED, a => { Row r = E(a, 0); if (r != null) r.Persistent = false; });
-            Do(Hash.SET_PED_AS_NO_LONGER_NEEDED, a => { Row r = E(a, 0); if (r != null) r.Persistent = false; });
-            Do(Hash.SET_VEHICLE_AS_NO_LONGER_NEEDED, a => { Row r = E(a, 0); if (r != null) r.Persistent = false; });
-            Do(Hash.SET_OBJECT_AS_NO_LONGER_NEEDED, a => { Row r = E(a, 0); if (r != null) r.Persistent = false; });
-            Do(Hash.SET_ENTITY_AS_MISSION_ENTITY, a => { Row r = E(a, 0); if (r != null) r.Persistent = true; });
-
-            On(Hash.DOES_ENTITY_EXIST, a => E(a, 0) != null);
             On(Hash.IS_ENTITY_DEAD, a => E(a, 0)?.Dead ?? true);
-            On(Hash.IS_PED_DEAD_OR_DYING, a => E(a, 0)?.Dead ?? true);
             On(Hash.IS_PED_INJURED, a => E(a, 0)?.Dead ?? true);
-            On(Hash.IS_PED_FATALLY_INJURED, a => E(a, 0)?.Dead ?? true);
             On(Hash.HAS_ENTITY_BEEN_DAMAGED_BY_ENTITY, a => E(a, 0) is Row r && r.Get<int>("DamagedBy") != 0 && r.Get<int>("DamagedBy") == a.Int(1));
             Do(Hash.CLEAR_ENTITY_LAST_DAMAGE_ENTITY, a => E(a, 0)?.Settings.Remove("DamagedBy"));
-            On(Hash.IS_ENTITY_A_PED, a => E(a, 0)?.Kind == RowKind.Ped);
-            On(Hash.IS_ENTITY_A_VEHICLE, a => E(a, 0)?.Kind == RowKind.Vehicle);
-            On(Hash.IS_ENTITY_AN_OBJECT, a => E(a, 0)?.Kind == RowKind.Prop);
             On(Hash.GET_ENTITY_MODEL, a => E(a, 0)?.Model ?? 0);
             On(Hash.GET_ENTITY_COORDS, a => E(a, 0) is Row r ? State.Pos(r) : Vector3.Zero);
             Do(Hash.SET_ENTITY_COORDS, a => { Row r = E(a, 0); if (r != null) r.Position = a.Vec(1); });
-            Do(Hash.SET_ENTITY_COORDS_NO_OFFSET, a => { Row r = E(a, 0); if (r != null) r.Position = a.Vec(1); });
-            On(Hash.GET_ENTITY_HEADING, a => E(a, 0)?.Rotation.Z ?? 0f);
             Do(Hash.SET_ENTITY_HEADING, a => { Row r = E(a, 0); if (r != null) r.Rotation = new Vector3(r.Rotation.X, r.Rotation.Y, a.Float(1)); });
-            On(Hash.GET_ENTITY_ROTATION, a => E(a, 0)?.Rotation ?? Vector3.Zero);
             Do(Hash.SET_ENTITY_ROTATION, a => { Row r = E(a, 0); if (r != null) r.Rotation = a.Vec(1); });
-            On(Hash.GET_ENTITY_VELOCITY, a => E(a, 0)?.Velocity ?? Vector3.Zero);
-            Do(Hash.SET_ENTITY_VELOCITY, a => { Row r = E(a, 0); if (r != null) r.Velocity = a.Vec(1); });
             On(Hash.GET_ENTITY_SPEED, a => E(a, 0)?.Speed ?? 0f);
             On(Hash.GET_ENTITY_HEALTH, a => E(a, 0)?.Health ?? 0);
             Do(Hash.SET_ENTITY_HEALTH, a => { Row r = E(a, 0); if (r != null) r.Health = a.Int(1); });
-            On(Hash.GET_ENTITY_MAX_HEALTH, a => E(a, 0)?.MaxHealth ?? 0);
             Do(Hash.SET_ENTITY_MAX_HEALTH, a => { Row r = E(a, 0); if (r != null) r.MaxHealth = a.Int(1); });
-            Do(Hash.SET_ENTITY_INVINCIBLE, a => { Row r = E(a, 0); if (r != null) r.Invincible = a.Bool(1); });
-            Do(Hash.FREEZE_ENTITY_POSITION, a => { Row r = E(a, 0); if (r != null) r.Frozen = a.Bool(1); });
-            Do(Hash.SET_ENTITY_VISIBLE, a => { Row r = E(a, 0); if (r != null) r.Visible = a.Bool(1); });
-            On(Hash.IS_ENTITY_VISIBLE, a => E(a, 0)?.Visible ?? false);
-            Do(Hash.SET_ENTITY_COLLISION, a => { Row r = E(a, 0); if (r != null) r.Collision = a.Bool(1); });
-            Do(Hash.SET_ENTITY_ALPHA, a => { Row r = E(a, 0); if (r != null) r.Alpha = a.Int(1); });
-            On(Hash.GET_ENTITY_ALPHA, a => E(a, 0)?.Alpha ?? 0);
-            Do(Hash.RESET_ENTITY_ALPHA, a => { Row r = E(a, 0); if (r != null) r.Alpha = 255; });
-            Do(Hash.ATTACH_ENTITY_TO_ENTITY, a =>
-            {
-                Row r = E(a, 0), p = E(a, 1);
-                if (r == null || p == null || r == p) return;
-                r.AttachedTo = p.Handle; r.AttachBone = a.Int(2); r.AttachOffset = a.Vec(3); r.AttachRotation = a.Vec(6);
-                r.Position = State.Pos(r);
-            });
+            Do(Hash.ATTACH_ENTITY_TO_ENTITY, a => State.Attach(E(a, 0), E(a, 1), a.Vec(3)));
             Do(Hash.DETACH_ENTITY, a => { Row r = E(a, 0); if (r != null) r.AttachedTo = 0; });
-            On(Hash.IS_ENTITY_ATTACHED, a => State.Entity(E(a, 0)?.AttachedTo ?? 0) != null);
-            On(Hash.IS_ENTITY_ATTACHED_TO_ENTITY, a => { Row r = E(a, 0); return r != null && r.AttachedTo != 0 && r.AttachedTo == a.Int(1); });
-            On(Hash.GET_ENTITY_ATTACHED_TO, a => State.Entity(E(a, 0)?.AttachedTo ?? 0)?.Handle ?? 0);
             On(Hash.GET_OFFSET_FROM_ENTITY_IN_WORLD_COORDS, a => State.Offset(E(a, 0), a.Vec(1)));
-            On(Hash.GET_OFFSET_FROM_ENTITY_GIVEN_WORLD_COORDS, a => State.InverseOffset(E(a, 0), a.Vec(1)));
-            On(Hash.IS_ENTITY_TOUCHING_ENTITY, a => { Row x = E(a, 0), y = E(a, 1); return x != null && y != null && State.Pos(x).DistanceTo(State.Pos(y)) < 2f; });
-            On(Hash.IS_ENTITY_AT_COORD, a =>
-            {
-                Row r = E(a, 0);
-                if (r == null) return false;
-                Vector3 d = r.Position - a.Vec(1), s = a.Vec(4);
-                return System.Math.Abs(d.X) <= s.X && System.Math.Abs(d.Y) <= s.Y && (s.Z <= 0f || System.Math.Abs(d.Z) <= s.Z);
-            });
-            On(Hash.IS_ENTITY_AT_ENTITY, a =>
-            {
-                Row r = E(a, 0), o = E(a, 1);
-                if (r == null || o == null) return false;
-                Vector3 d = r.Position - o.Position, s = a.Vec(2);
-                return System.Math.Abs(d.X) <= s.X && System.Math.Abs(d.Y) <= s.Y && (s.Z <= 0f || System.Math.Abs(d.Z) <= s.Z);
-            });
             On(Hash.IS_ENTITY_IN_ANGLED_AREA, a => E(a, 0) is Row r && State.InAngledArea(r.Position, a.Vec(1), a.Vec(4), a.Float(7), a.Bool(9)));
-            On(Hash.IS_ENTITY_IN_AREA, a =>
-            {
-                Row r = E(a, 0);
-                if (r == null) return false;
-                Vector3 p = r.Position, x = a.Vec(1), y = a.Vec(4);
-                return p.X >= System.Math.Min(x.X, y.X) && p.X <= System.Math.Max(x.X, y.X) && p.Y >= System.Math.Min(x.Y, y.Y) && p.Y <= System.Math.Max(x.Y, y.Y)
-                    && p.Z >= System.Math.Min(x.Z, y.Z) && p.Z <= System.Math.Max(x.Z, y.Z);
-            });
             On(Hash.GET_ENTITY_MATRIX, a =>
             {
                 Row r = E(a, 0);
@@ -169,64 +83,19 @@ namespace GTA.Native
             On(Hash.SLIDE_OBJECT, a => { Row r = E(a, 0); if (r != null) r.Position = a.Vec(1); return true; });
             On(Hash.GET_PED_BONE_COORDS, a => State.Offset(E(a, 0), a.Vec(2)));
             On(Hash.GET_PED_BONE_INDEX, a => a.Int(1));
-            On(Hash.GET_ROOM_KEY_FROM_ENTITY, a => E(a, 0) is Row r ? (r.Settings.ContainsKey("RoomKey") ? r.Get<int>("RoomKey") : State.RoomAt(State.Pos(r))) : 0);
-            On(Hash.IS_ENTITY_ON_SCREEN, a => E(a, 0) != null && new Prop(a.Int(0)).IsOnScreen);
+            On(Hash.GET_ROOM_KEY_FROM_ENTITY, a => E(a, 0) is Row r ? State.RoomAt(State.Pos(r)) : 0);
 
             // entity animations: play ~2 s of game time
-            Do(Hash.PLAY_ENTITY_ANIM, a => State.PlayAnim(E(a, 0), a.Str(2), a.Str(1)));
-            Do(Hash.STOP_ENTITY_ANIM, a => { Row r = E(a, 0); if (r != null) r.AnimStart = int.MinValue; });
-            Do(Hash.STOP_ANIM_TASK, a => { Row r = E(a, 0); if (r != null) r.AnimStart = int.MinValue; });
             On(Hash.IS_ENTITY_PLAYING_ANIM, a => State.PlayingAnim(E(a, 0), a.Str(1), a.Str(2)));
-            On(Hash.HAS_ENTITY_ANIM_FINISHED, a => !State.PlayingAnim(E(a, 0), a.Str(1), a.Str(2)));
             On(Hash.GET_ENTITY_ANIM_CURRENT_TIME, a => State.AnimTime(E(a, 0)));
-            Do(Hash.SET_ENTITY_ANIM_CURRENT_TIME, a => { Row r = E(a, 0); if (r != null && r.AnimStart != int.MinValue) r.AnimStart = Now - (int)(a.Float(3) * State.AnimMs); });
-        }
-
-        private static int Pickup(int type, Vector3 position, Vector3 rotation, int model)
-        {
-            Row r = State.Create(RowKind.Pickup, model, position, 0f);
-            r.Rotation = rotation;
-            r.Set("Type", (uint)type);
-            return r.Handle;
         }
 
         private static void PedsAndVehicles()
         {
-            On(Hash.GET_VEHICLE_PED_IS_IN, a => State.Of(RowKind.Vehicle, P(a, 0)?.Vehicle ?? 0)?.Handle ?? 0);
-            On(Hash.GET_VEHICLE_PED_IS_USING, a => State.Of(RowKind.Vehicle, P(a, 0)?.Vehicle ?? 0)?.Handle ?? 0);
-            On(Hash.IS_PED_IN_VEHICLE, a => { Row p = P(a, 0); return p != null && p.Vehicle != 0 && p.Vehicle == a.Int(1) && V(a, 1) != null; });
-            On(Hash.IS_PED_IN_ANY_VEHICLE, a => State.Of(RowKind.Vehicle, P(a, 0)?.Vehicle ?? 0) != null);
-            On(Hash.IS_PED_SITTING_IN_VEHICLE, a => { Row p = P(a, 0); return p != null && p.Vehicle != 0 && p.Vehicle == a.Int(1) && V(a, 1) != null; });
-            On(Hash.IS_PED_SITTING_IN_ANY_VEHICLE, a => State.Of(RowKind.Vehicle, P(a, 0)?.Vehicle ?? 0) != null);
-            On(Hash.IS_PED_ON_FOOT, a => P(a, 0) is Row p && State.Of(RowKind.Vehicle, p.Vehicle) == null);
-            On(Hash.GET_PED_IN_VEHICLE_SEAT, a => State.PedOnSeat(V(a, 0), a.Int(1))?.Handle ?? 0);
-            On(Hash.IS_VEHICLE_SEAT_FREE, a => V(a, 0) != null && State.PedOnSeat(V(a, 0), a.Int(1)) == null);
-            Do(Hash.SET_PED_INTO_VEHICLE, a => State.PutIntoVehicle(P(a, 0), V(a, 1), a.Int(2)));
-            Do(Hash.SET_VEHICLE_DOORS_LOCKED, a => { Row v = V(a, 0); if (v != null) v.LockStatus = a.Int(1); });
-            On(Hash.GET_VEHICLE_DOOR_LOCK_STATUS, a => V(a, 0)?.LockStatus ?? 0);
-            Do(Hash.SET_VEHICLE_DOOR_OPEN, a => { Row v = V(a, 0); if (v != null && !v.DoorBroken[a.Int(1) & 7]) v.DoorOpen[a.Int(1) & 7] = true; });
-            Do(Hash.SET_VEHICLE_DOOR_SHUT, a => { Row v = V(a, 0); if (v != null) v.DoorOpen[a.Int(1) & 7] = false; });
-            Do(Hash.SET_VEHICLE_DOORS_SHUT, a => { Row v = V(a, 0); if (v != null) Array.Clear(v.DoorOpen, 0, 8); });
-            Do(Hash.SET_VEHICLE_DOOR_BROKEN, a => { Row v = V(a, 0); if (v != null) { v.DoorBroken[a.Int(1) & 7] = true; v.DoorOpen[a.Int(1) & 7] = false; } });
-            On(Hash.IS_VEHICLE_DOOR_DAMAGED, a => V(a, 0)?.DoorBroken[a.Int(1) & 7] ?? false);
-            On(Hash.GET_VEHICLE_DOOR_ANGLE_RATIO, a => V(a, 0)?.DoorOpen[a.Int(1) & 7] == true ? 1f : 0f);
-            On(Hash.IS_VEHICLE_DOOR_FULLY_OPEN, a => V(a, 0)?.DoorOpen[a.Int(1) & 7] ?? false);
-            On(Hash.GET_VEHICLE_ENGINE_HEALTH, a => V(a, 0)?.EngineHealth ?? 0f);
-            Do(Hash.SET_VEHICLE_ENGINE_HEALTH, a => { Row v = V(a, 0); if (v != null) v.EngineHealth = a.Float(1); });
+            On(Hash.GET_VEHICLE_ENGINE_HEALTH, a => V(a, 0) != null ? 1000f : 0f);
             On(Hash.IS_VEHICLE_DRIVEABLE, a => V(a, 0) is Row v && new Vehicle(v.Handle).IsDriveable);
-            Do(Hash.SET_VEHICLE_UNDRIVEABLE, a => V(a, 0)?.Set("Undriveable", a.Bool(1)));
-            Do(Hash.SET_VEHICLE_FORWARD_SPEED, a => State.SetForwardSpeed(V(a, 0), a.Float(1)));
-            On(Hash.IS_VEHICLE_STOPPED, a => V(a, 0)?.Speed == 0f);
-            Do(Hash.BRING_VEHICLE_TO_HALT, a => { Row v = V(a, 0); if (v != null) v.Speed = 0f; });
-            Do(Hash.SET_PED_ARMOUR, a => { Row p = P(a, 0); if (p != null) p.Armor = a.Int(1); });
-            On(Hash.GET_PED_ARMOUR, a => P(a, 0)?.Armor ?? 0);
-            Do(Hash.RESURRECT_PED, a => { Row p = P(a, 0); if (p != null) { p.Killed = false; p.Health = p.MaxHealth; } });
             Do(Hash.SET_PED_STEALTH_MOVEMENT, a => { Row p = P(a, 0); if (p != null) p.Stealth = a.Bool(1); });
             On(Hash.GET_PED_STEALTH_MOVEMENT, a => P(a, 0)?.Stealth ?? false);
-            On(Hash.IS_PED_IN_COVER, a => P(a, 0)?.InCover ?? false);
-            On(Hash.IS_PED_IN_COVER_FACING_LEFT, a => P(a, 0)?.InCover ?? false);
-            On(Hash.IS_PED_MODEL, a => P(a, 0)?.Model == a.Int(1));
-            On(Hash.IS_PED_MALE, a => P(a, 0) is Row p && p.Model != unchecked((int)(uint)PedHash.FreemodeFemale01));
 
             // clothes: what is set is what is read back
             Do(Hash.SET_PED_COMPONENT_VARIATION, a => P(a, 0)?.Set("Comp" + a.Int(1), new[] { a.Int(2), a.Int(3), a.Int(4) }));
@@ -242,19 +111,13 @@ namespace GTA.Native
             // relationship groups
             On(Hash.ADD_RELATIONSHIP_GROUP, a =>
             {
-                int hash = State.Joaat(a.Str(0));
-                State.RelationshipGroups[hash] = a.Str(0);
+                int hash = World.AddRelationshipGroup(a.Str(0)).Hash;
                 a.Out(1, hash);
                 return hash;
             });
             Do(Hash.REMOVE_RELATIONSHIP_GROUP, a => State.RelationshipGroups.Remove(a.Int(0)));
-            On(Hash.DOES_RELATIONSHIP_GROUP_EXIST, a => State.RelationshipGroups.ContainsKey(a.Int(0)));
-            Do(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, a => State.Relationships[((long)a.Int(1) << 32) | (uint)a.Int(2)] = a.Int(0));
-            Do(Hash.CLEAR_RELATIONSHIP_BETWEEN_GROUPS, a => State.Relationships.Remove(((long)a.Int(1) << 32) | (uint)a.Int(2)));
-            On(Hash.GET_RELATIONSHIP_BETWEEN_GROUPS, a => State.Relationships.TryGetValue(((long)a.Int(0) << 32) | (uint)a.Int(1), out int r) ? r : 255);
+            On(Hash.DOES_RELATIONSHIP_GROUP_EXIST, a => State.RelationshipGroups.Contains(a.Int(0)));
             Do(Hash.SET_PED_RELATIONSHIP_GROUP_HASH, a => { Row p = P(a, 0); if (p != null) p.RelationshipGroup = a.Int(1); });
-            Do(Hash.SET_PED_RELATIONSHIP_GROUP_DEFAULT_HASH, a => { Row p = P(a, 0); if (p != null) p.RelationshipGroup = a.Int(1); });
-            On(Hash.GET_PED_RELATIONSHIP_GROUP_HASH, a => P(a, 0)?.RelationshipGroup ?? 0);
         }
 
         private static void Tasks()
@@ -262,10 +125,8 @@ namespace GTA.Native
             // A task given to ped 0 while a sequence is open becomes a step of it (State.Task).
             Do(Hash.OPEN_SEQUENCE_TASK, a =>
             {
-                int id = State.NextId++;
-                State.Sequences[id] = new List<Action<Row>>();
-                State.OpenSequence = id;
-                a.Out(0, id);
+                State.OpenSequence = State.CreateSequence();
+                a.Out(0, State.OpenSequence);
             });
             Do(Hash.CLOSE_SEQUENCE_TASK, a => State.OpenSequence = 0);
             Do(Hash.CLEAR_SEQUENCE_TASK, a => { State.Sequences.Remove(a.Int(0)); State.LoopingSequences.Remove(a.Int(0)); a.Out(0, 0); });
@@ -274,28 +135,10 @@ namespace GTA.Native
             On(Hash.GET_SEQUENCE_PROGRESS, a => P(a, 0) is Row p && Now < p.SequenceEnd
                 ? System.Math.Min(p.SequenceSteps - 1, (int)((long)(Now - p.SequenceStart) * p.SequenceSteps / State.SequenceMs)) : -1);
             On(Hash.GET_SCRIPT_TASK_STATUS, a => State.TaskStatus(P(a, 0), a.Int(1)));
-            Do(Hash.CLEAR_PED_TASKS, a => State.ClearTasks(P(a, 0)));
-            Do(Hash.CLEAR_PED_TASKS_IMMEDIATELY, a => State.ClearTasks(P(a, 0)));
 
-            Do(Hash.TASK_GO_TO_COORD_ANY_MEANS, a => { Vector3 t = a.Vec(1); State.Task(a.Int(0), State.MoveMs, p => State.MoveTo(p, t), "SCRIPT_TASK_GO_TO_COORD_ANY_MEANS"); });
             Do(Hash.TASK_GO_STRAIGHT_TO_COORD, a => { Vector3 t = a.Vec(1); float h = a.Float(6); State.Task(a.Int(0), State.MoveMs, p => State.MoveTo(p, t, h), "SCRIPT_TASK_GO_STRAIGHT_TO_COORD"); });
             Do(Hash.TASK_FOLLOW_NAV_MESH_TO_COORD, a => { Vector3 t = a.Vec(1); State.Task(a.Int(0), State.MoveMs, p => State.MoveTo(p, t), "SCRIPT_TASK_FOLLOW_NAV_MESH_TO_COORD"); });
             Do(Hash.TASK_PED_SLIDE_TO_COORD, a => { Vector3 t = a.Vec(1); float h = a.Float(4); State.Task(a.Int(0), State.MoveMs, p => State.MoveTo(p, t, h), "SCRIPT_TASK_PED_SLIDE_TO_COORD"); });
-            Do(Hash.TASK_GO_TO_ENTITY, a => { int target = a.Int(1); State.Task(a.Int(0), State.MoveMs, p => { Row t = State.Entity(target); if (t != null) State.MoveTo(p, t.Position); }, "SCRIPT_TASK_GO_TO_ENTITY"); });
-            Do(Hash.TASK_VEHICLE_DRIVE_TO_COORD, a => { int v = a.Int(1); Vector3 t = a.Vec(2); State.Task(a.Int(0), State.MoveMs, p => State.Drive(p, v, t), "SCRIPT_TASK_VEHICLE_DRIVE_TO_COORD"); });
-            Do(Hash.TASK_VEHICLE_DRIVE_TO_COORD_LONGRANGE, a => { int v = a.Int(1); Vector3 t = a.Vec(2); State.Task(a.Int(0), State.MoveMs, p => State.Drive(p, v, t), "SCRIPT_TASK_VEHICLE_DRIVE_TO_COORD_LONGRANGE"); });
-            Do(Hash.TASK_ACHIEVE_HEADING, a => { float h = a.Float(1); State.Task(a.Int(0), 500, p => p.Rotation = new Vector3(p.Rotation.X, p.Rotation.Y, h)); });
-            Do(Hash.TASK_TURN_PED_TO_FACE_COORD, a => { Vector3 t = a.Vec(1); State.Task(a.Int(0), 500, p => p.Rotation = new Vector3(p.Rotation.X, p.Rotation.Y, State.HeadingTo(p.Position, t))); });
-            Do(Hash.TASK_TURN_PED_TO_FACE_ENTITY, a => { int target = a.Int(1); State.Task(a.Int(0), 500, p => { Row t = State.Entity(target); if (t != null) p.Rotation = new Vector3(p.Rotation.X, p.Rotation.Y, State.HeadingTo(p.Position, t.Position)); }); });
-            Do(Hash.TASK_ENTER_VEHICLE, a =>
-            {
-                int v = a.Int(1), seat = a.Int(3);
-                State.Task(a.Int(0), State.MoveMs, p => State.PutIntoVehicle(p, State.Of(RowKind.Vehicle, v), seat), "SCRIPT_TASK_ENTER_VEHICLE");
-                P(a, 0)?.Set("Entering", v);
-            });
-            Do(Hash.TASK_WARP_PED_INTO_VEHICLE, a => State.PutIntoVehicle(P(a, 0), V(a, 1), a.Int(2)));
-            Do(Hash.TASK_LEAVE_VEHICLE, a => State.Task(a.Int(0), State.MoveMs / 2, State.LeaveVehicle, "SCRIPT_TASK_LEAVE_VEHICLE"));
-            Do(Hash.TASK_LEAVE_ANY_VEHICLE, a => State.Task(a.Int(0), State.MoveMs / 2, State.LeaveVehicle, "SCRIPT_TASK_LEAVE_ANY_VEHICLE"));
             Do(Hash.TASK_PUT_PED_DIRECTLY_INTO_COVER, a => { Row p = P(a, 0); if (p != null) { State.ClearTasks(p); p.Position = a.Vec(1); p.InCover = true; } });
             Do(Hash.TASK_PLAY_ANIM, a =>
             {
@@ -335,27 +178,16 @@ namespace GTA.Native
 
         private static void Weapons()
         {
-            Do(Hash.GIVE_WEAPON_TO_PED, a =>
-            {
-                Row p = P(a, 0);
-                if (p == null) return;
-                uint w = a.UInt(1);
-                p.Weapons[w] = (p.Weapons.TryGetValue(w, out int ammo) ? ammo : 0) + a.Int(2);
-                if (a.Bool(4)) p.CurrentWeapon = w;
-            });
-            On(Hash.HAS_PED_GOT_WEAPON, a => P(a, 0) is Row p && (a.UInt(1) == (uint)WeaponHash.Unarmed || p.Weapons.ContainsKey(a.UInt(1))));
-            Do(Hash.SET_CURRENT_PED_WEAPON, a => { Row p = P(a, 0); uint w = a.UInt(1); if (p != null && (w == (uint)WeaponHash.Unarmed || p.Weapons.ContainsKey(w))) p.CurrentWeapon = w; });
+            Do(Hash.GIVE_WEAPON_TO_PED, a => W(a)?.Give((WeaponHash)a.UInt(1), a.Int(2), a.Bool(4), false));
+            On(Hash.HAS_PED_GOT_WEAPON, a => W(a)?.HasWeapon((WeaponHash)a.UInt(1)) ?? false);
+            Do(Hash.SET_CURRENT_PED_WEAPON, a => W(a)?.Select((WeaponHash)a.UInt(1)));
             On(Hash.GET_CURRENT_PED_WEAPON, a =>
             {
                 Row p = P(a, 0);
                 a.Out(1, unchecked((int)(p?.CurrentWeapon ?? (uint)WeaponHash.Unarmed)));
                 return p != null;
             });
-            On(Hash.GET_SELECTED_PED_WEAPON, a => unchecked((int)(P(a, 0)?.CurrentWeapon ?? (uint)WeaponHash.Unarmed)));
-            Do(Hash.REMOVE_WEAPON_FROM_PED, a => { Row p = P(a, 0); if (p != null) { p.Weapons.Remove(a.UInt(1)); if (p.CurrentWeapon == a.UInt(1)) p.CurrentWeapon = (uint)WeaponHash.Unarmed; } });
-            Do(Hash.REMOVE_ALL_PED_WEAPONS, a => { Row p = P(a, 0); if (p != null) { p.Weapons.Clear(); p.CurrentWeapon = (uint)WeaponHash.Unarmed; } });
-            Do(Hash.SET_PED_AMMO, a => { Row p = P(a, 0); if (p != null && p.Weapons.ContainsKey(a.UInt(1))) p.Weapons[a.UInt(1)] = a.Int(2); });
-            On(Hash.GET_AMMO_IN_PED_WEAPON, a => P(a, 0) is Row p && p.Weapons.TryGetValue(a.UInt(1), out int n) ? n : 0);
+            Do(Hash.REMOVE_WEAPON_FROM_PED, a => W(a)?.Remove((WeaponHash)a.UInt(1)));
             On(Hash.GET_AMMO_IN_CLIP, a =>
             {
                 Row p = P(a, 0);
@@ -377,105 +209,59 @@ namespace GTA.Native
 
         private static void Player()
         {
-            On(Hash.PLAYER_ID, a => 0);
-            On(Hash.PLAYER_PED_ID, a => State.PlayerPed);
-            On(Hash.GET_PLAYER_PED, a => State.PlayerPed);
-            On(Hash.GET_PLAYER_PED_SCRIPT_INDEX, a => State.PlayerPed);
-            On(Hash.GET_PLAYER_NAME, a => "Michael");
             Do(Hash.SET_PLAYER_CONTROL, a => State.PlayerControl = a.Bool(1));
             On(Hash.IS_PLAYER_CONTROL_ON, a => State.PlayerControl);
             Do(Hash.SET_PLAYER_MODEL, a => { Row p = State.Player; if (p != null) p.Model = a.Int(1); });
             On(Hash.GET_PLAYER_WANTED_LEVEL, a => State.WantedLevel);
             Do(Hash.SET_PLAYER_WANTED_LEVEL, a => State.SetWanted(a.Int(1)));
             Do(Hash.SET_PLAYER_WANTED_LEVEL_NO_DROP, a => State.SetWanted(a.Int(1)));
-            Do(Hash.CLEAR_PLAYER_WANTED_LEVEL, a => State.WantedLevel = 0);
-            On(Hash.IS_PLAYER_DEAD, a => State.Player?.Dead ?? true);
-            On(Hash.IS_PLAYER_PLAYING, a => !(State.Player?.Dead ?? true));
-            On(Hash.GET_PLAYER_CURRENT_STEALTH_NOISE, a => 0f);
             Do(Hash.SET_FAKE_WANTED_LEVEL, a => State.FakeWantedLevel = a.Int(0));
             On(Hash.GET_FAKE_WANTED_LEVEL, a => State.FakeWantedLevel);
         }
 
         private static void Blips()
         {
-            On(Hash.ADD_BLIP_FOR_ENTITY, a => E(a, 0) is Row r ? State.CreateBlip(r.Handle, r.Position, 0f).Handle : 0);
-            On(Hash.ADD_BLIP_FOR_COORD, a => State.CreateBlip(0, a.Vec(0), 0f).Handle);
-            On(Hash.ADD_BLIP_FOR_RADIUS, a => State.CreateBlip(0, a.Vec(0), a.Float(3)).Handle);
-            On(Hash.ADD_BLIP_FOR_AREA, a => State.CreateBlip(0, a.Vec(0), System.Math.Max(a.Float(3), a.Float(4))).Handle);
-            On(Hash.ADD_BLIP_FOR_PICKUP, a => State.Of(RowKind.Pickup, a.Int(0)) is Row r ? State.CreateBlip(r.Handle, r.Position, 0f).Handle : 0);
-            Do(Hash.REMOVE_BLIP, Delete);
+            On(Hash.ADD_BLIP_FOR_COORD, a => State.CreateBlip(0, a.Vec(0)).Handle);
+            On(Hash.ADD_BLIP_FOR_RADIUS, a => State.CreateBlip(0, a.Vec(0)).Handle);
+            On(Hash.ADD_BLIP_FOR_AREA, a => State.CreateBlip(0, a.Vec(0)).Handle);
             On(Hash.DOES_BLIP_EXIST, a => B(a, 0) != null);
-            On(Hash.GET_BLIP_FROM_ENTITY, a => State.Of(RowKind.Blip, E(a, 0)?.BlipHandle ?? 0)?.Handle ?? 0);
-            On(Hash.GET_BLIP_COORDS, a => B(a, 0) is Row b ? State.BlipPosition(b) : Vector3.Zero);
-            Do(Hash.SET_BLIP_COORDS, a => { Row b = B(a, 0); if (b != null) b.Position = a.Vec(1); });
-            Do(Hash.SET_BLIP_SPRITE, a => B(a, 0)?.Set("Sprite", a.Int(1)));
-            Do(Hash.SET_BLIP_COLOUR, a => B(a, 0)?.Set("Color", a.Int(1)));
             Do(Hash.SET_BLIP_ALPHA, a => B(a, 0)?.Set("Alpha", a.Int(1)));
-            On(Hash.GET_BLIP_ALPHA, a => B(a, 0)?.Get<int>("Alpha") ?? 0);
-            Do(Hash.SET_BLIP_SCALE, a => B(a, 0)?.Set("Scale", a.Float(1)));
-            Do(Hash.SET_BLIP_ROUTE, a => B(a, 0)?.Set("ShowRoute", a.Bool(1)));
         }
 
         private static void Cameras()
         {
-            On(Hash.CREATE_CAM, a => State.CreateCamera(Vector3.Zero, Vector3.Zero, 50f, a.Bool(1)).Handle);
-            On(Hash.CREATE_CAMERA, a => State.CreateCamera(Vector3.Zero, Vector3.Zero, 50f, a.Bool(1)).Handle);
-            On(Hash.CREATE_CAM_WITH_PARAMS, a => State.CreateCamera(a.Vec(1), a.Vec(4), a.Float(7), a.Bool(8)).Handle);
-            On(Hash.CREATE_CAMERA_WITH_PARAMS, a => State.CreateCamera(a.Vec(1), a.Vec(4), a.Float(7), a.Bool(8)).Handle);
-            Do(Hash.DESTROY_CAM, a => State.Delete(C(a, 0)?.Handle ?? 0));
-            Do(Hash.DESTROY_ALL_CAMS, a => World.DestroyAllCameras());
-            On(Hash.DOES_CAM_EXIST, a => C(a, 0) != null);
+            On(Hash.CREATE_CAM, a => State.CreateCamera(Vector3.Zero, Vector3.Zero, 50f).Handle);
+            On(Hash.CREATE_CAM_WITH_PARAMS, a => State.CreateCamera(a.Vec(1), a.Vec(4), a.Float(7)).Handle);
             Do(Hash.SET_CAM_ACTIVE, a =>
             {
                 Row c = C(a, 0);
                 if (c == null) return;
-                c.CamActive = a.Bool(1);
-                if (c.CamActive) State.RenderingCam = c.Handle;
+                if (a.Bool(1)) State.RenderingCam = c.Handle;
                 else if (State.RenderingCam == c.Handle) State.RenderingCam = 0;
             });
-            On(Hash.IS_CAM_ACTIVE, a => C(a, 0)?.CamActive ?? false);
-            On(Hash.IS_CAM_RENDERING, a => C(a, 0) is Row c && State.ScriptCamsRendering && State.RenderingCam == c.Handle);
             Do(Hash.SET_CAM_ACTIVE_WITH_INTERP, a =>
             {
                 Row to = C(a, 0), from = C(a, 1);
                 if (to == null) return;
-                to.CamActive = true; to.InterpEnd = Now + a.Int(2);
-                if (from != null) { from.CamActive = false; from.InterpEnd = to.InterpEnd; }
+                to.InterpEnd = Now + a.Int(2);
+                if (from != null) from.InterpEnd = to.InterpEnd;
                 State.RenderingCam = to.Handle;
             });
             On(Hash.IS_CAM_INTERPOLATING, a => C(a, 0) is Row c && Now < c.InterpEnd);
             Do(Hash.RENDER_SCRIPT_CAMS, a => State.ScriptCamsRendering = a.Bool(0));
-            On(Hash.GET_RENDERING_CAM, a => State.ScriptCamsRendering && State.Of(RowKind.Camera, State.RenderingCam) != null ? State.RenderingCam : -1);
-            On(Hash.IS_GAMEPLAY_CAM_RENDERING, a => !State.ScriptCamsRendering || State.Of(RowKind.Camera, State.RenderingCam) == null);
             Do(Hash.SET_CAM_COORD, a => { Row c = C(a, 0); if (c != null) c.Position = a.Vec(1); });
             Do(Hash.SET_CAM_ROT, a => { Row c = C(a, 0); if (c != null) c.Rotation = a.Vec(1); });
             Do(Hash.SET_CAM_FOV, a => { Row c = C(a, 0); if (c != null) c.Fov = a.Float(1); });
-            Do(Hash.SET_CAM_PARAMS, a => { Row c = C(a, 0); if (c != null) { c.Position = a.Vec(1); c.Rotation = a.Vec(4); c.Fov = a.Float(7); c.InterpEnd = Now + a.Int(8); } });
-            On(Hash.GET_CAM_COORD, a => C(a, 0)?.Position ?? Vector3.Zero);
-            On(Hash.GET_CAM_ROT, a => C(a, 0)?.Rotation ?? Vector3.Zero);
-            On(Hash.GET_CAM_FOV, a => C(a, 0)?.Fov ?? 0f);
             On(Hash.GET_FINAL_RENDERED_CAM_ROT, a => State.ScriptCamsRendering && State.Of(RowKind.Camera, State.RenderingCam) is Row c ? c.Rotation : GameplayCamera.Rotation);
             Do(Hash.SET_CAM_VIEW_MODE_FOR_CONTEXT, a => State.Player?.Set("ViewMode" + a.Int(0), a.Int(1)));
             On(Hash.GET_CAM_VIEW_MODE_FOR_CONTEXT, a => State.Player?.Get<int>("ViewMode" + a.Int(0)) ?? 0);
-            On(Hash.GET_GAMEPLAY_CAM_COORD, a => GameplayCamera.Position);
-            On(Hash.GET_GAMEPLAY_CAM_ROT, a => GameplayCamera.Rotation);
-            On(Hash.GET_GAMEPLAY_CAM_FOV, a => GameplayCamera.FieldOfView);
             Do(Hash.SET_GAMEPLAY_CAM_RELATIVE_HEADING, a => GameplayCamera.RelativeHeading = a.Float(0));
             Do(Hash.SET_GAMEPLAY_CAM_RELATIVE_PITCH, a => GameplayCamera.RelativePitch = a.Float(0));
         }
 
         private static void Streaming()
         {
-            // loading: everything is there at once
-            On(Hash.HAS_MODEL_LOADED, a => true);
-            On(Hash.IS_MODEL_VALID, a => a.Int(0) != 0);
-            On(Hash.IS_MODEL_IN_CDIMAGE, a => a.Int(0) != 0);
-            On(Hash.HAS_ANIM_DICT_LOADED, a => true);
-            On(Hash.HAS_CLIP_SET_LOADED, a => true);
-            On(Hash.HAS_NAMED_PTFX_ASSET_LOADED, a => true);
-            On(Hash.HAS_STREAMED_TEXTURE_DICT_LOADED, a => true);
-            On(Hash.REQUEST_SCRIPT_AUDIO_BANK, a => true);
-            On(Hash.LOAD_STREAM, a => true);
+            // loading: everything is there at once (the loading queries themselves answer true through Generic)
             On(Hash.DOES_ANIM_DICT_EXIST, a => true);
             On(Hash.GET_ANIM_DURATION, a => State.AnimMs / 1000f);
             On(Hash.CAN_REQUEST_ASSETS_FOR_CUTSCENE_ENTITY, a => true);
@@ -493,7 +279,6 @@ namespace GTA.Native
 
             // doors registered with the door system, by door hash
             Do(Hash.ADD_DOOR_TO_SYSTEM, a => State.Doors[a.Int(0)] = new State.DoorRow { Model = a.Int(1), Position = a.Vec(2) });
-            Do(Hash.REMOVE_DOOR_FROM_SYSTEM, a => State.Doors.Remove(a.Int(0)));
             On(Hash.IS_DOOR_REGISTERED_WITH_SYSTEM, a => State.Doors.ContainsKey(a.Int(0)));
             On(Hash.DOOR_SYSTEM_FIND_EXISTING_DOOR, a =>
             {
@@ -509,15 +294,9 @@ namespace GTA.Native
             Do(Hash.REMOVE_IPL, a => State.RemovedIpls.Add(a.Str(0) ?? ""));
             On(Hash.IS_IPL_ACTIVE, a => !State.RemovedIpls.Contains(a.Str(0) ?? ""));
 
-            // interiors: a stable non-zero id per 100 m cell
+            // interiors: the modelled interiors' boxes, elsewhere a stable non-zero id per 100 m cell
             On(Hash.GET_INTERIOR_AT_COORDS, a => State.InteriorAt(a.Vec(0)));
-            On(Hash.GET_INTERIOR_AT_COORDS_WITH_TYPE, a => State.InteriorAt(a.Vec(0)));
             On(Hash.GET_INTERIOR_FROM_ENTITY, a => E(a, 0) is Row r ? State.InteriorAt(r.Position) : 0);
-            On(Hash.IS_INTERIOR_READY, a => true);
-            On(Hash.IS_VALID_INTERIOR, a => a.Int(0) != 0);
-            Do(Hash.ACTIVATE_INTERIOR_ENTITY_SET, a => State.EntitySets.Add(a.Int(0) + "/" + a.Str(1)));
-            Do(Hash.DEACTIVATE_INTERIOR_ENTITY_SET, a => State.EntitySets.Remove(a.Int(0) + "/" + a.Str(1)));
-            On(Hash.IS_INTERIOR_ENTITY_SET_ACTIVE, a => State.EntitySets.Contains(a.Int(0) + "/" + a.Str(1)));
 
             // render targets
             On(Hash.REGISTER_NAMED_RENDERTARGET, a => State.RenderTargets.Add(a.Str(0) ?? ""));
@@ -531,17 +310,10 @@ namespace GTA.Native
         private static void Scenes()
         {
             On(Hash.CREATE_SYNCHRONIZED_SCENE, a => State.CreateScene());
-            On(Hash.NETWORK_CREATE_SYNCHRONISED_SCENE, a => State.CreateScene());
-            Do(Hash.NETWORK_START_SYNCHRONISED_SCENE, a => State.SetScenePhase(a.Int(0), 0f));
-            On(Hash.NETWORK_GET_LOCAL_SCENE_FROM_NETWORK_ID, a => a.Int(0));
-            On(Hash.IS_SYNCHRONIZED_SCENE_RUNNING, a => State.Scenes.ContainsKey(a.Int(0)) && State.ScenePhase(a.Int(0)) < 1f);
             On(Hash.GET_SYNCHRONIZED_SCENE_PHASE, a => State.ScenePhase(a.Int(0)));
             Do(Hash.SET_SYNCHRONIZED_SCENE_PHASE, a => State.SetScenePhase(a.Int(0), a.Float(1)));
             On(Hash.GET_SYNCHRONIZED_SCENE_RATE, a => State.Scenes.TryGetValue(a.Int(0), out var s) ? s.Rate : 0f);
             Do(Hash.SET_SYNCHRONIZED_SCENE_RATE, a => State.SetSceneRate(a.Int(0), a.Float(1)));
-            Do(Hash.SET_SYNCHRONIZED_SCENE_LOOPED, a => { if (State.Scenes.TryGetValue(a.Int(0), out var s)) s.Looped = a.Bool(1); });
-            Do(Hash.SET_SYNCHRONIZED_SCENE_HOLD_LAST_FRAME, a => { if (State.Scenes.TryGetValue(a.Int(0), out var s)) s.Hold = a.Bool(1); });
-            Do(Hash.DISPOSE_SYNCHRONIZED_SCENE, a => State.Scenes.Remove(a.Int(0)));
 
             // the offset of an animation's start is the scene origin given
             On(Hash.GET_ANIM_INITIAL_OFFSET_POSITION, a => a.Vec(2));
@@ -550,47 +322,25 @@ namespace GTA.Native
             On(Hash._GET_ANIM_INITIAL_OFFSET_ROTATION, a => a.Vec(5));
 
             // cutscenes: play ~3 s of game time from START_CUTSCENE
-            On(Hash.HAS_CUTSCENE_LOADED, a => true);
-            On(Hash.HAS_THIS_CUTSCENE_LOADED, a => true);
             Do(Hash.START_CUTSCENE, a => { State.CutsceneStart = Now; State.CutsceneEnd = Now + State.CutsceneMs; });
-            Do(Hash.START_CUTSCENE_AT_COORDS, a => { State.CutsceneStart = Now; State.CutsceneEnd = Now + State.CutsceneMs; });
             On(Hash.IS_CUTSCENE_PLAYING, a => Now < State.CutsceneEnd);
             On(Hash.IS_CUTSCENE_ACTIVE, a => Now < State.CutsceneEnd);
             On(Hash.HAS_CUTSCENE_FINISHED, a => Now >= State.CutsceneEnd);
             On(Hash.GET_CUTSCENE_TIME, a => State.CutsceneStart == int.MinValue ? 0 : Now - State.CutsceneStart);
-            On(Hash.GET_CUTSCENE_TOTAL_DURATION, a => State.CutsceneMs);
-            Do(Hash.STOP_CUTSCENE, a => State.CutsceneEnd = System.Math.Min(State.CutsceneEnd, Now));
             Do(Hash.STOP_CUTSCENE_IMMEDIATELY, a => State.CutsceneEnd = System.Math.Min(State.CutsceneEnd, Now));
-            On(Hash.CAN_SET_EXIT_STATE_FOR_CAMERA, a => Now >= State.CutsceneEnd);
-            On(Hash.CAN_SET_EXIT_STATE_FOR_REGISTERED_ENTITY, a => Now >= State.CutsceneEnd);
         }
 
-        private static void Screen()
+        private static void Input()
         {
-            Do(Hash.DO_SCREEN_FADE_IN, a => UI.Screen.FadeIn(a.Int(0)));
-            Do(Hash.DO_SCREEN_FADE_OUT, a => UI.Screen.FadeOut(a.Int(0)));
-            On(Hash.IS_SCREEN_FADED_IN, a => UI.Screen.IsFadedIn);
-            On(Hash.IS_SCREEN_FADED_OUT, a => UI.Screen.IsFadedOut);
-            On(Hash.IS_SCREEN_FADING_IN, a => UI.Screen.IsFadingIn);
-            On(Hash.IS_SCREEN_FADING_OUT, a => UI.Screen.IsFadingOut);
-
-            // input (pad index, control)
+            // (pad index, control)
             On(Hash.IS_CONTROL_JUST_PRESSED, a => Game.IsControlJustPressed((Control)a.Int(1)));
-            On(Hash.IS_CONTROL_PRESSED, a => Game.IsControlPressed((Control)a.Int(1)));
-            On(Hash.IS_CONTROL_JUST_RELEASED, a => Game.IsControlJustReleased((Control)a.Int(1)));
-            On(Hash.IS_CONTROL_RELEASED, a => !Game.IsControlPressed((Control)a.Int(1)));
             On(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, a => Game.IsDisabledControlJustPressed((Control)a.Int(1)));
-            On(Hash.IS_DISABLED_CONTROL_PRESSED, a => Game.IsDisabledControlPressed((Control)a.Int(1)));
-            On(Hash.IS_DISABLED_CONTROL_JUST_RELEASED, a => Game.IsDisabledControlJustReleased((Control)a.Int(1)));
             On(Hash.GET_CONTROL_NORMAL, a => Game.IsControlPressed((Control)a.Int(1)) ? 1f : 0f);
-            On(Hash.GET_DISABLED_CONTROL_NORMAL, a => Game.IsDisabledControlPressed((Control)a.Int(1)) ? 1f : 0f);
             On(Hash.GET_CONTROL_UNBOUND_NORMAL, a => a.Int(1) == (int)Control.CursorX || a.Int(1) == (int)Control.CursorY ? 0.5f : Game.IsDisabledControlPressed((Control)a.Int(1)) ? 1f : 0f);
             On(Hash.IS_USING_KEYBOARD_AND_MOUSE, a => true);
             On(Hash.IS_USING_CURSOR, a => true);
             Do(Hash.DISABLE_CONTROL_ACTION, a => Game.DisableControlThisFrame((Control)a.Int(1)));
-            Do(Hash.ENABLE_CONTROL_ACTION, a => Game.EnableControlThisFrame((Control)a.Int(1)));
             Do(Hash.DISABLE_ALL_CONTROL_ACTIONS, a => State.AllDisabled = true);
-            Do(Hash.ENABLE_ALL_CONTROL_ACTIONS, a => { State.AllDisabled = false; State.Disabled.Clear(); });
             On(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, a => ButtonString(a.Int(1)));
         }
 
@@ -609,48 +359,37 @@ namespace GTA.Native
 
         private static void Text()
         {
-            Do(Hash.BEGIN_TEXT_COMMAND_DISPLAY_HELP, a => Begin("help", a.Str(0)));
-            Do(Hash.BEGIN_TEXT_COMMAND_PRINT, a => Begin("subtitle", a.Str(0)));
-            Do(Hash.BEGIN_TEXT_COMMAND_THEFEED_POST, a => Begin("notification", a.Str(0)));
-            Do(Hash.BEGIN_TEXT_COMMAND_DISPLAY_TEXT, a => Begin("text", a.Str(0)));
-            Do(Hash.BEGIN_TEXT_COMMAND_SET_BLIP_NAME, a => Begin("blip", a.Str(0)));
-            Do(Hash.BEGIN_TEXT_COMMAND_IS_THIS_HELP_MESSAGE_BEING_DISPLAYED, a => Begin("ishelp", a.Str(0)));
+            Do(Hash.BEGIN_TEXT_COMMAND_DISPLAY_HELP, a => Begin(a.Str(0)));
+            Do(Hash.BEGIN_TEXT_COMMAND_PRINT, a => Begin(a.Str(0)));
+            Do(Hash.BEGIN_TEXT_COMMAND_THEFEED_POST, a => Begin(a.Str(0)));
+            Do(Hash.BEGIN_TEXT_COMMAND_DISPLAY_TEXT, a => Begin(a.Str(0)));
             Do(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, a => State.TextParts.Add(a.Str(0) ?? ""));
-            Do(Hash.ADD_TEXT_COMPONENT_SUBSTRING_TEXT_LABEL, a => State.TextParts.Add(a.Str(0) ?? ""));
-            Do(Hash.ADD_TEXT_COMPONENT_SUBSTRING_KEYBOARD_DISPLAY, a => State.TextParts.Add(a.Str(0) ?? ""));
-            Do(Hash.ADD_TEXT_COMPONENT_INTEGER, a => State.TextParts.Add(a.Int(0).ToString()));
-            Do(Hash.ADD_TEXT_COMPONENT_FLOAT, a => State.TextParts.Add(a.Float(0).ToString("F" + System.Math.Max(0, a.Int(1)), System.Globalization.CultureInfo.InvariantCulture)));
             Do(Hash.END_TEXT_COMMAND_DISPLAY_HELP, a => { string t = End(); if (t != null) TextOut.Help(t, a.Int(3)); });
             Do(Hash.END_TEXT_COMMAND_PRINT, a => { string t = End(); if (t != null) TextOut.Subtitle(t, a.Int(0)); });
             On(Hash.END_TEXT_COMMAND_THEFEED_POST_TICKER, a => { string t = End(); return t != null ? TextOut.Notification(t) : 0; });
             On(Hash.END_TEXT_COMMAND_THEFEED_POST_MESSAGETEXT, a =>
             {
                 string t = End();
-                return t != null ? TextOut.Notification(a.Str(4) + " | " + a.Str(5) + " | " + t) : 0;
+                return t != null ? TextOut.Notification(a.Str(4), a.Str(5), t) : 0;
             });
             Do(Hash.END_TEXT_COMMAND_DISPLAY_TEXT, a => { string t = End(); if (t != null) TextOut.Draw(t); });
-            Do(Hash.END_TEXT_COMMAND_SET_BLIP_NAME, a => { string t = End(); Row b = B(a, 0); if (t != null && b != null) b.BlipName = t; });
-            On(Hash.END_TEXT_COMMAND_IS_THIS_HELP_MESSAGE_BEING_DISPLAYED, a => { string t = End(); return t != null && TextOut.HelpShown && t == State.LastHelp; });
-            On(Hash.IS_HELP_MESSAGE_BEING_DISPLAYED, a => TextOut.HelpShown);
             Do(Hash.CLEAR_ALL_HELP_MESSAGES, a => State.LastHelp = null);
             Do(Hash.CLEAR_HELP, a => State.LastHelp = null);
-            Do(Hash.CLEAR_PRINTS, a => { State.LastSubtitle = null; State.LastSubtitleEnd = int.MinValue; });
-            On(Hash.GET_LABEL_TEXT, a => a.Str(0));
-            On(Hash.DOES_TEXT_LABEL_EXIST, a => true);
         }
 
-        private static void Begin(string kind, string entry)
+        /// <summary>A text command: Begin opens it with its entry (a format entry adds nothing), components add parts, End (the kind's END_ native) takes the text.</summary>
+        private static void Begin(string entry)
         {
-            State.TextKind = kind;
+            State.TextOpen = true;
             State.TextParts.Clear();
             if (entry != null && entry != "STRING" && entry != "CELL_EMAIL_BCON" && entry != "THREESTRINGS" && entry != "TWOSTRINGS") State.TextParts.Add(entry);
         }
 
         private static string End()
         {
-            if (State.TextKind == null) return null;
+            if (!State.TextOpen) return null;
             string t = string.Concat(State.TextParts);
-            State.TextKind = null;
+            State.TextOpen = false;
             State.TextParts.Clear();
             return t;
         }
@@ -658,31 +397,21 @@ namespace GTA.Native
         private static void Scaleforms()
         {
             On(Hash.REQUEST_SCALEFORM_MOVIE, a => State.NextId++);
-            On(Hash.REQUEST_SCALEFORM_MOVIE_INSTANCE, a => State.NextId++);
             On(Hash.REQUEST_SCALEFORM_MOVIE_WITH_IGNORE_SUPER_WIDESCREEN, a => State.NextId++);
             On(Hash.REQUEST_SCALEFORM_MOVIE_SKIP_RENDER_WHILE_PAUSED, a => State.NextId++);
             On(Hash.HAS_SCALEFORM_MOVIE_LOADED, a => a.Int(0) != 0);
             On(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, a => { State.ScaleformCalls.Add(a.Str(1)); return true; });
-            On(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, a => { State.ScaleformCalls.Add(a.Str(0)); return true; });
-            On(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND_HEADER, a => { State.ScaleformCalls.Add(a.Str(0)); return true; });
-            On(Hash.BEGIN_SCALEFORM_SCRIPT_HUD_MOVIE_METHOD, a => { State.ScaleformCalls.Add(a.Str(1)); return true; });
-            Do(Hash.CALL_SCALEFORM_MOVIE_METHOD, a => State.ScaleformCalls.Add(a.Str(1)));
             Do(Hash.CALL_SCALEFORM_MOVIE_METHOD_WITH_NUMBER, a => State.ScaleformCalls.Add(a.Str(1)));
-            Do(Hash.CALL_SCALEFORM_MOVIE_METHOD_WITH_STRING, a => State.ScaleformCalls.Add(a.Str(1)));
-            Do(Hash.CALL_SCALEFORM_MOVIE_METHOD_WITH_NUMBER_AND_STRING, a => State.ScaleformCalls.Add(a.Str(1)));
             // a return value token is ready from the next frame on, and is used up when its value is read
             On(Hash.END_SCALEFORM_MOVIE_METHOD_RETURN_VALUE, a => { int id = State.NextId++; State.ScaleformTokens[id] = Now; return id; });
             On(Hash.IS_SCALEFORM_MOVIE_METHOD_RETURN_VALUE_READY, a => State.ScaleformTokens.TryGetValue(a.Int(0), out int made) && Now > made);
             On(Hash.GET_SCALEFORM_MOVIE_METHOD_RETURN_VALUE_INT, a => { State.ScaleformTokens.Remove(a.Int(0)); return State.ScaleformValue; });
-            On(Hash.GET_SCALEFORM_MOVIE_METHOD_RETURN_VALUE_BOOL, a => { State.ScaleformTokens.Remove(a.Int(0)); return State.ScaleformValue != 0; });
-            On(Hash.GET_SCALEFORM_MOVIE_METHOD_RETURN_VALUE_STRING, a => { State.ScaleformTokens.Remove(a.Int(0)); return State.ScaleformValue.ToString(); });
             Do(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, a => a.Out(0, 0));
         }
 
         private static void Audio()
         {
             On(Hash.GET_SOUND_ID, a => State.NextId++);
-            Do(Hash.PLAY_SOUND, a => Sound(a.Int(0), a.Str(1)));
             Do(Hash.PLAY_SOUND_FRONTEND, a => Sound(a.Int(0), a.Str(1)));
             Do(Hash.PLAY_SOUND_FROM_ENTITY, a => Sound(a.Int(0), a.Str(1)));
             Do(Hash.PLAY_SOUND_FROM_COORD, a => Sound(a.Int(0), a.Str(1)));
@@ -690,11 +419,6 @@ namespace GTA.Native
             Do(Hash.RELEASE_SOUND_ID, a => State.SoundEnds.Remove(a.Int(0)));
             On(Hash.HAS_SOUND_FINISHED, a => !State.SoundEnds.TryGetValue(a.Int(0), out int end) || Now >= end);
             Do(Hash.PLAY_STREAM_FRONTEND, a => State.StreamEnd = Now + State.StreamMs);
-            Do(Hash.PLAY_STREAM_FROM_PED, a => State.StreamEnd = Now + State.StreamMs);
-            Do(Hash.PLAY_STREAM_FROM_VEHICLE, a => State.StreamEnd = Now + State.StreamMs);
-            Do(Hash.PLAY_STREAM_FROM_OBJECT, a => State.StreamEnd = Now + State.StreamMs);
-            Do(Hash.PLAY_STREAM_FROM_POSITION, a => State.StreamEnd = Now + State.StreamMs);
-            Do(Hash.STOP_STREAM, a => State.StreamEnd = int.MinValue);
             On(Hash.IS_STREAM_PLAYING, a => Now < State.StreamEnd);
             On(Hash.TRIGGER_MUSIC_EVENT, a => true);
             On(Hash.START_AUDIO_SCENE, a => { State.AudioScenes.Add(a.Str(0) ?? ""); return true; });
@@ -710,18 +434,11 @@ namespace GTA.Native
 
         private static void Misc()
         {
-            On(Hash.GET_GAME_TIMER, a => Now);
             On(Hash.GET_FRAME_TIME, a => StandIn.FrameMs / 1000f);
-            On(Hash.GET_FRAME_COUNT, a => State.FrameCount);
             On(Hash.GET_HASH_KEY, a => State.Joaat(a.Str(0)));
             On(Hash.GET_RANDOM_INT_IN_RANGE, a => a.Int(1) <= a.Int(0) ? a.Int(0) : StandIn.Random.Next(a.Int(0), a.Int(1)));
             On(Hash.GET_RANDOM_FLOAT_IN_RANGE, a => a.Float(0) + (float)StandIn.Random.NextDouble() * (a.Float(1) - a.Float(0)));
             On(Hash.GET_DISTANCE_BETWEEN_COORDS, a => a.Bool(6) ? a.Vec(0).DistanceTo(a.Vec(3)) : a.Vec(0).DistanceTo2D(a.Vec(3)));
-            On(Hash.GET_GROUND_Z_FOR_3D_COORD, a => { a.Out(3, World.GroundHeight(a.Float(0), a.Float(1))); return true; });
-            Do(Hash.SET_CLOCK_TIME, a => State.ClockSeconds = a.Int(0) * 3600 + a.Int(1) * 60 + a.Int(2));
-            On(Hash.GET_CLOCK_HOURS, a => State.ClockSeconds / 3600 % 24);
-            On(Hash.GET_CLOCK_MINUTES, a => State.ClockSeconds / 60 % 60);
-            On(Hash.GET_CLOCK_SECONDS, a => State.ClockSeconds % 60);
             // map zones as flat boxes by short name (only those the mod asks for); anywhere else is "SANAND"
             On(Hash.GET_NAME_OF_ZONE, a =>
             {

@@ -11,6 +11,6 @@ namespace GTA.UI
         public static int Show(string message, bool blinking = false) => Text.Notification(message);
 
         public static int Show(NotificationIcon icon, string sender, string subject, string message, bool fadeIn = false, bool blinking = false) =>
-            Text.Notification(sender + " | " + subject + " | " + message);
+            Text.Notification(sender, subject, message);
     }
 }

@@ -6,15 +6,11 @@ namespace GTA.UI
         public static void FadeIn(int time) => Text.Fade(false, time);
         public static void FadeOut(int time) => Text.Fade(true, time);
 
-        public static bool IsFadedIn => !State.FadedOut && State.FadingDone;
         public static bool IsFadedOut => State.FadedOut && State.FadingDone;
         public static bool IsFadingIn => !State.FadedOut && !State.FadingDone;
         public static bool IsFadingOut => State.FadedOut && !State.FadingDone;
 
         public static void ShowSubtitle(string message, int duration = 2500) => Text.Subtitle(message, duration);
-
-        public static void ShowHelpText(string message, int duration = -1, bool beep = true, bool looped = false) => Text.Help(message, duration);
-        public static void ShowHelpTextThisFrame(string message) => Text.Help(message, 1);
     }
 
     /// <summary>Prints what the game would show, one plain line each ([help], [subtitle], [notification], [text]).</summary>
@@ -51,6 +47,8 @@ namespace GTA.UI
             StandIn.Print("[notification] " + message);
             return State.NextId++;
         }
+
+        internal static int Notification(string sender, string subject, string message) => Notification(sender + " | " + subject + " | " + message);
 
         /// <summary>Text drawn on screen (every frame): printed only when it differs from the last one printed.</summary>
         internal static void Draw(string message)
