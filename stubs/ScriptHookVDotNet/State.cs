@@ -109,6 +109,12 @@ namespace GTA
         internal static int FakeWantedLevel;
         internal static readonly HashSet<int> TaskNames = new HashSet<int>();
         internal static readonly Dictionary<int, int> ScaleformTokens = new Dictionary<int, int>();
+        /// <summary>Movie names by handle; the movie method call being built (BEGIN, PUSH_..., END); the celebration wall being built.</summary>
+        internal sealed class MovieCall { public int Movie; public string Method; public readonly List<object> Params = new List<object>(); }
+        internal sealed class WallRow { public string Title = "", Mission = "", Rep = ""; public readonly List<string> Rows = new List<string>(); }
+        internal static readonly Dictionary<int, string> Movies = new Dictionary<int, string>();
+        internal static MovieCall Method;
+        internal static WallRow Wall;
         internal sealed class DoorRow { public int Model; public Vector3 Position; public int State; }
         internal static readonly Dictionary<int, DoorRow> Doors = new Dictionary<int, DoorRow>();
         internal static readonly HashSet<int> Ropes = new HashSet<int>(), LoopedFx = new HashSet<int>();
@@ -134,6 +140,7 @@ namespace GTA
             CutsceneStart = CutsceneEnd = int.MinValue;
             RelationshipGroups.Clear(); RemovedIpls.Clear(); RenderTargets.Clear();
             ScaleformCalls.Clear(); SoundsPlayed.Clear(); ScaleformValue = 0; NextId = 1;
+            Movies.Clear(); Method = null; Wall = null;
             FakeWantedLevel = 0; ScaleformTokens.Clear(); Doors.Clear(); Ropes.Clear(); LoopedFx.Clear(); AudioScenes.Clear();
             TextOpen = false; LastHelp = LastText = LastSubtitle = null; LastTextTime = LastHelpTime = LastSubtitleEnd = int.MinValue; TextParts.Clear();
             foreach (string g in new[] { "PLAYER", "CIVMALE", "CIVFEMALE", "COP", "SECURITY_GUARD", "ARMY", "GANG_1" })

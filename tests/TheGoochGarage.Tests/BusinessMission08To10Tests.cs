@@ -64,17 +64,17 @@ namespace TheGoochGarage.Tests
                 {
                     return;
                 }
-                string line = play.Output.ToString().Split('\n').Select(l => l.Trim()).LastOrDefault(l => l.StartsWith("[hack]") && !l.StartsWith("[hack] wrong"));
+                string line = play.Output.ToString().Split('\n').Select(l => l.Trim()).LastOrDefault(l => l.StartsWith("[text] Desktop |") || l.StartsWith("[text] BruteForce.exe |"));
                 if (line == null)
                 {
                     return;
                 }
-                if (line.StartsWith("[hack] desktop"))
+                if (line.StartsWith("[text] Desktop |"))
                 {
                     Press(Control.FrontendAccept);
                     return;
                 }
-                if (!line.StartsWith("[hack] column") || line.Contains("locked"))
+                if (!line.Contains("| column "))
                 {
                     return;
                 }
@@ -101,8 +101,9 @@ namespace TheGoochGarage.Tests
             }
         }
 
-        /// <summary>The player at the circuit board: when a board starts, and after each "turned" line, presses
-        /// the board's next turn (the line keeps a pressed direction until that way is open).</summary>
+        /// <summary>The player at the circuit board: when a board starts (the screen shows the line's head again),
+        /// and after each turn the screen shows, presses the board's next turn (the line keeps a pressed direction
+        /// until that way is open).</summary>
         private sealed class CircuitPlayer : IDisposable
         {
             private static readonly Control[][] Turns =
@@ -124,14 +125,14 @@ namespace TheGoochGarage.Tests
 
             private void OnFrame()
             {
-                string[] lines = play.Output.ToString().Split('\n').Select(l => l.Trim()).ToArray();
-                int start = Array.FindLastIndex(lines, l => l.StartsWith("[circuit] board") && l.Contains("started"));
+                string[] lines = play.Output.ToString().Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("[text] Circuit Breaker |")).ToArray();
+                int start = Enumerable.Range(0, lines.Length).Where(i => lines[i].Contains(" heading ") && (i == 0 || !lines[i - 1].Contains(" heading "))).DefaultIfEmpty(-1).Last();
                 if (start < 0)
                 {
                     return;
                 }
-                int board = lines[start]["[circuit] board ".Length] - '1';
-                int turned = lines.Skip(start).Count(l => l.StartsWith("[circuit] turned"));
+                int board = lines[start]["[text] Circuit Breaker | board ".Length] - '1';
+                int turned = Enumerable.Range(start + 1, lines.Length - start - 1).Count(i => lines[i].Contains(" heading ") && Heading(lines[i]) != Heading(lines[i - 1]));
                 string key = start + "/" + turned;
                 if (turned >= Turns[board].Length || key == done)
                 {
@@ -140,6 +141,8 @@ namespace TheGoochGarage.Tests
                 done = key;
                 StandIn.Press(Turns[board][turned]);
             }
+
+            private static string Heading(string line) => line.Substring(line.IndexOf(" heading ") + 9).Split(' ')[0];
         }
 
         // ---- mission 8 ----
@@ -191,7 +194,7 @@ namespace TheGoochGarage.Tests
                 Assert.True(m.Complete);
                 Assert.False(m.Failed);
                 Assert.Equal(money + Take(m.VehicleData), Game.Player.Money);
-                Assert.True(play.Printed("[hack] PASSED"));
+                Assert.True(play.Printed("[text] BruteForce.exe | PASSED"));
                 Assert.True(play.Printed($"[shard] ~w~Vehicle Sold~w~ / {m.VehicleData.Name} |"));
                 Assert.True(play.Printed($"Your Final Take: ${Take(m.VehicleData):#,###}"));
                 Assert.Null(m.missionVehicle);
@@ -234,10 +237,14 @@ namespace TheGoochGarage.Tests
                 ToLaptop(play, m);
                 play.RunUntil(() => play.Printed("Leave the ~y~Warehouse."), 5000);
 
-                Assert.Equal(3, play.Output.ToString().Split('\n').Count(l => l.StartsWith("[hack] wrong letter")));
-                int failed = IndexOf(play, "[hack] FAILED: no lives left");
-                int restart = IndexOf(play, "[hack] BruteForce.exe restarts");
-                int passed = IndexOf(play, "[hack] PASSED");
+                // three wrong letters: the lives shown go 3, 2, 1 before the failure and stay 3 after the restart
+                string[] hack = play.Output.ToString().Split('\n').Where(l => l.StartsWith("[text] BruteForce.exe |")).ToArray();
+                int shownFailed = Array.FindIndex(hack, l => l.StartsWith("[text] BruteForce.exe | FAILED: no lives left"));
+                Assert.Equal(new[] { "3 lives", "2 lives", "1 lives" }, hack.Take(shownFailed).Select(l => l.Split('|')[2].Trim()).Distinct());
+                Assert.All(hack.Skip(shownFailed + 1).Where(l => l.Contains("| column ")), l => Assert.Contains("| 3 lives |", l));
+                int failed = IndexOf(play, "[text] BruteForce.exe | FAILED: no lives left");
+                int restart = play.Output.ToString().IndexOf("[text] BruteForce.exe | column 1/", failed, StringComparison.Ordinal);
+                int passed = IndexOf(play, "[text] BruteForce.exe | PASSED");
                 int next = IndexOf(play, "Leave the ~y~Warehouse.");
                 Assert.True(failed < restart && restart < passed && passed < next);
                 Assert.False(m.Failed);
@@ -345,7 +352,7 @@ namespace TheGoochGarage.Tests
                 Assert.True(m.Complete);
                 Assert.False(m.Failed);
                 Assert.Equal(money + Take(m.VehicleData), Game.Player.Money);
-                Assert.True(play.Printed("[circuit] PASSED"));
+                Assert.True(play.Printed("[text] Circuit Breaker | PASSED"));
                 Assert.True(play.Printed($"[shard] ~w~Vehicle Sold~w~ / {m.VehicleData.Name} |"));
                 Assert.True(play.Printed($"Your Final Take: ${Take(m.VehicleData):#,###}"));
             }
@@ -360,9 +367,12 @@ namespace TheGoochGarage.Tests
                 ToPanel(play, m);
                 play.RunUntil(() => play.Printed("Enter the ~y~Garage."), 5000);
 
-                Assert.Equal(3, play.Output.ToString().Split('\n').Count(l => l.StartsWith("[circuit] the line touched a wall")));
-                Assert.True(IndexOf(play, "[circuit] FAILED: out of lives") < IndexOf(play, "Enter the ~y~Garage."));
-                Assert.False(play.Printed("[circuit] PASSED"));
+                // three walls touched: 2 and 1 lives left after the first two, the third ends the game with none
+                Assert.Equal(new[] { "2 lives", "1 lives", "0 lives" }, play.Output.ToString().Split('\n')
+                    .Where(l => l.StartsWith("[text] Circuit Breaker |") && (l.Contains("the line touched a wall") || l.Contains("| FAILED")))
+                    .Select(l => l.Substring(l.LastIndexOf('|') + 1).Trim()));
+                Assert.True(IndexOf(play, "[text] Circuit Breaker | FAILED: out of lives") < IndexOf(play, "Enter the ~y~Garage."));
+                Assert.False(play.Printed("[text] Circuit Breaker | PASSED"));
                 Assert.False(m.Failed);
             }
         }

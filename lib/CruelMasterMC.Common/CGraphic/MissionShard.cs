@@ -40,7 +40,6 @@ namespace CruelMasterMC.Common.CGraphic
                 Scaleforms.CallFunction(scaleID, "SHOW_SHARD_MIDSIZED_MESSAGE", title, message, bgColour, false, false);
             }
             Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "CHECKPOINT_PERFECT", "HUD_MINI_GAME_SOUNDSET", true);
-            StandIn.Print("[shard] " + title + " / " + message);
 
             Draw(ShowTime);
             Scaleforms.CallFunction(scaleID, "SHARD_ANIM_OUT", bgColour, animOutTime);

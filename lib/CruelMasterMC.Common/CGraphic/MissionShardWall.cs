@@ -64,13 +64,6 @@ namespace CruelMasterMC.Common.CGraphic
             bgID = Scaleforms.RequestScaleformMovie("MP_CELEBRATION_BG");
             fgID = Scaleforms.RequestScaleformMovie("MP_CELEBRATION_FG");
 
-            var line = new System.Text.StringBuilder("[shard] " + title + " / " + missionName);
-            foreach (var c in chunks)
-            {
-                line.Append(" | " + c.Key + ": " + c.Value);
-            }
-            line.Append(" | " + totalLabel + ": " + totalValue + " | +" + repGained + " RP");
-
             foreach (int id in new[] { bgID, fgID, mainID })
             {
                 Scaleforms.CallFunction(id, "CREATE_STAT_WALL", WallId, "HUD_COLOUR_BLACK", -1);
@@ -97,7 +90,6 @@ namespace CruelMasterMC.Common.CGraphic
             {
                 Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "ScreenFlash", "MissionFailedSounds", true);
             }
-            StandIn.Print(line.ToString());
 
             int end = Game.GameTime + duration;
             while (Game.GameTime < end && mainID != 0)

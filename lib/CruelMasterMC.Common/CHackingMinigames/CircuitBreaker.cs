@@ -69,6 +69,7 @@ namespace CruelMasterMC.Common.CHackingMinigames
         private int headX, headY, dirX, dirY;
         private int wantX, wantY;
         private bool hasWant;
+        private string banner = "";
 
         /// <param name="startGame">true starts the first board at once (BSC_GameRunning is true on return)</param>
         public CircuitBreaker(bool startGame)
@@ -81,8 +82,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
             lives = StartLives;
             level = 0;
             deadline = Game.GameTime + TimeLimit;
-            StandIn.Print("[circuit] Circuit Breaker: steer the line to the exit with FrontendUp/Down/Left/Right, "
-                + Levels.Length + " boards, " + StartLives + " lives, " + TimeLimit / 1000 + " s");
             StartBoard();
         }
 
@@ -163,8 +162,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
             ResetBoard();
             nextStep = Game.GameTime + StepTime;
             state = State.Moving;
-            StandIn.Print("[circuit] board " + (level + 1) + "/" + Levels.Length + " started, " + lives + " lives, "
-                + System.Math.Max(0, (deadline - Game.GameTime) / 1000) + " s left");
         }
 
         private void ResetBoard()
@@ -208,10 +205,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
         {
             if (hasWant && Open(headX + wantX, headY + wantY))
             {
-                if (wantX != dirX || wantY != dirY)
-                {
-                    StandIn.Print("[circuit] turned " + DirName(wantX, wantY) + " at (" + headX + "," + headY + ")");
-                }
                 dirX = wantX;
                 dirY = wantY;
                 hasWant = false;
@@ -236,7 +229,7 @@ namespace CruelMasterMC.Common.CHackingMinigames
                     End(true, "all " + Levels.Length + " boards connected");
                     return;
                 }
-                StandIn.Print("[circuit] board " + (level + 1) + "/" + Levels.Length + " connected");
+                banner = "board " + (level + 1) + "/" + Levels.Length + " connected";
                 level++;
                 ResetBoard();
                 Pause();
@@ -247,7 +240,7 @@ namespace CruelMasterMC.Common.CHackingMinigames
         {
             lives--;
             Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "Crash", "DLC_HEIST_HACKING_SNAKE_SOUNDS", true);
-            StandIn.Print("[circuit] the line touched a wall at (" + x + "," + y + "): " + lives + " lives left");
+            banner = "board " + (level + 1) + "/" + Levels.Length + ": the line touched a wall at (" + x + "," + y + ")";
             if (lives <= 0)
             {
                 End(false, "out of lives");
@@ -268,12 +261,13 @@ namespace CruelMasterMC.Common.CHackingMinigames
             state = State.Result;
             pauseEnd = Game.GameTime + ResultTime;
             Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, pass ? "Hack_Success" : "Hack_Failed", "DLC_HEIST_BIOLAB_PREP_HACKING_SOUNDS", true);
-            StandIn.Print("[circuit] " + (pass ? "PASSED" : "FAILED") + ": " + why);
+            banner = (pass ? "PASSED" : "FAILED") + ": " + why;
         }
 
         private static string DirName(int x, int y) => y < 0 ? "Up" : y > 0 ? "Down" : x < 0 ? "Left" : "Right";
 
-        /// <summary>Draws the board: walls, the line, its head, the exit, the lives and the time bar.</summary>
+        /// <summary>Draws the board: walls, the line, its head, the exit, the lives and the time bar, and the status
+        /// line: the board, the line's head and heading and the lives (or what stopped the line, or the result).</summary>
         private void Draw()
         {
             string[] b = Board;
@@ -317,6 +311,11 @@ namespace CruelMasterMC.Common.CHackingMinigames
             float left = System.Math.Max(0f, (deadline - Game.GameTime) / (float)TimeLimit);
             Graphics.DrawRect(0.5f, 0.88f, 0.6f, 0.015f, 40, 40, 40, 255);
             Graphics.DrawRect(0.2f + 0.3f * left, 0.88f, 0.6f * left, 0.015f, 255, 200, 40, 255);
+
+            string status = state == State.Moving
+                ? "board " + (level + 1) + "/" + Levels.Length + " | head (" + headX + "," + headY + ") heading " + DirName(dirX, dirY)
+                : banner;
+            HudHandler.drawText("Circuit Breaker | " + status + " | " + lives + " lives", 0.2f, 0.04f, 0.45f, 255, 255, 255);
         }
     }
 }

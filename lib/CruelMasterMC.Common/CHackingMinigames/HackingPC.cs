@@ -47,6 +47,7 @@ namespace CruelMasterMC.Common.CHackingMinigames
         private int deadline;
         private int resultEnd;
         private int shownSecond = -1;
+        private string result = "";
 
         /// <param name="background">the desktop background</param>
         /// <param name="type">how the password is chosen from the list</param>
@@ -72,7 +73,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
             else
             {
                 state = State.Desktop;
-                StandIn.Print("[hack] desktop: FrontendAccept runs BruteForce.exe");
             }
         }
 
@@ -112,7 +112,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
                     if (Game.GameTime >= resultEnd)
                     {
                         Scaleforms.CallFunction(scaleID, "CLOSE_APP");
-                        StandIn.Print("[hack] BruteForce.exe restarts");
                         StartApp();
                     }
                     break;
@@ -149,8 +148,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
             Scaleforms.CallFunction(scaleID, "RUN_PROGRAM", BruteForceApp);
             Scaleforms.CallFunction(scaleID, "SET_ROULETTE_WORD", word);
             Scaleforms.CallFunction(scaleID, "SET_LIVES", lives, StartLives);
-            StandIn.Print("[hack] BruteForce.exe: password " + word + ", " + word.Length + " columns, " + StartLives
-                + " lives, " + TimeLimit / 1000 + " s; FrontendUp/FrontendDown change the letter, FrontendAccept locks it");
             NextColumn();
         }
 
@@ -173,7 +170,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
             {
                 letter = (target + 1) % Letters.Length;
             }
-            StandIn.Print("[hack] column " + (column + 1) + "/" + word.Length + " shows '" + Letters[letter] + "' (wanted '" + word[column] + "')");
         }
 
         private void RunColumn()
@@ -195,13 +191,11 @@ namespace CruelMasterMC.Common.CHackingMinigames
             {
                 letter = (letter + 1) % Letters.Length;
                 Scaleforms.CallFunction(scaleID, "SET_INPUT_EVENT", 8);
-                StandIn.Print("[hack] column " + (column + 1) + " shows '" + Letters[letter] + "'");
             }
             else if (Pads.JustPressed(Control.FrontendDown))
             {
                 letter = (letter + Letters.Length - 1) % Letters.Length;
                 Scaleforms.CallFunction(scaleID, "SET_INPUT_EVENT", 9);
-                StandIn.Print("[hack] column " + (column + 1) + " shows '" + Letters[letter] + "'");
             }
             else if (Pads.JustPressed(Control.FrontendAccept))
             {
@@ -209,7 +203,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
                 if (Letters[letter] == word[column])
                 {
                     Sound("HACKING_CLICK_GOOD");
-                    StandIn.Print("[hack] column " + (column + 1) + " locked '" + word[column] + "'");
                     column++;
                     NextColumn();
                 }
@@ -218,7 +211,6 @@ namespace CruelMasterMC.Common.CHackingMinigames
                     lives--;
                     Scaleforms.CallFunction(scaleID, "SET_LIVES", lives, StartLives);
                     Sound("HACKING_CLICK_BAD");
-                    StandIn.Print("[hack] wrong letter '" + Letters[letter] + "' in column " + (column + 1) + ": " + lives + " lives left");
                     if (lives <= 0)
                     {
                         Fail("no lives left");
@@ -237,7 +229,7 @@ namespace CruelMasterMC.Common.CHackingMinigames
             resultEnd = Game.GameTime + ResultTime;
             Scaleforms.CallFunction(scaleID, "SET_ROULETTE_OUTCOME", true, "ACCESS GRANTED");
             Sound("HACKING_SUCCESS");
-            StandIn.Print("[hack] PASSED: access granted (" + word + ")");
+            result = "PASSED: access granted (" + word + ")";
         }
 
         private void Fail(string why)
@@ -246,12 +238,14 @@ namespace CruelMasterMC.Common.CHackingMinigames
             resultEnd = Game.GameTime + ResultTime;
             Scaleforms.CallFunction(scaleID, "SET_ROULETTE_OUTCOME", false, "HACK FAILED");
             Sound("HACKING_FAILURE");
-            StandIn.Print("[hack] FAILED: " + why);
+            result = "FAILED: " + why;
         }
 
         private static void Sound(string name)
             => Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, name, "HUD_FRONTEND_DEFAULT_SOUNDSET", true);
 
+        /// <summary>Draws the laptop screen and its status line: the desktop; the app's column, the letter it shows
+        /// (and the one wanted, highlighted), the lives and the time left; or the result while it is shown.</summary>
         private void Draw()
         {
             Function.Call(Hash.HIDE_HUD_AND_RADAR_THIS_FRAME);
@@ -263,6 +257,23 @@ namespace CruelMasterMC.Common.CHackingMinigames
             {
                 Scaleforms.DrawScaleformMove(scaleID, new GTA.Math.Vector2(0.5f, 0.5f), new GTA.Math.Vector2(0.7f, 0.7f), 255, 255, 255, 255);
             }
+
+            string status;
+            if (state == State.Desktop)
+            {
+                status = "Desktop | My Computer | BruteForce.exe";
+            }
+            else if (state == State.Running)
+            {
+                int second = System.Math.Max(0, deadline - Game.GameTime) / 1000;
+                status = "BruteForce.exe | column " + (column + 1) + "/" + word.Length + " shows '" + Letters[letter] + "' (wanted '" + word[column]
+                    + "') | " + lives + " lives | " + second / 60 + ":" + (second % 60).ToString("00");
+            }
+            else
+            {
+                status = "BruteForce.exe | " + result;
+            }
+            HudHandler.drawText(status, 0.2f, 0.05f, 0.45f, 255, 255, 255);
         }
     }
 }

@@ -396,17 +396,58 @@ namespace GTA.Native
 
         private static void Scaleforms()
         {
-            On(Hash.REQUEST_SCALEFORM_MOVIE, a => State.NextId++);
-            On(Hash.REQUEST_SCALEFORM_MOVIE_WITH_IGNORE_SUPER_WIDESCREEN, a => State.NextId++);
-            On(Hash.REQUEST_SCALEFORM_MOVIE_SKIP_RENDER_WHILE_PAUSED, a => State.NextId++);
+            On(Hash.REQUEST_SCALEFORM_MOVIE, a => Movie(a.Str(0)));
+            On(Hash.REQUEST_SCALEFORM_MOVIE_WITH_IGNORE_SUPER_WIDESCREEN, a => Movie(a.Str(0)));
+            On(Hash.REQUEST_SCALEFORM_MOVIE_SKIP_RENDER_WHILE_PAUSED, a => Movie(a.Str(0)));
             On(Hash.HAS_SCALEFORM_MOVIE_LOADED, a => a.Int(0) != 0);
-            On(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, a => { State.ScaleformCalls.Add(a.Str(1)); return true; });
+            // a method call: BEGIN opens it, the PUSH_ natives add its parameters, END (or END_..._RETURN_VALUE) makes it
+            On(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, a => { State.ScaleformCalls.Add(a.Str(1)); State.Method = new State.MovieCall { Movie = a.Int(0), Method = a.Str(1) }; return true; });
+            Do(Hash.PUSH_SCALEFORM_MOVIE_FUNCTION_PARAMETER_STRING, a => State.Method?.Params.Add(a.Str(0) ?? ""));
+            Do(Hash.PUSH_SCALEFORM_MOVIE_FUNCTION_PARAMETER_INT, a => State.Method?.Params.Add(a.Int(0)));
+            Do(Hash.PUSH_SCALEFORM_MOVIE_FUNCTION_PARAMETER_FLOAT, a => State.Method?.Params.Add(a.Float(0)));
+            Do(Hash.PUSH_SCALEFORM_MOVIE_FUNCTION_PARAMETER_BOOL, a => State.Method?.Params.Add(a.Bool(0)));
+            Do(Hash.END_SCALEFORM_MOVIE_METHOD, a => MovieMethod());
             Do(Hash.CALL_SCALEFORM_MOVIE_METHOD_WITH_NUMBER, a => State.ScaleformCalls.Add(a.Str(1)));
             // a return value token is ready from the next frame on, and is used up when its value is read
-            On(Hash.END_SCALEFORM_MOVIE_METHOD_RETURN_VALUE, a => { int id = State.NextId++; State.ScaleformTokens[id] = Now; return id; });
+            On(Hash.END_SCALEFORM_MOVIE_METHOD_RETURN_VALUE, a => { MovieMethod(); int id = State.NextId++; State.ScaleformTokens[id] = Now; return id; });
             On(Hash.IS_SCALEFORM_MOVIE_METHOD_RETURN_VALUE_READY, a => State.ScaleformTokens.TryGetValue(a.Int(0), out int made) && Now > made);
             On(Hash.GET_SCALEFORM_MOVIE_METHOD_RETURN_VALUE_INT, a => { State.ScaleformTokens.Remove(a.Int(0)); return State.ScaleformValue; });
             Do(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, a => a.Out(0, 0));
+        }
+
+        private static int Movie(string name)
+        {
+            int id = State.NextId++;
+            State.Movies[id] = name ?? "";
+            return id;
+        }
+
+        /// <summary>A movie method call is made: a SHOW_SHARD_ method shows its (title, message); the MP_CELEBRATION wall
+        /// (not its _BG/_FG twins) shows what was added to it when SHOW_STAT_WALL is called. Each is one [shard] line.</summary>
+        private static void MovieMethod()
+        {
+            State.MovieCall c = State.Method;
+            State.Method = null;
+            if (c?.Method == null) return;
+            string P(int i) => i < c.Params.Count ? Convert.ToString(c.Params[i], System.Globalization.CultureInfo.InvariantCulture) : "";
+            if (c.Method.StartsWith("SHOW_SHARD_"))
+            {
+                StandIn.Print("[shard] " + P(0) + " / " + P(1));
+                return;
+            }
+            if (!State.Movies.TryGetValue(c.Movie, out string movie) || movie != "MP_CELEBRATION") return;
+            State.WallRow w = State.Wall ?? (State.Wall = new State.WallRow());
+            switch (c.Method)
+            {
+                case "CREATE_STAT_WALL": State.Wall = new State.WallRow(); break;
+                case "ADD_MISSION_RESULT_TO_WALL": w.Mission = P(1); w.Title = P(2); break;
+                case "ADD_STAT_TO_TABLE": w.Rows.Add(" | " + P(2) + ": " + P(3)); break;
+                case "ADD_REP_POINTS_AND_RANK_BAR_TO_WALL": w.Rep = P(1); break;
+                case "SHOW_STAT_WALL":
+                    StandIn.Print("[shard] " + w.Title + " / " + w.Mission + string.Concat(w.Rows) + " | +" + w.Rep + " RP");
+                    State.Wall = null;
+                    break;
+            }
         }
 
         private static void Audio()
