@@ -85,6 +85,44 @@ namespace TheGoochGarage.Tests
             }
         }
 
+        /// <summary>Prep 101 from the table until its car is wrecked while the player is sent to sabotage it.</summary>
+        private static void WreckTheYetisCarAtTheSabotage(Play play)
+        {
+            play.PickOnTable(101)
+                .When(() => M101?.missionBlip != null, () => Play.GoTo(M101.missionBlip.Position))
+                .When(() => M101?.missionVehicle != null, () => Play.GoTo(M101.missionVehicle.Position));
+            play.RunUntil(() => M101?.MissionCase == 3 && M101.missionBlip != null, 4000);
+            M101.missionVehicle.Health = 0;
+            play.RunUntil(() => Story.ActiveMission == null, 300);
+        }
+
+        [Fact]
+        public void PrepsThatFailMidMissionEndCleanlyAndCanBePickedAgain()
+        {
+            using (Play play = new Play(Play.Owned()))
+            {
+                WreckTheYetisCarAtTheSabotage(play);
+                Assert.True(play.Printed("[shard] HEIST PREP FAILED / The Yeti's Car Was Destroyed"));
+                WreckTheYetisCarAtTheSabotage(play);
+                Assert.False(Play.Saved().Prep1);
+
+                // 106: the player leaves the card van while losing the cops, and it is wrecked.
+                AccessCardPrepUpToTheVans(play);
+                SearchTheVansForTheCard(play);
+                Vehicle cardVan = M106.SwatVans.Single(v => v.SwatVanBlip != null).SwatVan;
+                Play.Player.SetIntoVehicle(cardVan, VehicleSeat.Driver);
+                play.RunUntil(() => play.Printed("Lose the Cops."), 300);
+                Play.Player.Task.LeaveVehicle();
+                play.Frames(5);
+                cardVan.Health = 0;
+                play.RunUntil(() => Story.ActiveMission == null, 300);
+
+                Assert.True(play.Printed("[shard] HEIST PREP FAILED / The Swat Van Was Destroyed"));
+                Assert.False(Play.Saved().Prep3);
+                play.PickOnTable(106).RunUntil(() => M106 != null, 1000);
+            }
+        }
+
         /// <summary>Prep 102 up to the roof: the player drives to the casino, goes in through its garage and takes the elevator up.</summary>
         private static void CasinoPrepUpToTheRoof(Play play)
         {

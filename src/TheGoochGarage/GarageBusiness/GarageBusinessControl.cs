@@ -75,7 +75,9 @@ namespace TheGoochGarage.GarageBusiness
                             //Story Mission Control
                             if (Story.ActiveMission != null)
                             {
-                                Story.ActiveMission.UpdateMission();
+                                // A failed mission has already cleaned up, so it is not updated again.
+                                if (!Story.ActiveMission.Failed)
+                                    Story.ActiveMission.UpdateMission();
                                 // A finished mission is dropped after its final update, so the
                                 // next computer selection can start a new one.
                                 if(Story.ActiveMission.Complete)
