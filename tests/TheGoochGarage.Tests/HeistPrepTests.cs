@@ -30,9 +30,7 @@ namespace TheGoochGarage.Tests
         /// </summary>
         private static void RappelPrepUpToTheCar(Play play)
         {
-            play.PickOnTable(101);
-            FollowBlip(play, "Go to the ~y~Parking Lot.", () => M101?.missionBlip);
-            play.When(() => M101?.missionVehicle != null, () => Play.GoTo(M101.missionVehicle.Position));
+            RappelPrepToTheYetisCar(play);
             FollowBlip(play, "Sabotage the ~y~Yeti's Car.", () => M101?.missionBlip);
             play.When(() => play.Printed("Press ~INPUT_CONTEXT~ to sabotage the engine."), () => StandIn.Press(Control.Context));
             FollowBlip(play, "Go to the ~y~Stake Out Spot.", () => M101?.missionBlip);
@@ -85,12 +83,18 @@ namespace TheGoochGarage.Tests
             }
         }
 
+        /// <summary>Prep 101 from the table to the Yeti's car in the parking lot.</summary>
+        private static void RappelPrepToTheYetisCar(Play play)
+        {
+            play.PickOnTable(101);
+            FollowBlip(play, "Go to the ~y~Parking Lot.", () => M101?.missionBlip);
+            play.When(() => M101?.missionVehicle != null, () => Play.GoTo(M101.missionVehicle.Position));
+        }
+
         /// <summary>Prep 101 from the table until its car is wrecked while the player is sent to sabotage it.</summary>
         private static void WreckTheYetisCarAtTheSabotage(Play play)
         {
-            play.PickOnTable(101)
-                .When(() => M101?.missionBlip != null, () => Play.GoTo(M101.missionBlip.Position))
-                .When(() => M101?.missionVehicle != null, () => Play.GoTo(M101.missionVehicle.Position));
+            RappelPrepToTheYetisCar(play);
             play.RunUntil(() => M101?.MissionCase == 3 && M101.missionBlip != null, 4000);
             M101.missionVehicle.Health = 0;
             play.RunUntil(() => Story.ActiveMission == null, 300);
