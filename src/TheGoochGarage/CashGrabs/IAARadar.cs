@@ -37,7 +37,7 @@ namespace TheGoochGarage.CashGrabs
         public IAARadar(Vector4 pos)
         {
             Radar = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_radar_01a"), new Vector3(pos.X, pos.Y, pos.Z), new Vector3(0, 0, pos.H), false);
-            while (Radar == null) { Script.Wait(0); }
+            while (Radar == null) { Script.Wait(0); Radar = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_radar_01a"), new Vector3(pos.X, pos.Y, pos.Z), new Vector3(0, 0, pos.H), false); }
             // The prop is frozen so the synchronized scenes, which are placed at its position and
             // rotation, line up with it.
             Radar.IsPositionFrozen = true;
@@ -46,7 +46,7 @@ namespace TheGoochGarage.CashGrabs
         public IAARadar(Vector3 pos, Vector3 rot)
         {
             Radar = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_radar_01a"), pos, rot, false);
-            while (Radar == null) { Script.Wait(0); }
+            while (Radar == null) { Script.Wait(0); Radar = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_radar_01a"), pos, rot, false); }
             Radar.IsPositionFrozen = true;
         }
 
