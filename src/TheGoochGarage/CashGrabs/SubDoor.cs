@@ -102,11 +102,12 @@ namespace TheGoochGarage.CashGrabs
         {
             DoorPos = pos;
             Door = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(DoorM), new Vector3(DoorPos.X, DoorPos.Y, DoorPos.Z), new Vector3(0.0f, 0.0f, DoorPos.H), false);
-            // The created prop is polled until it is non-null, so the constructor blocks the
+            // Creation is retried until the prop is non-null, so the constructor blocks the
             // script for as long as creation keeps failing.
             while (Door == null)
             {
                 Script.Wait(0);
+                Door = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(DoorM), new Vector3(DoorPos.X, DoorPos.Y, DoorPos.Z), new Vector3(0.0f, 0.0f, DoorPos.H), false);
             }
             Door.IsPositionFrozen = true;
             // The blip is hidden by default, since BlipControl sets its alpha to 0 until the
