@@ -116,15 +116,15 @@ namespace TheGoochGarage.GarageBusiness
                     // The monitor is placed at fixed world coordinates facing about 90 degrees,
                     // matching the desk position used by the scenes below.
                     Moniter = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(-1492862692), new Vector3(1176.867f, -3252.781f, -49.18041f), new Vector3(0f, 0f, 90.39905f), false);
-                    // Blocks this script's tick until the prop handle exists; the blip setup below
-                    // needs a live prop.
-                    while(Moniter == null)
+                    // Returns until the prop handle exists, so creation is tried again next tick;
+                    // the blip setup below needs a live prop.
+                    if(Moniter == null)
                     {
-                        Script.Wait(0);    
+                        return;
                     }
                     Moniter.IsPositionFrozen = true;    
                     Moniter.AddBlip();
-                    // Same wait for the blip, because setting the sprite, colour and name on a
+                    // Waits for the blip, because setting the sprite, colour and name on a
                     // null blip would throw.
                     while(Moniter.AttachedBlip == null)
                     {
