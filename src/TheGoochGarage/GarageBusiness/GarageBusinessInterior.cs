@@ -360,10 +360,10 @@ namespace TheGoochGarage.GarageBusiness
                     {
                         // Create
                         Gooch = World.CreatePed(new Model(-751898707), new Vector3(1177.915f, -3258.411f, -50.00409f), 299.0254f);
-                        // Only this wait is inside the loop. The braced block below runs once,
-                        // after Gooch is non-null.
-                        while (Gooch == null)
-                            GTA.Script.Wait(0);
+                        // If creation failed, it is tried again on the next tick. The braced block
+                        // below runs once, after Gooch is non-null.
+                        if (Gooch == null)
+                            return;
                         {
                             // Same group as the player, plus blocked events and a frozen position,
                             // so he does not react to the player or wander away from his spot.
