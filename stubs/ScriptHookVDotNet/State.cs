@@ -378,7 +378,7 @@ namespace GTA
 
         internal static float AnimTime(Row r)
         {
-            if (r == null || r.AnimStart == int.MinValue) return 1f;
+            if (r == null || r.AnimStart == int.MinValue) return 0f;
             return System.Math.Min(1f, (Time - r.AnimStart) / (float)AnimMs);
         }
 

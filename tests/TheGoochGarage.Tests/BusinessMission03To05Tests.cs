@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using CruelMasterMC.Common.CEntity;
 using GTA;
 using GTA.Math;
 using TheGoochGarage.CashGrabs;
@@ -14,6 +15,7 @@ namespace TheGoochGarage.Tests
         // Seeds with which the computer's roll (GET_RANDOM_INT_IN_RANGE 0..10) picks the mission.
         private const int Seed03 = 1, Seed04 = 5, Seed05 = 9;
         private static readonly Vector3 ContainerLock = new Vector3(823.0491f, -2924.929f, 5.889644f);
+        private const string ChangeClothes = "anim_heist@hs3f@ig12_change_clothes@";
         private static readonly Vector3 LockupExit = new Vector3(1204.113f, -2268.294f, -47.16702f);
 
         private static void AssertSold(Play play, Mission mission, VehicleComputerData car, int damage)
@@ -75,6 +77,26 @@ namespace TheGoochGarage.Tests
                 Assert.Null(m.RichMan);
                 AssertSold(play, m, m.VehicleData, 0);
                 Assert.Null(Story.ActiveMission);
+            }
+        }
+
+        [Fact]
+        public void Mission03ClothesChangeCutShortGivesTheCameraBackAndCanBeDoneAgain()
+        {
+            using (Play play = new Play(Play.Owned(), 0))
+            {
+                BusinessMission03 m = play.StartBusinessMission<BusinessMission03>(Seed03);
+                play.When(() => m.GarbageWorker != null && m.TrashTruck != null, () => m.GarbageWorker.Kill())
+                    .When(() => true, () => Play.GoTo(m.GarbageWorker.Position))
+                    .When(() => play.Printed("Press ~INPUT_CONTEXT~ to put on disguise."), () => StandIn.Press(Control.Context))
+                    .When(() => Enumerable.Range(1, 4).Select(i => $"action_0{i}_male").Any(anim =>
+                        Entities.IsEntityPlayingAnim(Play.Player, ChangeClothes, anim) && Entities.GetEntityAnimCurrentTime(Play.Player, ChangeClothes, anim) > 0.25f),
+                        () => Play.Player.Task.ClearAll())
+                    .When(() => m.CutsceneCam == null && Regex.Matches(play.Output.ToString(), "to put on disguise").Count == 2, () => StandIn.Press(Control.Context));
+
+                play.RunUntil(() => m.DisguiseActive, 3000);
+
+                Assert.True(play.Printed("[notification] Equipment Added:\nGarbage Man Outfit"));
             }
         }
 

@@ -604,7 +604,8 @@ namespace TheGoochGarage.GarageBusiness.Missions
                                 while (Entities.GetEntityAnimCurrentTime(Game.Player.Character, "anim_heist@hs3f@ig12_change_clothes@",
                                     $"action_0{RandomVector}_male") < 0.5f)
                                 {
-                                    if (Game.Player.Character.IsDead)
+                                    if (Game.Player.Character.IsDead || !Entities.IsEntityPlayingAnim(Game.Player.Character,
+                                        "anim_heist@hs3f@ig12_change_clothes@", $"action_0{RandomVector}_male", 3))
                                     {
                                         if (CutsceneCam != null)
                                         {
