@@ -81,11 +81,11 @@ namespace GTA
         public bool IsCollisionEnabled { set { } }
         public bool IsInvincible { set { } }
 
-        /// <summary>Alpha as set, not clamped (the mod fades with `while (X.Opacity &lt; 256) X.Opacity += 5`).</summary>
+        /// <summary>Alpha, kept from 0 to 255 as in the game.</summary>
         public int Opacity
         {
             get => Row?.Alpha ?? 0;
-            set { Row r = Row; if (r != null) r.Alpha = value; }
+            set { Row r = Row; if (r != null) r.Alpha = System.Math.Max(0, System.Math.Min(255, value)); }
         }
 
         public void ResetOpacity() { Row r = Row; if (r != null) r.Alpha = 255; }

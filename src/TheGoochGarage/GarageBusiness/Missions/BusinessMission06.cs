@@ -148,8 +148,8 @@ namespace TheGoochGarage.GarageBusiness.Missions
             KosSub.AttachedBlip.Alpha = 0;
             KosSub.Opacity = 0;
             // This fades the submarine in by 5 alpha per frame. Because the loop only stops once
-            // opacity reaches 256, it runs about 52 frames before the opacity is reset.
-            while (KosSub.Opacity < 256)
+            // opacity reaches 255, it runs about 51 frames before the opacity is reset.
+            while (KosSub.Opacity < 255)
             {
                 KosSub.Opacity += 5;
                 Wait(0);
