@@ -657,7 +657,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             // The destroyed-wall scene spawns while the camera is on the blast, replacing the
             // intact wall.
             ArcadeWallDestroyed = new XmlMapConverter(@"scripts\TGGAssets\LevelDesign\BM_09\ArcadeWallDestroyed.xml");
-            while (ArcadeWallDestroyed == null && !ArcadeWallDestroyed.SceneCreated) Wait(0);
+            while (ArcadeWallDestroyed == null || !ArcadeWallDestroyed.SceneCreated) Wait(0);
             List<Prop> Scen = ArcadeWallDestroyed.Scenery;
             if (Scen.Count > 0)
             {
@@ -700,7 +700,11 @@ namespace TheGoochGarage.GarageBusiness.Missions
             OutputArgument Weapon = new OutputArgument();
             if (Weapons.GetCurrentPedWeapon(Game.Player.Character, Weapon, false))
             {
-                while (Weapon.GetResult<WeaponHash>() != WeaponHash.PistolXM3) Wait(0);
+                while (Weapon.GetResult<WeaponHash>() != WeaponHash.PistolXM3)
+                {
+                    Wait(0);
+                    Weapons.GetCurrentPedWeapon(Game.Player.Character, Weapon, false);
+                }
             }
             int seq = 0;
             // Builds a two-step task sequence: react to the explosion, then walk to the cover spot
