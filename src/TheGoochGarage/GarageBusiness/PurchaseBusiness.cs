@@ -107,11 +107,12 @@ namespace TheGoochGarage.GarageBusiness
                         if (BusinessSeller == null)
                         {
                             BusinessSeller = World.CreatePed(PedHash.MexGang01GMY, new Vector3(-1287.771f, -793.2574f, 16.58925f), 129.5225f);
-                            // This waits frame by frame until the ped handle exists, so the setup
-                            // below never runs on null.
+                            // This retries the spawn frame by frame until the ped handle exists, so
+                            // the setup below never runs on null.
                             while (BusinessSeller == null)
                             {
                                 Script.Wait(0);
+                                BusinessSeller = World.CreatePed(PedHash.MexGang01GMY, new Vector3(-1287.771f, -793.2574f, 16.58925f), 129.5225f);
                             }
                             BusinessSeller.IsInvincible = true;
                             BusinessSeller.AlwaysKeepTask = true;
