@@ -8,5 +8,7 @@ namespace GTA
         public void CallFunction(string function, params object[] arguments) => State.ScaleformCalls.Add(function);
 
         public void Render2D() { }
+
+        public void Dispose() { }
     }
 }

@@ -98,7 +98,11 @@ namespace TheGoochGarage.GarageHeist
             {
                 // The instructional bar is rebuilt and drawn every frame while on the table, so
                 // its buttons follow the current selection and input device.
-                Scaleform TableButtons = new Scaleform("instructional_buttons");
+                if (InstructionalButtons == null)
+                {
+                    InstructionalButtons = new Scaleform("instructional_buttons");
+                }
+                Scaleform TableButtons = InstructionalButtons;
                 // Make sure everything is wiped clean
                 TableButtons.CallFunction("CLEAR_ALL");
 
@@ -264,6 +268,12 @@ namespace TheGoochGarage.GarageHeist
                 DeleteScaleform();
             }
 
+            if (InstructionalButtons != null)
+            {
+                InstructionalButtons.Dispose();
+                InstructionalButtons = null;
+            }
+
             if (HeistTable.TableRender != null)
             {
                 // The render target is disposed and cleared so a later call sees null and draws
@@ -317,6 +327,7 @@ namespace TheGoochGarage.GarageHeist
         public static int CurrentSelection = (int)ButtonIDs.TASK;
         public static int ScaleReturnValue = 0;
         public static int SelectCheckTimer = 0;
+        private static Scaleform InstructionalButtons;
 
         #region scaleSnappy
 
