@@ -438,7 +438,7 @@ namespace TheGoochGarage.GarageHeist.Missions
             Audios.DisablePedPainAudio(Yeti, true);
             // Fades the ped in by raising alpha 5 per frame. ResetOpacity afterwards restores
             // default rendering once the fade is done.
-            while (Yeti.Opacity < 256)
+            while (Yeti.Opacity < 255)
             {
                 Yeti.Opacity += 5;
                 Wait(0);
@@ -755,7 +755,7 @@ namespace TheGoochGarage.GarageHeist.Missions
             Peds.SetPedConfigFlag(Yeti, Peds.PedConfigFlags.NoCriticalHits, true);
             Peds.SetPedMinGroundTimeForStungun(Yeti, 0);
             Audios.DisablePedPainAudio(Yeti, true);
-            while (Yeti.Opacity < 256)
+            while (Yeti.Opacity < 255)
             {
                 Yeti.Opacity += 5;
                 Wait(0);
