@@ -348,6 +348,7 @@ namespace TheGoochGarage.GarageHeist.Missions
             while((Entity)DR1 == null)
             {
                 Wait(0);
+                DR1 = World.CreateVehicle((VehicleHash)1181339704, new Vector3(820.002f, -2229.63f, -50.75517f), -136.4708f);
             }
             // The vehicle is locked so the player cannot simply drive it away.
             DR1.LockStatus = VehicleLockStatus.Locked;
