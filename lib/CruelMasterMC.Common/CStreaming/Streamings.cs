@@ -44,10 +44,10 @@ namespace CruelMasterMC.Common.CStreaming
             => Function.Call<int>(Hash.START_PARTICLE_FX_LOOPED_ON_ENTITY_BONE, effectName, entity.Handle, offset.X, offset.Y, offset.Z,
                 rot.X, rot.Y, rot.Z, boneIndex, scale, xAxis, yAxis, zAxis);
 
-        /// <summary>Plays a one-shot effect on an entity; true while it could not be started, so callers retry each frame until it plays.</summary>
+        /// <summary>Plays a one-shot effect on an entity; true when it started.</summary>
         public static bool StartParticleFxNonLoopedOnEntity(string effectName, Entity entity, Vector3 offset, Vector3 rot, float scale,
             bool xAxis, bool yAxis, bool zAxis)
-            => !Function.Call<bool>(Hash.START_PARTICLE_FX_NON_LOOPED_ON_ENTITY, effectName, entity.Handle, offset.X, offset.Y, offset.Z,
+            => Function.Call<bool>(Hash.START_PARTICLE_FX_NON_LOOPED_ON_ENTITY, effectName, entity.Handle, offset.X, offset.Y, offset.Z,
                 rot.X, rot.Y, rot.Z, scale, xAxis, yAxis, zAxis);
 
         public static bool DoesParticleFxLoopedExist(int handle) => Function.Call<bool>(Hash.DOES_PARTICLE_FX_LOOPED_EXIST, handle);

@@ -166,8 +166,8 @@ namespace TheGoochGarage.GarageHeist.Missions
 
 					Streamings.UseParticleFxAsset("scr_xt_mugger");
 
-					// Retries on each frame while the call returns true.
-					while (Streamings.StartParticleFxNonLoopedOnEntity("scr_xt_mug_appear", Game.Player.Character, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), 1f, false, false, false))
+					// Retries on each frame while the call returns false.
+					while (!Streamings.StartParticleFxNonLoopedOnEntity("scr_xt_mug_appear", Game.Player.Character, new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), 1f, false, false, false))
 					{
 						Wait(0);
 					}
