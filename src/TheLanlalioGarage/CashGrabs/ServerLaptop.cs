@@ -95,11 +95,12 @@ namespace TheGoochGarage.CashGrabs
                     new Vector3(0, 0, pos.H),
                     false);
 
-            // Prop creation can return before the entity exists, so this waits a frame at a time.
+            // Prop creation can fail, so it is tried again a frame at a time.
             // Every later call here dereferences Server.
             while (Server == null)
             {
                 Script.Wait(0);
+                Server = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_mainframe_01a"), new Vector3(pos.X, pos.Y, pos.Z), new Vector3(0, 0, pos.H), false);
             }
 
             Server.AddBlip();
@@ -247,6 +248,7 @@ namespace TheGoochGarage.CashGrabs
                                 {
                                     DrawSubPC();
                                     Script.Wait(0);
+                                    USB = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("hei_prop_hst_usb_drive"), Game.Player.Character.Position, false);
                                 }
 
                                 // The drive is frozen and has no collision so that only the scene
