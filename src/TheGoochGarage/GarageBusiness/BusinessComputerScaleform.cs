@@ -18,6 +18,7 @@ namespace TheGoochGarage.GarageBusiness
         public static int CurrentSelection = 0;
         public static int ScaleReturnValue = 0;
         public static int SelectCheckTimer = 0;
+        private static Scaleform InstructionalButtons;
 
         public enum SetVehicleState
         {
@@ -77,6 +78,12 @@ namespace TheGoochGarage.GarageBusiness
             {
                 DeleteScaleform();
             }
+
+            if (InstructionalButtons != null)
+            {
+                InstructionalButtons.Dispose();
+                InstructionalButtons = null;
+            }
         }
 
         public static void ScaleformRequester()
@@ -100,7 +107,11 @@ namespace TheGoochGarage.GarageBusiness
                     if (BusinessComputer.OnComputer)
                     {
                         // Hints are built and drawn every frame only while the computer is in use.
-                        Scaleform scaleform = new Scaleform("instructional_buttons");
+                        if (InstructionalButtons == null)
+                        {
+                            InstructionalButtons = new Scaleform("instructional_buttons");
+                        }
+                        Scaleform scaleform = InstructionalButtons;
 
                         scaleform.CallFunction("CLEAR_ALL");
                         scaleform.CallFunction("TOGGLE_MOUSE_BUTTONS", 0);
