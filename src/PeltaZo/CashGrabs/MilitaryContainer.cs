@@ -45,6 +45,7 @@ namespace TheGoochGarage.CashGrabs
             while (MilCrate == null) 
             {
                 Script.Wait(0);
+                MilCrate = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(CrateModel), new Vector3(pos.X, pos.Y, pos.Z), new Vector3(0, 0, pos.H), false);
             }
             MilCrate.IsPositionFrozen = true;
 
@@ -151,6 +152,7 @@ namespace TheGoochGarage.CashGrabs
                             while (Keycard == null)
                             {
                                 Script.Wait(0);
+                                Keycard = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_swipe_card_01a"), MilCrate.Position, false);
                             }
                             // Attached to the right-hand prop bone with a 90 degree X rotation so
                             // the card sits in the palm.
@@ -185,6 +187,7 @@ namespace TheGoochGarage.CashGrabs
                             while (MilCrateColl == null)
                             {
                                 Script.Wait(0);
+                                MilCrateColl = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(CrateModelOpen), new Vector3(Pos.X, Pos.Y, Pos.Z), new Vector3(0, 0, Pos.H), false);
                             }
                             MilCrateColl.IsPositionFrozen = true;
                             // This model is only for collision; the visible open container is the

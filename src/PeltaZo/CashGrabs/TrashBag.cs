@@ -40,7 +40,7 @@ namespace TheGoochGarage.CashGrabs
             {
 
                 Script.Wait(0);
-
+                Trash = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("hei_prop_heist_binbag"), new Vector3(pos.X, pos.Y, pos.Z), new Vector3(0f, 0f, pos.H), false);
             }
 
             // Frozen so the bag stays put until it is carried; the drop path unfreezes it.

@@ -203,6 +203,7 @@ namespace TheGoochGarage.CashGrabs
                             while (BlowTorch == null)
                             {
                                 Script.Wait(0);
+                                BlowTorch = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(BlowTorchM), Game.Player.Character.Position, false);
                             }
                             BlowTorch.IsPositionFrozen = true;
                             BlowTorch.IsCollisionEnabled = false;
@@ -294,6 +295,7 @@ namespace TheGoochGarage.CashGrabs
                             while (Door == null)
                             {
                                 Script.Wait(0);
+                                Door = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(DO_Type), new Vector3(DoorPos.X, DoorPos.Y, DoorPos.Z), new Vector3(0.0f, 0.0f, DoorPos.H), false);
                             }
                             Door.IsPositionFrozen = true;
 

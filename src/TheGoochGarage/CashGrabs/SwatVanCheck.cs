@@ -39,6 +39,7 @@ namespace TheGoochGarage.CashGrabs
             while (SwatVan == null)
             {
                 Script.Wait(0);
+                SwatVan = World.CreateVehicle(VehicleHash.Brickade2, new Vector3(pos.X, pos.Y, pos.Z), pos.H);
             }
             // The siren is switched on but muted, so the lights flash with no sound.
             SwatVan.IsSirenActive = true;
@@ -52,6 +53,7 @@ namespace TheGoochGarage.CashGrabs
             while (VanGate == null)
             {
                 Script.Wait(0);
+                VanGate = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_cagedoor_01a"), SwatVan.Position, false);
             }
 
             VanGate.AttachTo(SwatVan, Vector3.Zero, Vector3.Zero);

@@ -381,7 +381,10 @@ namespace TheGoochGarage.GarageBusiness
                                 // Same pattern as above: the loop waits, then the braced block
                                 // attaches the hat once it exists.
                                 while (GoochHardHat == null)
+                                {
                                     GTA.Script.Wait(0);
+                                    GoochHardHat = World.CreateProp(RequestModel("ch_prop_drills_hat03x"), Gooch.Position, false, false);
+                                }
                                 {
                                     // The offset and rotation place the hat on the head IK bone.
                                     GoochHardHat.AttachTo(Gooch.Bones[Bone.IK_Head], new Vector3(0.16f, -0.015f, 0f), new Vector3(0f, -90f, 165f));
@@ -397,7 +400,10 @@ namespace TheGoochGarage.GarageBusiness
                                         // when the player leaves or on CleanUp.
                                         GoochAnimProp = World.CreateProp(RequestModel("prop_npc_phone"), Gooch.Position, false, false);
                                         while (GoochAnimProp == null)
+                                        {
                                             GTA.Script.Wait(0);
+                                            GoochAnimProp = World.CreateProp(RequestModel("prop_npc_phone"), Gooch.Position, false, false);
+                                        }
                                         {
                                             GoochAnimProp.AttachTo(Gooch.Bones[Bone.PH_R_Hand], new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
                                         }

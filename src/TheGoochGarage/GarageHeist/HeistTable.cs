@@ -64,7 +64,7 @@ namespace TheGoochGarage.GarageHeist
                     // Created once per visit; TableRT is nulled on leaving, so re-entering the
                     // interior builds a new prop and blip.
                     TableRT = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(1553525713), new Vector3(1190.231f, -3259.771f, -49.18446f), new Vector3(-90.0000f, 179.4697f, 0.0000f), false);
-                    while (TableRT == null) { Script.Wait(0); }
+                    while (TableRT == null) { Script.Wait(0); TableRT = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(1553525713), new Vector3(1190.231f, -3259.771f, -49.18446f), new Vector3(-90.0000f, 179.4697f, 0.0000f), false); }
                     TableRT.IsPositionFrozen = true;
                     TableRT.AddBlip();
                     // Spins until the blip exists; the sprite, color and name below would fail on

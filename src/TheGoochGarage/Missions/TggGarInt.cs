@@ -125,6 +125,7 @@ namespace TheGoochGarage.Missions
                     while (missionVehicle == null)
                     {
                         Wait(0);
+                        missionVehicle = CreateVehicle(VehicleHash.Pounder2, new Vector3(499.6366f, -1517.467f, 28.38943f), 47.38148f);
                     }
                     missionVehicle.AddBlip();
                     while (missionVehicle.AttachedBlip == null)

@@ -44,6 +44,7 @@ namespace TheGoochGarage.CashGrabs
             while (WashMach == null)
             {
                 Script.Wait(0);
+                WashMach = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_prtmachine_dryer_op"), new Vector3(Pos.X, Pos.Y, Pos.Z), new Vector3(0f, 0f, Pos.H), false);
             }
             // The machine is frozen and not climbable because the scenes animate it in place.
             // Being pushed would misalign the clips.
@@ -64,6 +65,7 @@ namespace TheGoochGarage.CashGrabs
             while (WashMachDryerMoney == null)
             {
                 Script.Wait(0);
+                WashMachDryerMoney = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_money_dry_01a"), new Vector3(Pos.X, Pos.Y, Pos.Z), new Vector3(0f, 0f, Pos.H), false);
             }
             // The money prop sits inside the drum, 0.2 m toward the front and 0.7 m up. It stays
             // attached to and frozen with the machine until the grab finishes.
@@ -137,6 +139,7 @@ namespace TheGoochGarage.CashGrabs
                                     while (Bag == null)
                                     {
                                         Script.Wait(0);
+                                        Bag = World.CreateProp(GTA5DEBUG.RequestModel("ch_p_m_bag_var02_arm_s"), Game.Player.Character.Position, false, false);
                                     }
                                     // The bag is created hidden at the player's feet. It is made
                                     // visible only after its scene animation is assigned below, so
@@ -148,6 +151,7 @@ namespace TheGoochGarage.CashGrabs
                                     while (LooseMoney == null)
                                     {
                                         Script.Wait(0);
+                                        LooseMoney = World.CreateProp(GTA5DEBUG.RequestModel("m23_2_prop_m32_money_loose_01a"), Game.Player.Character.Position, false, false);
                                     }
                                     LooseMoney.IsVisible = true;
                                     LooseMoney.IsCollisionEnabled = false;
@@ -356,6 +360,7 @@ namespace TheGoochGarage.CashGrabs
                             while (WashMach == null)
                             {
                                 Script.Wait(0);
+                                WashMach = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_dryer_op_01a"), new Vector3(Pos.X, Pos.Y, Pos.Z), new Vector3(0f, 0f, Pos.H), false);
                             }
                             WashMach.IsPositionFrozen = true;
                             Entities.SetCanClimbOnEntity(WashMach, false);

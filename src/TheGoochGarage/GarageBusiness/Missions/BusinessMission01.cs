@@ -497,6 +497,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             while (missionVehicle == null)
             {
                 Wait(0);
+                missionVehicle = World.CreateVehicle(VehicleData.vehicleHash, new Vector3(226.4846f, 681.0251f, 188.072f), 96.68647f);
             }
             // CanBeBrokenInto makes the player break in rather than open the door freely.
             missionVehicle.LockStatus = VehicleLockStatus.CanBeBrokenInto;
@@ -957,6 +958,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
                             while (Dumpster == null)
                             {
                                 Wait(0);
+                                Dumpster = World.CreatePropNoOffset(CDEBUG.GTA5DEBUG.RequestModel(666561306), new Vector3(-39.72704f, -358.9903f, 41.28232f), new Vector3(0, 0, 163.4217f), false);
                             }
                             Dumpster.IsPositionFrozen = true;
                             Audios.TRIGGER_MUSIC_EVENT("CH_SUSPENSE");

@@ -939,6 +939,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 					while (Safe == null)
 					{
 						Wait(0);
+						Safe = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_arcade_safe_body"), new Vector3(-10.49186f, -592.5755f, 79.17143f), new Vector3(0f, 0f, -18.76168f), false);
 					}
 					Safe.IsPositionFrozen = true;
 					Entities.SetCanClimbOnEntity(Safe, false);
@@ -947,6 +948,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 					while (SafeDoor == null)
 					{
 						Wait(0);
+						SafeDoor = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_arcade_safe_door"), new Vector3(-10.4984f, -592.5947f, 79.187f), new Vector3(0f, 0f, -18.76168f), false);
 					}
 					SafeDoor.IsPositionFrozen = true;
 					Entities.SetCanClimbOnEntity(SafeDoor, false);
@@ -957,6 +959,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 					while (ExMil == null)
 					{
 						Wait(0);
+						ExMil = World.CreatePed((PedHash)1490458366, new Vector3(-36.76191f, -583.9949f, 77.83034f), 230.2257f);
 					}
 					ExMil.AlwaysKeepTask = true;
 					// This blocks his reactions to events, so while asleep he only wakes through
@@ -982,6 +985,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 					while (Safe == null)
 					{
 						Wait(0);
+						Safe = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_arcade_safe_body"), new Vector3(-1470.798f, -530.697f, 73.18486f), new Vector3(0f, 0f, 125.2326f), false);
 					}
 					Safe.IsPositionFrozen = true;
 					Entities.SetCanClimbOnEntity(Safe, false);
@@ -990,6 +994,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 					while (SafeDoor == null)
 					{
 						Wait(0);
+						SafeDoor = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_arcade_safe_door"), new Vector3(-1470.781f, -530.6853f, 73.2045f), new Vector3(0f, 0f, 125.2326f), false);
 					}
 					SafeDoor.IsPositionFrozen = true;
 					Entities.SetCanClimbOnEntity(SafeDoor, false);
@@ -998,6 +1003,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 					while (ExMil == null)
 					{
 						Wait(0);
+						ExMil = World.CreatePed((PedHash)1490458366, new Vector3(-1454.2f, -552.4996f, 71.84378f), 20.39397f);
 					}
 					ExMil.AlwaysKeepTask = true;
 					ExMil.BlockPermanentEvents = true;
@@ -1016,6 +1022,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 					while (Safe == null)
 					{
 						Wait(0);
+						Safe = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_arcade_safe_body"), new Vector3(-765.5754f, 336.1315f, 195.8271f), new Vector3(0f, 0f, -0.3226345f), false);
 					}
 					Safe.IsPositionFrozen = true;
 					Entities.SetCanClimbOnEntity(Safe, false);
@@ -1024,6 +1031,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 					while (SafeDoor == null)
 					{
 						Wait(0);
+						SafeDoor = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_arcade_safe_door"), new Vector3(-765.5755f, 336.1112f, 195.8454f), new Vector3(0f, 0f, -0.3226345f), false);
 					}
 					SafeDoor.IsPositionFrozen = true;
 					Entities.SetCanClimbOnEntity(SafeDoor, false);
@@ -1032,6 +1040,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 					while (ExMil == null)
 					{
 						Wait(0);
+						ExMil = World.CreatePed((PedHash)1490458366, new Vector3(-764.9857f, 322.2102f, 198.4862f), 194.6402f);
 					}
 					ExMil.AlwaysKeepTask = true;
 					ExMil.BlockPermanentEvents = true;
@@ -1139,6 +1148,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 			while (SafeCombo == null)
 			{
 				Wait(0);
+				SafeCombo = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(-832966178), new Vector3(-771.5873f, 336.5671f, 196.1807f), new Vector3(0f, 0f, -89.44202f), false);
 			}
 			SafeCombo.IsPositionFrozen = true;
 			SafeCombo.IsCollisionEnabled = false;
@@ -1256,12 +1266,14 @@ namespace TheGoochGarage.GarageBusiness.Missions
 			while (Keycard == null)
 			{
 				Wait(0);
+				Keycard = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_swipe_card_01a"), Safe.Position, false);
 			}
 			Keycard.AttachTo(Safe, new Vector3(-0.24f, 0.11f, 0.02f), Vector3.Zero);
 			KeycardPU = World.CreatePickup(PickupType.CustomScript, Keycard.Position, Keycard.Rotation, GTA5DEBUG.RequestModel("m23_1_prop_m31_swipe_card_01a"));
 			while(KeycardPU == null)
 			{
 				Wait(0);
+				KeycardPU = World.CreatePickup(PickupType.CustomScript, Keycard.Position, Keycard.Rotation, GTA5DEBUG.RequestModel("m23_1_prop_m31_swipe_card_01a"));
 			}
 			Keycard.Delete();
 			Keycard = null;
@@ -1550,6 +1562,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
                 while (missionVehicle == null)
                 {
                     Wait(0);
+                    missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, spawnpos, Containers[CorrectContainer].MilCrate.Heading + 180f);
                 }
                 missionVehicle.LockStatus = VehicleLockStatus.Locked;
                 missionVehicle.AddBlip();

@@ -135,21 +135,21 @@ namespace TheGoochGarage.GarageBusiness.Missions
             {
                 case 0:
                     GarbageWorker = World.CreatePed(PedHash.GarbageSMY, new Vector3(-360.1977f, -117.0076f, 37.67988f), 129.7813f);
-                    while (GarbageWorker == null) Wait(0);
+                    while (GarbageWorker == null) { Wait(0); GarbageWorker = World.CreatePed(PedHash.GarbageSMY, new Vector3(-360.1977f, -117.0076f, 37.67988f), 129.7813f); }
                     TrashTruck = World.CreateVehicle(VehicleHash.Trash2, new Vector3(-358.3602f, -114.3135f, 37.41346f), 71.1692f);
-                    while (TrashTruck == null) Wait(0);
+                    while (TrashTruck == null) { Wait(0); TrashTruck = World.CreateVehicle(VehicleHash.Trash2, new Vector3(-358.3602f, -114.3135f, 37.41346f), 71.1692f); }
                     break;
                 case 1:
                     GarbageWorker = World.CreatePed(PedHash.GarbageSMY, new Vector3(711.7314f, -1075.948f, 21.32202f), 59.56523f);
-                    while (GarbageWorker == null) Wait(0);
+                    while (GarbageWorker == null) { Wait(0); GarbageWorker = World.CreatePed(PedHash.GarbageSMY, new Vector3(711.7314f, -1075.948f, 21.32202f), 59.56523f); }
                     TrashTruck = World.CreateVehicle(VehicleHash.Trash2, new Vector3(715.4188f, -1077.346f, 21.00191f), 4.249243f);
-                    while (TrashTruck == null) Wait(0);
+                    while (TrashTruck == null) { Wait(0); TrashTruck = World.CreateVehicle(VehicleHash.Trash2, new Vector3(715.4188f, -1077.346f, 21.00191f), 4.249243f); }
                     break;
                 case 2:
                     GarbageWorker = World.CreatePed(PedHash.GarbageSMY, new Vector3(-1129.218f, -1986.661f, 12.1594f), 117.3517f);
-                    while (GarbageWorker == null) Wait(0);
+                    while (GarbageWorker == null) { Wait(0); GarbageWorker = World.CreatePed(PedHash.GarbageSMY, new Vector3(-1129.218f, -1986.661f, 12.1594f), 117.3517f); }
                     TrashTruck = World.CreateVehicle(VehicleHash.Trash2, new Vector3(-1125.99f, -1985.922f, 11.88169f), -177.4748f);
-                    while (TrashTruck == null) Wait(0);
+                    while (TrashTruck == null) { Wait(0); TrashTruck = World.CreateVehicle(VehicleHash.Trash2, new Vector3(-1125.99f, -1985.922f, 11.88169f), -177.4748f); }
                     break;
             }
 
@@ -921,60 +921,60 @@ namespace TheGoochGarage.GarageBusiness.Missions
                 case 0:
                     Miscs.ClearArea(new Vector3(-1529.018f, 90.92259f, 56.6316f), 25.0f, false, false, false, false);
                     missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1532.431f, 82.50322f, 55.07718f), -41.33888f);
-                    while (missionVehicle == null) Wait(0);
+                    while (missionVehicle == null) { Wait(0); missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1532.431f, 82.50322f, 55.07718f), -41.33888f); }
                     missionVehicle.LockStatus = VehicleLockStatus.CanBeBrokenInto;
                     RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1535.925f, 97.77282f, 55.77566f), 231.7869f);
-                    while (RichMan == null) Wait(0);
+                    while (RichMan == null) { Wait(0); RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1535.925f, 97.77282f, 55.77566f), 231.7869f); }
                     AddTrashBagToList(new Vector4(-1521.21f, 80.06435f, 56.42643f, 151.9084f));
                     AddTrashBagToList(new Vector4(-1520.39f, 80.24762f, 56.75648f, 317.9106f));
                     break;
                 case 1:
                     Miscs.ClearArea(new Vector3(-1471.788f, 40.3053f, 54.0247f), 25.0f, false, false, false, false);
                     missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1490.464f, 20.79765f, 53.04724f), 359.6859f);
-                    while (missionVehicle == null) Wait(0);
+                    while (missionVehicle == null) { Wait(0); missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1490.464f, 20.79765f, 53.04724f), 359.6859f); }
                     missionVehicle.LockStatus = VehicleLockStatus.CanBeBrokenInto;
                     RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1487.639f, 31.09619f, 53.68535f), 73.87774f);
-                    while (RichMan == null) Wait(0);
+                    while (RichMan == null) { Wait(0); RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1487.639f, 31.09619f, 53.68535f), 73.87774f); }
                     AddTrashBagToList(new Vector4(-1484.713f, 40.8824f, 54.28887f, 293.0516f));
                     AddTrashBagToList(new Vector4(-1482.997f, 42.24696f, 54.15918f, 29.35151f));
                     break;
                 case 2:
                     Miscs.ClearArea(new Vector3(-1754.896f, 366.3553f, 89.62091f), 25.0f, false, false, false, false);
                     missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1749.389f, 366.2857f, 89.03826f), 114.444f);
-                    while (missionVehicle == null) Wait(0);
+                    while (missionVehicle == null) { Wait(0); missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1749.389f, 366.2857f, 89.03826f), 114.444f); }
                     missionVehicle.LockStatus = VehicleLockStatus.CanBeBrokenInto;
                     RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1748.439f, 370.0555f, 88.72529f), 197.2866f);
-                    while (RichMan == null) Wait(0);
+                    while (RichMan == null) { Wait(0); RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1748.439f, 370.0555f, 88.72529f), 197.2866f); }
                     AddTrashBagToList(new Vector4(-1761.575f, 371.5348f, 88.73894f, 120.9899f));
                     AddTrashBagToList(new Vector4(-1760.558f, 370.3784f, 88.85153f, 257.3227f));
                     break;
                 case 3:
                     Miscs.ClearArea(new Vector3(-1994.103f, 294.6248f, 91.76476f), 25.0f, false, false, false, false);
                     missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1996.873f, 294.8775f, 91.08767f), 285.8206f);
-                    while (missionVehicle == null) Wait(0);
+                    while (missionVehicle == null) { Wait(0); missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1996.873f, 294.8775f, 91.08767f), 285.8206f); }
                     missionVehicle.LockStatus = VehicleLockStatus.CanBeBrokenInto;
                     RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1998.081f, 290.1264f, 90.76479f), 267.4133f);
-                    while (RichMan == null) Wait(0);
+                    while (RichMan == null) { Wait(0); RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1998.081f, 290.1264f, 90.76479f), 267.4133f); }
                     AddTrashBagToList(new Vector4(-2012.663f, 296.4856f, 91.75989f, 302.2354f));
                     AddTrashBagToList(new Vector4(-2010.365f, 294.6356f, 91.75987f, 164.8456f));
                     break;
                 case 4:
                     Miscs.ClearArea(new Vector3(-1496.318f, 419.7194f, 111.1078f), 25.0f, false, false, false, false);
                     missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1493.739f, 414.3758f, 110.4647f), 224.663f);
-                    while (missionVehicle == null) Wait(0);
+                    while (missionVehicle == null) { Wait(0); missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1493.739f, 414.3758f, 110.4647f), 224.663f); }
                     missionVehicle.LockStatus = VehicleLockStatus.CanBeBrokenInto;
                     RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1503.283f, 431.5791f, 110.102f), 97.95307f);
-                    while (RichMan == null) Wait(0);
+                    while (RichMan == null) { Wait(0); RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1503.283f, 431.5791f, 110.102f), 97.95307f); }
                     AddTrashBagToList(new Vector4(-1506.04f, 422.1044f, 111.104f, 84.35026f));
                     AddTrashBagToList(new Vector4(-1506.213f, 423.4339f, 111.1043f, 17.60676f));
                     break;
                 case 5:
                     Miscs.ClearArea(new Vector3(-1095.582f, 595.3865f, 103.0646f), 25.0f, false, false, false, false);
                     missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1094.886f, 600.0154f, 102.3907f), 209.7752f);
-                    while (missionVehicle == null) Wait(0);
+                    while (missionVehicle == null) { Wait(0); missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(-1094.886f, 600.0154f, 102.3907f), 209.7752f); }
                     missionVehicle.LockStatus = VehicleLockStatus.CanBeBrokenInto;
                     RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1098.953f, 595.7186f, 102.1462f), 274.1495f);
-                    while (RichMan == null) Wait(0);
+                    while (RichMan == null) { Wait(0); RichMan = World.CreatePed((PedHash)1006915658, new Vector3(-1098.953f, 595.7186f, 102.1462f), 274.1495f); }
                     AddTrashBagToList(new Vector4(-1093.235f, 603.2938f, 103.0646f, 261.7904f));
                     AddTrashBagToList(new Vector4(-1091.984f, 603.5425f, 103.0646f, 191.8898f));
                     break;

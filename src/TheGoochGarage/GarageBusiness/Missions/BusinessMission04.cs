@@ -150,6 +150,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             while (Cont == null)
             {
                 Wait(0);
+                Cont = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(84600494), new Vector3(822.8815f, -2920.985f, 4.880117f), new Vector3(0f, 0f, 2.206492f), false);
             }
             Cont.IsPositionFrozen = true;
 
@@ -157,6 +158,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             while (ContLock == null)
             {
                 Wait(0);
+                ContLock = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_chainlock_01a"), new Vector3(822.8815f, -2920.985f, 4.880117f), new Vector3(0f, 0f, 2.206492f), false);
             }
             ContLock.AttachTo(Cont, new Vector3(0f, -3.45f, 1.24f), new Vector3(0f, 0f, 0f));
             ContLock.IsPositionFrozen = true;
@@ -168,6 +170,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             while (missionVehicle == null)
             {
                 Wait(0);
+                missionVehicle = World.CreateVehicle(VehicleData.vehicleHash, new Vector3(822.8815f, -2920.985f, 4.880117f), Cont.Heading + 180f);
             }
             missionVehicle.LockStatus = VehicleLockStatus.Locked;
             missionVehicle.AddBlip();
@@ -229,6 +232,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             while (Cont2 == null)
             {
                 Wait(0);
+                Cont2 = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_container_01c"), new Vector3(822.8815f, -2920.985f, 4.880117f), new Vector3(0f, 0f, 2.206492f), false);
             }
             Cont2.IsPositionFrozen = true;
             Cont2.IsVisible = false;
@@ -282,6 +286,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             while (Cutter == null)
             {
                 Wait(0);
+                Cutter = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_bolt_cutter_01a"), Cont.Position, false);
             }
             Cutter.IsPositionFrozen = true;
             Cutter.IsCollisionEnabled = false;

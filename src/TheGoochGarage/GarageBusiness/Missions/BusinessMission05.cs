@@ -803,6 +803,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             while (missionVehicle == null)
             {
                 Wait(0);
+                missionVehicle = World.CreateVehicle((Model)VehicleData.vehicleHash, new Vector3(1222.927f, -2286.178f, -49.41504f), 0.4902666f);
             }
             missionVehicle.LockStatus = VehicleLockStatus.Locked;
             missionVehicle.AddBlip();

@@ -124,6 +124,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             while (KosSub == null)
             {
                 Wait(0);
+                KosSub = World.CreateVehicle((Model)1336872304, new Vector3(2811.179f, -1783.252f, -1.0473173f), 75.99918f);
             }
             KosSub.IsInvincible = true;
             KosSub.Mods.InstallModKit();
@@ -1158,6 +1159,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             while (missionVehicle == null)
             {
                 Wait(0);
+                missionVehicle = World.CreateVehicle(VehicleData.vehicleHash, new Vector3(1007.38f, -2199.464f, -49.41611f), 270.1861f);
             }
             missionVehicle.LockStatus = VehicleLockStatus.Locked;
             missionVehicle.AddBlip();

@@ -361,12 +361,14 @@ namespace TheGoochGarage.GarageBusiness.Missions {
 					BargeCol1 = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_barge_col_01"), BargeArea.Scenery[0].Position, BargeArea.Scenery[0].Rotation, false);
 					while (BargeCol1 == null) {
 						Wait(0);
+						BargeCol1 = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_barge_col_01"), BargeArea.Scenery[0].Position, BargeArea.Scenery[0].Rotation, false);
 					}
 					BargeCol1.IsPositionFrozen = true;
 
 					BargeCol2 = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_barge_col_02"), BargeArea.Scenery[0].Position, BargeArea.Scenery[0].Rotation, false);
 					while (BargeCol2 == null) {
 						Wait(0);
+						BargeCol2 = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_1_prop_m31_barge_col_02"), BargeArea.Scenery[0].Position, BargeArea.Scenery[0].Rotation, false);
 					}
 					BargeCol2.IsPositionFrozen = true;
 
@@ -384,6 +386,7 @@ namespace TheGoochGarage.GarageBusiness.Missions {
 
 					while (missionVehicle == null) {
 						Wait(0);
+						missionVehicle = World.CreateVehicle(VehicleData.vehicleHash, new Vector3(-579.2753f, 6447.563f, 3.018184f), 213.902f);
 					}
 					// The car stays locked until the player reaches the barge. Case 2 then changes
 					// it to CanBeBrokenInto.

@@ -572,6 +572,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             while (missionVehicle == null)
             {
                 Wait(0);
+                missionVehicle = World.CreateVehicle(VehicleData.vehicleHash, AvengerOutpost.Vehs[0].Position, AvengerOutpost.Vehs[0].Heading + 180f);
             }
 
             missionVehicle.LockStatus = VehicleLockStatus.Locked;

@@ -220,7 +220,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             // Blocker prop that closes the wall gap until the bomb goes off.
             // PlantBombOnWallCutscene deletes it once the destroyed-wall scene exists.
             WallBlock = World.CreatePropNoOffset(RequestModel("ch_chint03_wall_blocker"), new Vector3(2703.596f, -374.3083f, -53.77765f), new Vector3(0f, 0f, -90f), false);
-            while (WallBlock == null) Wait(0);
+            while (WallBlock == null) { Wait(0); WallBlock = World.CreatePropNoOffset(RequestModel("ch_chint03_wall_blocker"), new Vector3(2703.596f, -374.3083f, -53.77765f), new Vector3(0f, 0f, -90f), false); }
             WallBlock.IsPositionFrozen = true;
             Interiors.RetainEntityInInterior(WallBlock, ArcadePlanIntID);
             List<Prop> Scen = AbandonedArcade.Scenery;
@@ -309,7 +309,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
                 }
             }
             missionVehicle = World.CreateVehicle(VehicleData.vehicleHash, new Vector3(2689.033f, -395.0575f, -55.8837f), 180.0395f);
-            while (missionVehicle == null) Wait(0);
+            while (missionVehicle == null) { Wait(0); missionVehicle = World.CreateVehicle(VehicleData.vehicleHash, new Vector3(2689.033f, -395.0575f, -55.8837f), 180.0395f); }
             // Locked until the wall is breached. PlantBombOnWallCutscene then sets it to
             // CanBeBrokenInto.
             missionVehicle.LockStatus = VehicleLockStatus.Locked;
@@ -532,11 +532,11 @@ namespace TheGoochGarage.GarageBusiness.Missions
             // The bag and the bomb are frozen and have no collision, so the sync-scene animation
             // moves them without physics pushing back.
             BombBag = World.CreatePropNoOffset(RequestModel("ch_p_m_bag_var03_arm_s"), new Vector3(2696.658f, -376.0616f, -54.95119f), false);
-            while (BombBag == null) Wait(0);
+            while (BombBag == null) { Wait(0); BombBag = World.CreatePropNoOffset(RequestModel("ch_p_m_bag_var03_arm_s"), new Vector3(2696.658f, -376.0616f, -54.95119f), false); }
             BombBag.IsPositionFrozen = true;
             BombBag.IsCollisionEnabled = false;
             Bomb = World.CreatePropNoOffset(RequestModel("h4_prop_h4_ld_bomb_02a"), new Vector3(2696.658f, -376.0616f, -54.95119f), false);
-            while (Bomb == null) Wait(0);
+            while (Bomb == null) { Wait(0); Bomb = World.CreatePropNoOffset(RequestModel("h4_prop_h4_ld_bomb_02a"), new Vector3(2696.658f, -376.0616f, -54.95119f), false); }
             Bomb.IsPositionFrozen = true;
             Bomb.IsCollisionEnabled = false;
             // The bomb stays hidden at first and is shown at phase 0.18, when the animation brings

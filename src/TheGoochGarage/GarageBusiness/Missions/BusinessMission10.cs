@@ -202,7 +202,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 
             missionVehicle = World.CreateVehicle(VehicleData.vehicleHash, new GTA.Math.Vector3(225.3549f, -983.5006f, -99.67297f), 182.3648f);
 
-            while (missionVehicle == null) { Wait(0); }
+            while (missionVehicle == null) { Wait(0); missionVehicle = World.CreateVehicle(VehicleData.vehicleHash, new GTA.Math.Vector3(225.3549f, -983.5006f, -99.67297f), 182.3648f); }
 
             // CanBeBrokenInto lets the player get in without the car being openly unlocked.
             missionVehicle.LockStatus = VehicleLockStatus.CanBeBrokenInto;
@@ -435,7 +435,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 
                             // These null waits end at once, since the create call has already
                             // returned. The frozen position keeps the panel fixed to the wall.
-                            while (HackPanel == null) { Wait(0); }
+                            while (HackPanel == null) { Wait(0); HackPanel = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(-1388847408), new Vector3(-790.2837f, 308.6225f, 86.13261f), new Vector3(0, 0, -0.4848448f), false); }
 
                             HackPanel.IsPositionFrozen = true;
 
@@ -496,7 +496,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
 
                                 HackPhone = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("prop_amb_phone"), Game.Player.Character.Position, false);
 
-                                while (HackPhone == null) { Wait(0); }
+                                while (HackPhone == null) { Wait(0); HackPhone = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("prop_amb_phone"), Game.Player.Character.Position, false); }
 
                                 HackPhone.IsPositionFrozen = true;
                                 HackPhone.IsCollisionEnabled = false;

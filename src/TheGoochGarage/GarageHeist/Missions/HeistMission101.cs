@@ -281,6 +281,7 @@ namespace TheGoochGarage.GarageHeist.Missions
             while (missionVehicle == null)
             {
                 Wait(0);
+                missionVehicle = World.CreateVehicle(VehicleHash.SuperD, new Vector3(42.74015f, -583.4387f, 30.17111f), -18.08571f);
             }
 
             missionVehicle.Mods.InstallModKit();
@@ -385,6 +386,7 @@ namespace TheGoochGarage.GarageHeist.Missions
             while (Yeti == null)
             {
                 Wait(0);
+                Yeti = World.CreatePed(new Model(-1931041674), new Vector3(-0.6054607f, -616.2764f, 34.72415f), 339.3898f);
             }
 
             // The ped spawns invisible and is configured while hidden. The loop further down then
@@ -710,6 +712,7 @@ namespace TheGoochGarage.GarageHeist.Missions
             while (Yeti == null)
             {
                 Wait(0);
+                Yeti = World.CreatePed(new Model(-1931041674), new Vector3(529.5909f, -2637.233f, -49.99987f), 91.73695f);
             }
 
             Yeti.Opacity = 0;
@@ -1504,6 +1507,7 @@ namespace TheGoochGarage.GarageHeist.Missions
                     while (RappEquip == null)
                     {
                         Wait(0);
+                        RappEquip = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(-1820604184), new Vector3(527.6948f, -2609.246f, -48.91863f), new Vector3(0f, 0f, -50.44145f), false);
                     }
                     RappEquip.IsPositionFrozen = true;
                     // The alarm starts 5 to 7 seconds after the player enters, and the voice line
@@ -1708,6 +1712,7 @@ namespace TheGoochGarage.GarageHeist.Missions
                             while (RappEquipPickup == null)
                             {
                                 Wait(0);
+                                RappEquipPickup = World.CreatePickup((PickupType)738282662, RappEquip.Position, RappEquip.Rotation, GTA5DEBUG.RequestModel(-1820604184), 0);
                             }
                             if (RappEquip != null)
                             {

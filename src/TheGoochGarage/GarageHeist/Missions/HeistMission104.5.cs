@@ -237,12 +237,13 @@ namespace TheGoochGarage.GarageHeist.Missions
 
 				case 1:
 					// World.CreateVehicle can return null if the model fails to load. This loop
-					// waits on the same reference, and nothing reassigns it.
+					// creates it again each frame until the van exists.
 					PostOpVan = World.CreateVehicle(VehicleHash.Brickade2, new Vector3(-1278.459f, -820.9713f, 16.00353f), -144.8606f);
 
 					while (PostOpVan == null)
 					{
 						Wait(0);
+						PostOpVan = World.CreateVehicle(VehicleHash.Brickade2, new Vector3(-1278.459f, -820.9713f, 16.00353f), -144.8606f);
 					}
 
 					// The van stays locked until the player presses Enter in case 2. This stops
@@ -265,6 +266,7 @@ namespace TheGoochGarage.GarageHeist.Missions
 					while (Vivian == null)
 					{
 						Wait(0);
+						Vivian = World.CreatePed(PedHash.FreemodeMale01, new Vector3(-1276.193f, -820.6177f, 16.10154f), 33.02872f);
 					}
 
 
@@ -284,6 +286,7 @@ namespace TheGoochGarage.GarageHeist.Missions
 					while (Crate == null)
 					{
 						Wait(0);
+						Crate = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("xm3_prop_xm3_crate_01a"), new Vector3(-1276.973f, -823.9534f, 16.09917f), new Vector3(0f, 0f, 27.28604f), false);
 					}
 
 					Crate.IsPositionFrozen = true;
@@ -1075,6 +1078,7 @@ namespace TheGoochGarage.GarageHeist.Missions
 								while (accessCard == null)
 								{
 									Wait(0);
+									accessCard = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_accesscard_01a"), new Vector3(822.4515f, -2202.387f, -50.74113f), new Vector3(0f, 0f, 16.532f), false);
 								}
 
 								accessCard.AttachTo(Game.Player.Character.Bones[Bone.PH_R_Hand], new Vector3(0f, 0f, 0f), new Vector3(270f, 0f, 0f));
@@ -1215,6 +1219,7 @@ namespace TheGoochGarage.GarageHeist.Missions
 								while (accessCard == null)
 								{
 									Wait(0);
+									accessCard = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_accesscard_01a"), new Vector3(822.4515f, -2202.387f, -50.74113f), new Vector3(0f, 0f, 16.532f), false);
 								}
 
 								accessCard.AttachTo(Game.Player.Character.Bones[Bone.PH_R_Hand], new Vector3(0f, 0f, 0f), new Vector3(270f, 0f, 0f));
@@ -1561,6 +1566,7 @@ namespace TheGoochGarage.GarageHeist.Missions
 						while (Gooch == null)
 						{
 							Wait(0);
+							Gooch = World.CreatePed(PedHash.ReporterDlc, Game.Player.Character.Position);
 						}
 
 						if (Gooch != null)
@@ -1584,6 +1590,7 @@ namespace TheGoochGarage.GarageHeist.Missions
 						while (Vivian == null)
 						{
 							Wait(0);
+							Vivian = World.CreatePed(PedHash.FreemodeMale01, Game.Player.Character.Position);
 						}
 
 						GetVivOutfit(Vivian);
@@ -1609,6 +1616,7 @@ namespace TheGoochGarage.GarageHeist.Missions
 						while (Cruel == null)
 						{
 							Wait(0);
+							Cruel = World.CreatePed(PedHash.FreemodeMale01, Game.Player.Character.Position);
 						}
 
 						GTA5DEBUG.GetCruelOutfit(Cruel);
@@ -1675,6 +1683,7 @@ namespace TheGoochGarage.GarageHeist.Missions
 						while (Yeti == null)
 						{
 							Wait(0);
+							Yeti = World.CreatePed(PedHash.Movspace01SMM, new Vector3(1276.116f, -3218.438f, 4.901045f), 271.5286f);
 						}
 
 						Weapons.GiveWeaponToPed(Yeti, GTA5DEBUG.joaat("GADGET_PARACHUTE"), 0, false, false);

@@ -122,13 +122,13 @@ namespace TheGoochGarage.GarageHeist.Missions
                 ValetBag = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(-782846900), SwatVans[RandomSwatVan].SwatVan.Position, false);
                 // Blocks this script until the handle is non-null, so that AttachTo never gets a
                 // null prop.
-                while (ValetBag == null) { Wait(0); }
+                while (ValetBag == null) { Wait(0); ValetBag = World.CreatePropNoOffset(GTA5DEBUG.RequestModel(-782846900), SwatVans[RandomSwatVan].SwatVan.Position, false); }
                 ValetBag.AttachTo(SwatVans[RandomSwatVan].SwatVan, new Vector3(0, -2.75f, 0.42f), new Vector3(0f, 0f, 0f));
 
                 // The card uses its own offset (0.25, -2.93, 0.44), which sits just beside and
                 // behind the bag on the same van.
                 AccessCard = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_accesscard_01a"), SwatVans[RandomSwatVan].SwatVan.Position, false);
-                while (AccessCard == null) { Wait(0); }
+                while (AccessCard == null) { Wait(0); AccessCard = World.CreatePropNoOffset(GTA5DEBUG.RequestModel("m23_2_prop_m32_accesscard_01a"), SwatVans[RandomSwatVan].SwatVan.Position, false); }
                 AccessCard.AttachTo(SwatVans[RandomSwatVan].SwatVan, new Vector3(0.25f, -2.93f, 0.44f), new Vector3(0f, 0f, 0f));
             }
             #endregion
