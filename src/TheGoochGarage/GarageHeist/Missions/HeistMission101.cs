@@ -529,7 +529,7 @@ namespace TheGoochGarage.GarageHeist.Missions
                         // The push points from bone 28252 toward bone 57005 with magnitude
                         // Force/2. Example: an offset of (0,3,4) has length 5, normalizes to
                         // (0,0.6,0.8), and scaled by 25 gives (0,15,20).
-                        Vector3 forceV = Vector3.Multiply(YetiFistPosition(handPosition - origin), Maths.FtoV(Force / 2f));
+                        Vector3 forceV = Vector3.Multiply(UnitVector(handPosition - origin), Maths.FtoV(Force / 2f));
 
                         // The impact point of the player's last weapon hit is used as the point
                         // where the force is applied.
@@ -546,13 +546,13 @@ namespace TheGoochGarage.GarageHeist.Missions
                         Entities.ClearEntityLastDamageEntity(Game.Player.Character);
                         // Every counter-hit takes 25 health, clamped at 0. For example, 200
                         // becomes 175 and 10 becomes 0.
-                        int damage = Entities.GetEntityHealth(Game.Player.Character);
-                        damage -= 25;
-                        if (damage < 0)
+                        int health = Entities.GetEntityHealth(Game.Player.Character);
+                        health -= 25;
+                        if (health < 0)
                         {
-                            damage = 0;
+                            health = 0;
                         }
-                        Entities.SetEntityHealth(Game.Player.Character, damage, 0);
+                        Entities.SetEntityHealth(Game.Player.Character, health, 0);
                         if (YetiSID != -1)
                         {
                             Audios.StopSound(YetiSID);
@@ -574,49 +574,49 @@ namespace TheGoochGarage.GarageHeist.Missions
         /// Live entities are read with one flag value and dead ones with the other, so a ragdolled
         /// or dead ped still gives a usable position.
         /// </summary>
-        public float GetDistanceBetweenYeti(Entity iParam0, Entity iParam1, bool bParam2)
+        public float GetDistanceBetweenYeti(Entity first, Entity second, bool useZ)
         {
-            Vector3 v0_2;
-            if (!Entities.IsEntityDead(iParam0, false))
+            Vector3 firstPosition;
+            if (!Entities.IsEntityDead(first, false))
             {
-                v0_2 = Entities.GetEntityCoords(iParam0, true);
+                firstPosition = Entities.GetEntityCoords(first, true);
             }
             else
             {
-                v0_2 = Entities.GetEntityCoords(iParam0, false);
+                firstPosition = Entities.GetEntityCoords(first, false);
             }
-            Vector3 v1_1;
+            Vector3 secondPosition;
 
-            if (!Entities.IsEntityDead(iParam1, false))
+            if (!Entities.IsEntityDead(second, false))
             {
-                v1_1 = Entities.GetEntityCoords(iParam1, true);
+                secondPosition = Entities.GetEntityCoords(second, true);
             }
             else
             {
-                v1_1 = Entities.GetEntityCoords(iParam1, false);
+                secondPosition = Entities.GetEntityCoords(second, false);
             }
-            return Miscs.GetDistanceBetweenCoords(v0_2.X, v0_2.Y, v0_2.Z, v1_1.X, v1_1.Y, v1_1.Z, bParam2);
+            return Miscs.GetDistanceBetweenCoords(firstPosition.X, firstPosition.Y, firstPosition.Z, secondPosition.X, secondPosition.Y, secondPosition.Z, useZ);
         }
 
         /// <summary>
         /// Returns the unit vector of the input. A zero-length input returns the zero vector
         /// instead of dividing by zero.
         /// </summary>
-        Vector3 YetiFistPosition(Vector3 Param0)
+        Vector3 UnitVector(Vector3 vector)
         {
-            float v0 = Maths.VMag(Param0);
-            if (v0 != 0f)
+            float length = Maths.VMag(vector);
+            if (length != 0f)
             {
-                float v1 = 1f / v0;
-                Param0 = Vector3.Multiply(Param0, new Vector3(v1, v1, v1));
+                float inverseLength = 1f / length;
+                vector = Vector3.Multiply(vector, new Vector3(inverseLength, inverseLength, inverseLength));
             }
             else
             {
-                Param0.X = 0f;
-                Param0.Y = 0f;
-                Param0.Z = 0f;
+                vector.X = 0f;
+                vector.Y = 0f;
+                vector.Z = 0f;
             }
-            return Param0;
+            return vector;
         }
 
         /// <summary>

@@ -83,15 +83,15 @@ namespace TheGoochGarage.GarageHeist.Missions
                         && GetDistanceBetweenYeti(Yeti, Gooch, true) < 5f))
                     {
                         Entities.IsEntityDead((Entity)Gooch, false);
-                        float num101 = 50f;
+                        float Force = 50f;
 
-                        Vector3 num101_a = Peds.GetPedBoneCoords(Yeti, 57005, 0f, 0f, 0f);
-                        Vector3 num101_b = Peds.GetPedBoneCoords(Yeti, 28252, 0f, 0f, 0f);
+                        Vector3 handPosition = Peds.GetPedBoneCoords(Yeti, 57005, 0f, 0f, 0f);
+                        Vector3 origin = Peds.GetPedBoneCoords(Yeti, 28252, 0f, 0f, 0f);
 
-                        Vector3 num101_c = Vector3.Multiply(YetiFistPosition(num101_a - num101_b), Maths.FtoV(num101 / 2f));
+                        Vector3 forceV = Vector3.Multiply(UnitVector(handPosition - origin), Maths.FtoV(Force / 2f));
 
-                        OutputArgument num101_d = new OutputArgument();
-                        Weapons.GetPedLastWeaponImpactCoord((Ped)Gooch, num101_d);
+                        OutputArgument outImpulseRelPos = new OutputArgument();
+                        Weapons.GetPedLastWeaponImpactCoord((Ped)Gooch, outImpulseRelPos);
 
                         Peds.SetPedToRagdoll((Ped)Gooch, 0, 2000, 2, false, false, false);
                         // The force vector is fixed, so Gooch is always thrown along the same axis
@@ -102,69 +102,69 @@ namespace TheGoochGarage.GarageHeist.Missions
                         // Clears the recorded attacker before the health change so the same hit
                         // should not trigger this block again on the next call.
                         Entities.ClearEntityLastDamageEntity((Entity)Gooch);
-                        int num101_e = Entities.GetEntityHealth((Entity)Gooch);
+                        int health = Entities.GetEntityHealth((Entity)Gooch);
                         // Each qualifying hit costs 25 health, floored at 0. For example, 130
                         // becomes 105, and 20 becomes 0 instead of -5.
-                        num101_e = num101_e - (int)25;
-                        if (num101_e < 0)
+                        health = health - (int)25;
+                        if (health < 0)
                         {
-                            num101_e = 0;
+                            health = 0;
                         }
-                        Entities.SetEntityHealth((Entity)Gooch, num101_e, 0);
+                        Entities.SetEntityHealth((Entity)Gooch, health, 0);
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Takes the distance between two entities, dead or alive. bParam2 is passed straight
+        /// Takes the distance between two entities, dead or alive. useZ is passed straight
         /// through to the distance call.
         /// </summary>
-        public unsafe float GetDistanceBetweenYeti(Entity iParam0, Entity iParam1, bool bParam2)
+        public unsafe float GetDistanceBetweenYeti(Entity first, Entity second, bool useZ)
         {
-            Vector3 val;
+            Vector3 firstPosition;
             // The second argument to GetEntityCoords depends on whether each entity is dead, so
             // both branches are needed.
-            if (!Entities.IsEntityDead(iParam0, false))
+            if (!Entities.IsEntityDead(first, false))
             {
-                val = Entities.GetEntityCoords(iParam0, true);
+                firstPosition = Entities.GetEntityCoords(first, true);
             }
             else
             {
-                val = Entities.GetEntityCoords(iParam0, false);
+                firstPosition = Entities.GetEntityCoords(first, false);
             }
-            Vector3 val2;
-            if (!Entities.IsEntityDead(iParam1, false))
+            Vector3 secondPosition;
+            if (!Entities.IsEntityDead(second, false))
             {
-                val2 = Entities.GetEntityCoords(iParam1, true);
+                secondPosition = Entities.GetEntityCoords(second, true);
             }
             else
             {
-                val2 = Entities.GetEntityCoords(iParam1, false);
+                secondPosition = Entities.GetEntityCoords(second, false);
             }
-            return Miscs.GetDistanceBetweenCoords(val.X, val.Y, val.Z, val2.X, val2.Y, val2.Z, bParam2);
+            return Miscs.GetDistanceBetweenCoords(firstPosition.X, firstPosition.Y, firstPosition.Z, secondPosition.X, secondPosition.Y, secondPosition.Z, useZ);
         }
 
         /// <summary>
-        /// Returns the unit vector of Param0. For example, (3, 0, 4) has magnitude 5 and becomes
+        /// Returns the unit vector of the given vector. For example, (3, 0, 4) has magnitude 5 and becomes
         /// (0.6, 0, 0.8).
         /// </summary>
-        private unsafe Vector3 YetiFistPosition(Vector3 Param0)
+        private unsafe Vector3 UnitVector(Vector3 vector)
         {
-            float num = Maths.VMag(Param0);
+            float length = Maths.VMag(vector);
             // A zero-length input returns the zero vector instead of dividing by zero.
-            if (num != 0f)
+            if (length != 0f)
             {
-                float num2 = 1f / num;
-                Param0 = Vector3.Multiply(Param0, new Vector3(num2, num2, num2));
+                float inverseLength = 1f / length;
+                vector = Vector3.Multiply(vector, new Vector3(inverseLength, inverseLength, inverseLength));
             }
             else
             {
-                Param0.X = 0f;
-                Param0.Y = 0f;
-                Param0.Z = 0f;
+                vector.X = 0f;
+                vector.Y = 0f;
+                vector.Z = 0f;
             }
-            return Param0;
+            return vector;
         }
 
         /// <summary>
