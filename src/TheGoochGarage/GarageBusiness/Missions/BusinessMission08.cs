@@ -1109,12 +1109,12 @@ namespace TheGoochGarage.GarageBusiness.Missions
 
                             Notification.Show($"You located the {VehicleData.Name}.");
 
-                            int s2 = 0;
-                            Tasks.OpenSequenceTask(&s2);
+                            int seq = 0;
+                            Tasks.OpenSequenceTask(&seq);
                             TaskPlayAnim(0, hack_dict, "exit", 8f, 8f, -1, 0, 0f, false, IkControlFlags.LinkedFacial);
-                            CloseSequenceTask(s2);
-                            TaskPerformSequence(Game.Player.Character, s2);
-                            Tasks.ClearSequenceTask(&s2);
+                            CloseSequenceTask(seq);
+                            TaskPerformSequence(Game.Player.Character, seq);
+                            Tasks.ClearSequenceTask(&seq);
                             // First waits for the exit sequence to start, then for it to finish,
                             // which shows as -1 again.
                             while (GetSequenceProgress(Game.Player.Character) == -1)

@@ -471,13 +471,13 @@ namespace TheGoochGarage.GarageBusiness.Missions
 
                                 // The slide target sits 0.52 m in front of the panel, along its
                                 // local Y axis, facing the panel's heading.
-                                var v_1 = HackPanel.GetOffsetPosition(new Vector3(0f, -0.52f, 0f));
+                                var slideTarget = HackPanel.GetOffsetPosition(new Vector3(0f, -0.52f, 0f));
 
                                 int iSeq = 0;
 
                                 OpenSequenceTask(&iSeq);
 
-                                TaskPedSlideToCoord(0, v_1, HackPanel.Heading, 8.0f);
+                                TaskPedSlideToCoord(0, slideTarget, HackPanel.Heading, 8.0f);
 
                                 CloseSequenceTask(iSeq);
 
