@@ -256,7 +256,7 @@ namespace TheGoochGarage.GarageHeist
 
                         // StayInEndFrame holds the last pose so the player does not snap back
                         // before the idle clip replaces it.
-                        Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "enter_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 180.7726f), 8f, 8f, -1, (Tasks.AnimFlags)AnimationFlags.StayInEndFrame, -1f, (byte)Tasks.P5.FullBody, (Tasks.IkControlFlags)0);
+                        Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "enter_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 180.7726f), 8f, 8f, -1, (Tasks.AnimFlags)AnimationFlags.StayInEndFrame, -1f, (byte)Tasks.P5.FullBody, 0);
                         Players.SetPlayerControl(false, (Players.PlayerControlFlags)256);
                         HudHandler.HudandRadar(false, false);
 
@@ -270,7 +270,7 @@ namespace TheGoochGarage.GarageHeist
                         }
 
                         // Blend speeds of -8 here differ from the +8 used for the enter clip.
-                        Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "idle_b_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)AnimationFlags.Loop, -1f, (byte)Tasks.P5.FullBody, (Tasks.IkControlFlags)0);
+                        Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "idle_b_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)AnimationFlags.Loop, -1f, (byte)Tasks.P5.FullBody, 0);
                         // Reads the board selection once the player is settled, so TableControl
                         // starts from the board's current entry.
                         HeistTableScaleform.CurrentSelection = HeistTableScaleform.GetCurrentSelection();
@@ -299,7 +299,7 @@ namespace TheGoochGarage.GarageHeist
                     // Blends back to the gameplay camera over 1500 ms while the exit clip plays.
                     Cameras.RenderScriptCams(false, true, 1500, true, false, 0);
                     Audios.PlaySoundFrontend(-1, "Highlight_Cancel", "DLC_HEIST_PLANNING_BOARD_SOUNDS", true);
-                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)AnimationFlags.StayInEndFrame, -1f, (byte)Tasks.P5.FullBody, (Tasks.IkControlFlags)0);
+                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)AnimationFlags.StayInEndFrame, -1f, (byte)Tasks.P5.FullBody, 0);
                     Cameras.SetFollowPedCamViewNode(0);
                     HudHandler.HudandRadar(true, true);
                     // Control is returned only after the exit clip finishes, so the player cannot
@@ -414,7 +414,7 @@ namespace TheGoochGarage.GarageHeist
                                     Cameras.RenderScriptCams(false, true, 1500, true, false, 0);
                                     // The exit clip is started without waiting for it; the mission
                                     // starts right away and takes over from here.
-                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, (Tasks.IkControlFlags)0);
+                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, 0);
                                     HeistMission101 Mission = new HeistMission101();
                                     Story.ActiveMission = Mission;
                                     Story.ActiveMission.StartMission();
@@ -427,7 +427,7 @@ namespace TheGoochGarage.GarageHeist
                                 {
                                     Audios.PlaySoundFrontend(-1, "Highlight_Accept", "DLC_HEIST_PLANNING_BOARD_SOUNDS", true);
                                     Cameras.RenderScriptCams(false, true, 1500, true, false, 0);
-                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, (Tasks.IkControlFlags)0);
+                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, 0);
                                     HeistMission102 Mission = new HeistMission102();
                                     Story.ActiveMission = Mission;
                                     Story.ActiveMission.StartMission();
@@ -440,7 +440,7 @@ namespace TheGoochGarage.GarageHeist
                                 {
                                     Audios.PlaySoundFrontend(-1, "Highlight_Accept", "DLC_HEIST_PLANNING_BOARD_SOUNDS", true);
                                     Cameras.RenderScriptCams(false, true, 1500, true, false, 0);
-                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, (Tasks.IkControlFlags)0);
+                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, 0);
                                     HeistMission106 Mission = new HeistMission106();
                                     Story.ActiveMission = Mission;
                                     Story.ActiveMission.StartMission();
@@ -454,7 +454,7 @@ namespace TheGoochGarage.GarageHeist
                                 {
                                     Audios.PlaySoundFrontend(-1, "Highlight_Accept", "DLC_HEIST_PLANNING_BOARD_SOUNDS", true);
                                     Cameras.RenderScriptCams(false, true, 1500, true, false, 0);
-                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, (Tasks.IkControlFlags)0);
+                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, 0);
                                     HeistMission104 Mission = new HeistMission104();
                                     Story.ActiveMission = Mission;
                                     Story.ActiveMission.StartMission();

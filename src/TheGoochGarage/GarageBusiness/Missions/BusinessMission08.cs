@@ -740,9 +740,9 @@ namespace TheGoochGarage.GarageBusiness.Missions
         {
             if (Game.GameTime < redTimer)
             {
-                HudHandler.drawSprite2("timerbars", "all_red_bg", 0.88f, 0.906f, 0.2f, 0.04f, (int)255, (int)255, (int)255, (int)130);
-                HudHandler.drawSprite2("timerbars", "all_black_bg", 0.88f, 0.906f, 0.2f, 0.04f, (int)255, (int)255, (int)255, (int)130);
-                HudHandler.drawText3(VehicleData.Name + "'s Value", (float)0.78, (float)0.89, (float)0.4, (int)255, (int)255, (int)255, 2, 0f, 0.87f);
+                HudHandler.drawSprite2("timerbars", "all_red_bg", 0.88f, 0.906f, 0.2f, 0.04f, 255, 255, 255, 130);
+                HudHandler.drawSprite2("timerbars", "all_black_bg", 0.88f, 0.906f, 0.2f, 0.04f, 255, 255, 255, 130);
+                HudHandler.drawText3(VehicleData.Name + "'s Value", (float)0.78, (float)0.89, (float)0.4, 255, 255, 255, 2, 0f, 0.87f);
                 Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_TEXT, "STRING");
                 // The "#,###" format prints a value of 0 as an empty string, showing just "$".
                 // VehicleDamageControl only calls this while the value is still above zero.
@@ -755,8 +755,8 @@ namespace TheGoochGarage.GarageBusiness.Missions
             }
             else
             {
-                HudHandler.drawSprite2("timerbars", "all_black_bg", 0.88f, 0.906f, 0.2f, 0.04f, (int)255, (int)255, (int)255, (int)130);
-                HudHandler.drawText3(VehicleData.Name + "'s Value", (float)0.78, (float)0.89, (float)0.4, (int)255, (int)255, (int)255, 2, 0f, 0.87f);
+                HudHandler.drawSprite2("timerbars", "all_black_bg", 0.88f, 0.906f, 0.2f, 0.04f, 255, 255, 255, 130);
+                HudHandler.drawText3(VehicleData.Name + "'s Value", (float)0.78, (float)0.89, (float)0.4, 255, 255, 255, 2, 0f, 0.87f);
                 Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_TEXT, "STRING");
                 Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, "$" + (VehicleData.Value - VehicleData.DamagedValue).ToString("#,###"));
                 Function.Call(Hash.SET_TEXT_COLOUR, 255, 255, 255, 255);

@@ -29,7 +29,7 @@ namespace TheGoochGarage.GarageHeist.Missions
         /// <summary>
         /// Chosen once, when the mission object is created. It does not change between respawns.
         /// </summary>
-        public int RandomLocation = (int)GetRandomIntInRange(0, 3);
+        public int RandomLocation = GetRandomIntInRange(0, 3);
         /// <summary>
         /// Registers a relationship group for the mission's AI. MissionCleanup removes it again by
         /// this hash.

@@ -162,9 +162,9 @@ namespace TheGoochGarage.GarageHeist.Missions
                     				// Crew members are frozen in place at the bottom instead of
                     				// advancing the mission; only the player's arrival changes
                     				// MissionCase.
-                    				if ((CTask.Tasks.GetTaskRappelDownWallState(GroupPed01) == 4) || CEntity.Entities.IsEntityInAngledArea((Entity)GroupPed01, new Vector3(822.467f, -2201.292f, -50.70026f), new Vector3(822.3497f, -2206.7815f, -47.20026f), 3f, false, true, 0))
+                    				if ((CTask.Tasks.GetTaskRappelDownWallState(GroupPed01) == 4) || CEntity.Entities.IsEntityInAngledArea(GroupPed01, new Vector3(822.467f, -2201.292f, -50.70026f), new Vector3(822.3497f, -2206.7815f, -47.20026f), 3f, false, true, 0))
                     				{
-                               	 		((Entity)GroupPed01).IsPositionFrozen = true;
+                               	 		GroupPed01.IsPositionFrozen = true;
                     				}
                 				}
             				}
@@ -202,9 +202,9 @@ namespace TheGoochGarage.GarageHeist.Missions
             				{
                 				if (CTask.Tasks.GetTaskRappelDownWallState(GroupPed02) > 1)
                 				{
-                    				if ((CTask.Tasks.GetTaskRappelDownWallState(GroupPed02) == 4) || CEntity.Entities.IsEntityInAngledArea((Entity)GroupPed02, new Vector3(822.467f, -2201.292f, -50.70026f), new Vector3(822.3497f, -2206.7815f, -47.20026f), 3f, false, true, 0))
+                    				if ((CTask.Tasks.GetTaskRappelDownWallState(GroupPed02) == 4) || CEntity.Entities.IsEntityInAngledArea(GroupPed02, new Vector3(822.467f, -2201.292f, -50.70026f), new Vector3(822.3497f, -2206.7815f, -47.20026f), 3f, false, true, 0))
                     				{
-                               	 		((Entity)GroupPed02).IsPositionFrozen = true;
+                               	 		GroupPed02.IsPositionFrozen = true;
                     				}
                 				}
             				}
@@ -242,9 +242,9 @@ namespace TheGoochGarage.GarageHeist.Missions
             				{
                 				if (CTask.Tasks.GetTaskRappelDownWallState(GroupPed03) > 1)
                 				{
-                    				if ((CTask.Tasks.GetTaskRappelDownWallState(GroupPed03) == 4) || CEntity.Entities.IsEntityInAngledArea((Entity)GroupPed03, new Vector3(822.467f, -2201.292f, -50.70026f), new Vector3(822.3497f, -2206.7815f, -47.20026f), 3f, false, true, 0))
+                    				if ((CTask.Tasks.GetTaskRappelDownWallState(GroupPed03) == 4) || CEntity.Entities.IsEntityInAngledArea(GroupPed03, new Vector3(822.467f, -2201.292f, -50.70026f), new Vector3(822.3497f, -2206.7815f, -47.20026f), 3f, false, true, 0))
                     				{
-                               	 		((Entity)GroupPed03).IsPositionFrozen = true;
+                               	 		GroupPed03.IsPositionFrozen = true;
                     				}
                 				}
             				}
@@ -260,7 +260,7 @@ namespace TheGoochGarage.GarageHeist.Missions
         	Prop[] prop = World.GetNearbyProps(new Vector3(828.7742f, -2236.054f, -48.99998f), 100f, new Model[]{ "m23_2_prop_m32_rollerdoor_podium","m23_2_prop_m32_rollerdoor_main"});
 				foreach(Prop door in prop)
 				{
-					if((Entity)door != null)
+					if(door != null)
 					{
                         // Snaps every roller door down to the floor height -49.9982 and then waits
                         // until it is there before freezing it, so physics cannot move it
@@ -301,7 +301,7 @@ namespace TheGoochGarage.GarageHeist.Missions
 				// collection.
 				foreach(Prop item in Scenery.ToList())
 				{
-					if((Entity)item != null)
+					if(item != null)
 				    {
 				        item.IsPositionFrozen = true;
 				    }
@@ -329,7 +329,7 @@ namespace TheGoochGarage.GarageHeist.Missions
 			{
 				foreach(CPed.StealthPed guard in Guards.ToList())
 				{
-					if(guard != null && (Entity)guard.handle != null)
+					if(guard != null && guard.handle != null)
 					{
 						guard.SetPedBlip(BlipSprite.Enemy, BlipColor.Red, "Security", 0.7f, true, BlipDisplayType.BothMapSelectable);
 						guard.SetPedCone(true, 11);
@@ -345,7 +345,7 @@ namespace TheGoochGarage.GarageHeist.Missions
             DR1 = World.CreateVehicle((VehicleHash)1181339704, new Vector3(820.002f, -2229.63f, -50.75517f), -136.4708f);
             // Blocks, one frame at a time, until the vehicle exists, because the lock and paint
             // below need a valid entity.
-            while((Entity)DR1 == null)
+            while(DR1 == null)
             {
                 Wait(0);
                 DR1 = World.CreateVehicle((VehicleHash)1181339704, new Vector3(820.002f, -2229.63f, -50.75517f), -136.4708f);
@@ -367,7 +367,7 @@ namespace TheGoochGarage.GarageHeist.Missions
         	Prop[] prop = World.GetNearbyProps(new Vector3(828.2355f, -2209.708f, -48.99843f), 100f, new Model[]{ CM.RequestModel("m23_2_prop_m32_rollerdoor_podium")});
 			foreach(Prop door in prop)
 			{
-				if((Entity)door != null)
+				if(door != null)
 				{
 					// SlideObject returns false while the door is still moving, so the sound
 					// starts on the first moving frame and stops once the door has arrived.

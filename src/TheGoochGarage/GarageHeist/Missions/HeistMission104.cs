@@ -65,24 +65,24 @@ namespace TheGoochGarage.GarageHeist.Missions
                 {
                     // Reset flags clear themselves each frame, which is why all four are set again
                     // on every call.
-                    Peds.SetPedResetFlag((Entity)Yeti, 155, true);
-                    Peds.SetPedResetFlag((Entity)Yeti, 438, true);
-                    Peds.SetPedResetFlag((Entity)Yeti, 187, true);
-                    Peds.SetPedResetFlag((Entity)Yeti, 63, true);
-                    Audios.DisablePedPainAudio((Entity)Yeti, true);
-                    Audios.StopPedSpeaking((Entity)Yeti, true);
-                    Peds.SetPedUsingActionMode((Entity)Yeti, false, -1, 0);
+                    Peds.SetPedResetFlag(Yeti, 155, true);
+                    Peds.SetPedResetFlag(Yeti, 438, true);
+                    Peds.SetPedResetFlag(Yeti, 187, true);
+                    Peds.SetPedResetFlag(Yeti, 63, true);
+                    Audios.DisablePedPainAudio(Yeti, true);
+                    Audios.StopPedSpeaking(Yeti, true);
+                    Peds.SetPedUsingActionMode(Yeti, false, -1, 0);
                     // This is reset on every call while Yeti is alive, so the health loss below
                     // always applies even if something else made Gooch invincible.
                     Gooch.IsInvincible = false;
 
                     // && binds tighter than ||, so the first damage check fires at any distance
                     // and only the unarmed check needs Yeti within 5 units.
-                    if (Weapons.HasEntityBeenDamagedByWeapon((Entity)Gooch, 0, 1)
-                        || (Weapons.HasEntityBeenDamagedByWeapon((Entity)Gooch, GTA5DEBUG.joaat("WEAPON_UNARMED"), 0)
+                    if (Weapons.HasEntityBeenDamagedByWeapon(Gooch, 0, 1)
+                        || (Weapons.HasEntityBeenDamagedByWeapon(Gooch, GTA5DEBUG.joaat("WEAPON_UNARMED"), 0)
                         && GetDistanceBetweenYeti(Yeti, Gooch, true) < 5f))
                     {
-                        Entities.IsEntityDead((Entity)Gooch, false);
+                        Entities.IsEntityDead(Gooch, false);
                         float Force = 50f;
 
                         Vector3 handPosition = Peds.GetPedBoneCoords(Yeti, 57005, 0f, 0f, 0f);
@@ -91,26 +91,26 @@ namespace TheGoochGarage.GarageHeist.Missions
                         Vector3 forceV = Vector3.Multiply(UnitVector(handPosition - origin), Maths.FtoV(Force / 2f));
 
                         OutputArgument outImpulseRelPos = new OutputArgument();
-                        Weapons.GetPedLastWeaponImpactCoord((Ped)Gooch, outImpulseRelPos);
+                        Weapons.GetPedLastWeaponImpactCoord(Gooch, outImpulseRelPos);
 
-                        Peds.SetPedToRagdoll((Ped)Gooch, 0, 2000, 2, false, false, false);
+                        Peds.SetPedToRagdoll(Gooch, 0, 2000, 2, false, false, false);
                         // The force vector is fixed, so Gooch is always thrown along the same axis
                         // whatever direction the punch came from.
-                        Entities.ApplyForceToEntity((Entity)Gooch, 3, new Vector3(300f, 0f, 100f), new Vector3(0f, 0f, 0f), 0, false, false, true, false, true);
-                        Audios.PlayPain((Ped)Gooch, (Audios.AudDamageReason)8, 0f, false);
+                        Entities.ApplyForceToEntity(Gooch, 3, new Vector3(300f, 0f, 100f), new Vector3(0f, 0f, 0f), 0, false, false, true, false, true);
+                        Audios.PlayPain(Gooch, (Audios.AudDamageReason)8, 0f, false);
 
                         // Clears the recorded attacker before the health change so the same hit
                         // should not trigger this block again on the next call.
-                        Entities.ClearEntityLastDamageEntity((Entity)Gooch);
-                        int health = Entities.GetEntityHealth((Entity)Gooch);
+                        Entities.ClearEntityLastDamageEntity(Gooch);
+                        int health = Entities.GetEntityHealth(Gooch);
                         // Each qualifying hit costs 25 health, floored at 0. For example, 130
                         // becomes 105, and 20 becomes 0 instead of -5.
-                        health = health - (int)25;
+                        health = health - 25;
                         if (health < 0)
                         {
                             health = 0;
                         }
-                        Entities.SetEntityHealth((Entity)Gooch, health, 0);
+                        Entities.SetEntityHealth(Gooch, health, 0);
                     }
                 }
             }
