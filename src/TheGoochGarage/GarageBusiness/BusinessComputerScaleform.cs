@@ -18,7 +18,7 @@ namespace TheGoochGarage.GarageBusiness
         public static int CurrentSelection = 0;
         public static int ScaleReturnValue = 0;
         public static int SelectCheckTimer = 0;
-        private static Scaleform InstructionalButtons;
+        private static Scaleform ComputerButtons;
 
         public enum SetVehicleState
         {
@@ -79,10 +79,10 @@ namespace TheGoochGarage.GarageBusiness
                 DeleteScaleform();
             }
 
-            if (InstructionalButtons != null)
+            if (ComputerButtons != null)
             {
-                InstructionalButtons.Dispose();
-                InstructionalButtons = null;
+                ComputerButtons.Dispose();
+                ComputerButtons = null;
             }
         }
 
@@ -107,19 +107,18 @@ namespace TheGoochGarage.GarageBusiness
                     if (BusinessComputer.OnComputer)
                     {
                         // Hints are built and drawn every frame only while the computer is in use.
-                        if (InstructionalButtons == null)
+                        if (ComputerButtons == null)
                         {
-                            InstructionalButtons = new Scaleform("instructional_buttons");
+                            ComputerButtons = new Scaleform("instructional_buttons");
                         }
-                        Scaleform scaleform = InstructionalButtons;
 
-                        scaleform.CallFunction("CLEAR_ALL");
-                        scaleform.CallFunction("TOGGLE_MOUSE_BUTTONS", 0);
-                        scaleform.CallFunction("CREATE_CONTAINER");
-                        scaleform.CallFunction("SET_DATA_SLOT", 0, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 201, 0), "Source Car");
-                        scaleform.CallFunction("SET_DATA_SLOT", 2, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 35, 0), Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 34, 0), "Navigate");
-                        scaleform.CallFunction("DRAW_INSTRUCTIONAL_BUTTONS", -1);
-                        scaleform.Render2D();
+                        ComputerButtons.CallFunction("CLEAR_ALL");
+                        ComputerButtons.CallFunction("TOGGLE_MOUSE_BUTTONS", 0);
+                        ComputerButtons.CallFunction("CREATE_CONTAINER");
+                        ComputerButtons.CallFunction("SET_DATA_SLOT", 0, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 201, 0), "Source Car");
+                        ComputerButtons.CallFunction("SET_DATA_SLOT", 2, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 35, 0), Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 34, 0), "Navigate");
+                        ComputerButtons.CallFunction("DRAW_INSTRUCTIONAL_BUTTONS", -1);
+                        ComputerButtons.Render2D();
                     }
 
                     // The movie is drawn into the PC render target, then the default render target

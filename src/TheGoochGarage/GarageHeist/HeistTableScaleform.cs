@@ -98,11 +98,10 @@ namespace TheGoochGarage.GarageHeist
             {
                 // The instructional bar is rebuilt and drawn every frame while on the table, so
                 // its buttons follow the current selection and input device.
-                if (InstructionalButtons == null)
+                if (TableButtons == null)
                 {
-                    InstructionalButtons = new Scaleform("instructional_buttons");
+                    TableButtons = new Scaleform("instructional_buttons");
                 }
-                Scaleform TableButtons = InstructionalButtons;
                 // Make sure everything is wiped clean
                 TableButtons.CallFunction("CLEAR_ALL");
 
@@ -268,10 +267,10 @@ namespace TheGoochGarage.GarageHeist
                 DeleteScaleform();
             }
 
-            if (InstructionalButtons != null)
+            if (TableButtons != null)
             {
-                InstructionalButtons.Dispose();
-                InstructionalButtons = null;
+                TableButtons.Dispose();
+                TableButtons = null;
             }
 
             if (HeistTable.TableRender != null)
@@ -327,7 +326,7 @@ namespace TheGoochGarage.GarageHeist
         public static int CurrentSelection = (int)ButtonIDs.TASK;
         public static int ScaleReturnValue = 0;
         public static int SelectCheckTimer = 0;
-        private static Scaleform InstructionalButtons;
+        private static Scaleform TableButtons;
 
         #region scaleSnappy
 
