@@ -187,7 +187,7 @@ namespace TheGoochGarage.GarageHeist
             HudHandler.HudandRadar(true, true);
             // Restores player control with the same flag value used when control was taken away on
             // entering.
-            Players.SetPlayerControl(true, (Players.PlayerControlFlags)256);
+            Players.SetPlayerControl(true, Players.PlayerControlFlags.SPC_LEAVE_CAMERA_CONTROL_ON);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace TheGoochGarage.GarageHeist
                     if (Game.IsControlJustPressed(GTA.Control.Context))
                     {
                         Cameras.SetFollowPedCamViewNode(0);
-                        Players.SetPlayerControl(false, (Players.PlayerControlFlags)256);
+                        Players.SetPlayerControl(false, Players.PlayerControlFlags.SPC_LEAVE_CAMERA_CONTROL_ON);
                         Tasks.LoadDict("anim@scripted@submarine@ig18_sub_screen@male@");
                         HeistTableScaleform.DrawTableTimed(50);
                         // This local shadows the static AnimID, so the static field stays 0 here
@@ -257,7 +257,7 @@ namespace TheGoochGarage.GarageHeist
                         // StayInEndFrame holds the last pose so the player does not snap back
                         // before the idle clip replaces it.
                         Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "enter_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 180.7726f), 8f, 8f, -1, (Tasks.AnimFlags)AnimationFlags.StayInEndFrame, -1f, (byte)Tasks.P5.FullBody, 0);
-                        Players.SetPlayerControl(false, (Players.PlayerControlFlags)256);
+                        Players.SetPlayerControl(false, Players.PlayerControlFlags.SPC_LEAVE_CAMERA_CONTROL_ON);
                         HudHandler.HudandRadar(false, false);
 
                         // Waits for the enter animation to reach its end (phase 1.0) before
@@ -309,7 +309,7 @@ namespace TheGoochGarage.GarageHeist
                         HeistTableScaleform.DrawTable();
                         Script.Wait(0);
                     }
-                    Players.SetPlayerControl(true, (Players.PlayerControlFlags)256);
+                    Players.SetPlayerControl(true, Players.PlayerControlFlags.SPC_LEAVE_CAMERA_CONTROL_ON);
                     Game.Player.Character.Task.ClearAll();
                     Peds.TakeOwnershipOfSynchronizedScene(AnimID);
                     AnimID = 0;
@@ -414,7 +414,7 @@ namespace TheGoochGarage.GarageHeist
                                     Cameras.RenderScriptCams(false, true, 1500, true, false, 0);
                                     // The exit clip is started without waiting for it; the mission
                                     // starts right away and takes over from here.
-                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, 0);
+                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, Tasks.AnimFlags.WaitForFireEventBeforeBlending, -1f, (byte)Tasks.P5.FullBody, 0);
                                     HeistMission101 Mission = new HeistMission101();
                                     Story.ActiveMission = Mission;
                                     Story.ActiveMission.StartMission();
@@ -427,7 +427,7 @@ namespace TheGoochGarage.GarageHeist
                                 {
                                     Audios.PlaySoundFrontend(-1, "Highlight_Accept", "DLC_HEIST_PLANNING_BOARD_SOUNDS", true);
                                     Cameras.RenderScriptCams(false, true, 1500, true, false, 0);
-                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, 0);
+                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, Tasks.AnimFlags.WaitForFireEventBeforeBlending, -1f, (byte)Tasks.P5.FullBody, 0);
                                     HeistMission102 Mission = new HeistMission102();
                                     Story.ActiveMission = Mission;
                                     Story.ActiveMission.StartMission();
@@ -440,7 +440,7 @@ namespace TheGoochGarage.GarageHeist
                                 {
                                     Audios.PlaySoundFrontend(-1, "Highlight_Accept", "DLC_HEIST_PLANNING_BOARD_SOUNDS", true);
                                     Cameras.RenderScriptCams(false, true, 1500, true, false, 0);
-                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, 0);
+                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, Tasks.AnimFlags.WaitForFireEventBeforeBlending, -1f, (byte)Tasks.P5.FullBody, 0);
                                     HeistMission106 Mission = new HeistMission106();
                                     Story.ActiveMission = Mission;
                                     Story.ActiveMission.StartMission();
@@ -454,7 +454,7 @@ namespace TheGoochGarage.GarageHeist
                                 {
                                     Audios.PlaySoundFrontend(-1, "Highlight_Accept", "DLC_HEIST_PLANNING_BOARD_SOUNDS", true);
                                     Cameras.RenderScriptCams(false, true, 1500, true, false, 0);
-                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, (Tasks.AnimFlags)32768, -1f, (byte)Tasks.P5.FullBody, 0);
+                                    Tasks.TaskPlayAnimAdvanced(Game.Player.Character, "anim@scripted@submarine@ig18_sub_screen@male@", "exit_male", new Vector3(1190.037f, -3258.699f, -48.99769f), new Vector3(0f, 0f, 177.7726f), -8f, -8f, -1, Tasks.AnimFlags.WaitForFireEventBeforeBlending, -1f, (byte)Tasks.P5.FullBody, 0);
                                     HeistMission104 Mission = new HeistMission104();
                                     Story.ActiveMission = Mission;
                                     Story.ActiveMission.StartMission();

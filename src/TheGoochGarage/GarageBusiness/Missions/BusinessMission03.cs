@@ -998,7 +998,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
             Audios.SetAmbientVoiceName(RichMan, "S_M_Y_BAYWATCH_01_WHITE_FULL_01");
             Peds.SetPedShouldPlayImmediateScenarioExit(RichMan);
             // The rich man gets combat attribute 46 so he fights back when provoked.
-            Peds.SetPedCombatAttributes(RichMan, (Peds.CombatAttributes)46, true);
+            Peds.SetPedCombatAttributes(RichMan, Peds.CombatAttributes.CanFightArmedPedsWhenNotArmed, true);
             RichMan.Task.StartScenario("WORLD_HUMAN_SMOKING", RichMan.Heading);
 
             // Trash bag blips and help only appear on the disguised route.
@@ -1014,7 +1014,7 @@ namespace TheGoochGarage.GarageBusiness.Missions
                         {
                             if (Trash.Trash != null)
                             {
-                                Trash.SetTrashBlip(BlipSprite.Standard, BlipColor.Green, "Trash Bag", 0.7f, true, (BlipDisplayType)2);
+                                Trash.SetTrashBlip(BlipSprite.Standard, BlipColor.Green, "Trash Bag", 0.7f, true, BlipDisplayType.Default);
                                 if (Trash.TrashBlip != null)
                                 {
                                     HudHandler.SetBlipFlashes(Trash.TrashBlip, true);

@@ -457,7 +457,7 @@ namespace TheGoochGarage.GarageHeist.Missions
             Yeti.AttachedBlip.Color = (BlipColor)53;
             Yeti.AttachedBlip.Name = "Yeti";
             Yeti.AttachedBlip.Scale = 0.7f;
-            Yeti.AttachedBlip.DisplayType = (BlipDisplayType)5;
+            Yeti.AttachedBlip.DisplayType = BlipDisplayType.MiniMapOnly;
             Yeti.AttachedBlip.IsShortRange = true;
             Peds.SetPedSeeingRange(Yeti, 20.0f);
             Peds.SetPedHearingRange(Yeti, 20.0f);
@@ -773,7 +773,7 @@ namespace TheGoochGarage.GarageHeist.Missions
             Yeti.AttachedBlip.Color = (BlipColor)53;
             Yeti.AttachedBlip.Name = "Yeti";
             Yeti.AttachedBlip.Scale = 0.7f;
-            Yeti.AttachedBlip.DisplayType = (BlipDisplayType)5;
+            Yeti.AttachedBlip.DisplayType = BlipDisplayType.MiniMapOnly;
             Yeti.AttachedBlip.IsShortRange = true;
             if (YetiSID != -1)
             {

@@ -326,7 +326,7 @@ namespace TheGoochGarage.GarageHeist.Missions
                     // Skips guards whose ped was not created.
                     if (el.handle != null)
                     {
-                        el.SetPedBlip((BlipSprite)270, BlipColor.Red, "Security", 0.7f, true, (BlipDisplayType)2);
+                        el.SetPedBlip((BlipSprite)270, BlipColor.Red, "Security", 0.7f, true, BlipDisplayType.Default);
                         el.SetPedCone(true, 11);
 
                         el.GivePedWeapon(WeaponHash.Pistol, true, true);
@@ -363,7 +363,7 @@ namespace TheGoochGarage.GarageHeist.Missions
                     {
                         if (el.handle != null)
                         {
-                            el.SetPedBlip((BlipSprite)270, BlipColor.Red, "Security", 0.7f, true, (BlipDisplayType)2);
+                            el.SetPedBlip((BlipSprite)270, BlipColor.Red, "Security", 0.7f, true, BlipDisplayType.Default);
                             el.SetPedCone(true, 11);
 
                             el.GivePedWeapon(WeaponHash.Pistol, true, true);
@@ -463,8 +463,8 @@ namespace TheGoochGarage.GarageHeist.Missions
                     // MaxWantedLevel is applied every frame in UpdateStats, so it must be set here
                     // as well as clearing the current level.
                     Game.Player.WantedLevel = 0; MaxWantedLevel = 0;
-                    Audio.SetAudioFlag((AudioFlags)33, true);
-                    Audio.SetAudioFlag((AudioFlags)14, true);
+                    Audio.SetAudioFlag(AudioFlags.WantedMusicDisabled, true);
+                    Audio.SetAudioFlag(AudioFlags.DisableFlightMusic, true);
 
                     Mission.GangHassle(false);
                     Respawn.SetRespawnStat(false);
@@ -1291,8 +1291,8 @@ namespace TheGoochGarage.GarageHeist.Missions
             Mission.GangHassle(true);
             Respawn.SetRespawnStat(true);
 
-            Audio.SetAudioFlag((AudioFlags)33, false);
-            Audio.SetAudioFlag((AudioFlags)14, false);
+            Audio.SetAudioFlag(AudioFlags.WantedMusicDisabled, false);
+            Audio.SetAudioFlag(AudioFlags.DisableFlightMusic, false);
 
             // Checks the group still exists so a second cleanup does not try to remove it twice.
             if(Peds.DoesRelationshipGroupExist((Hash)AiTeam))
