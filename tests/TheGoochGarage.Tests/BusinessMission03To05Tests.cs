@@ -43,15 +43,19 @@ namespace TheGoochGarage.Tests
         private static void DriveToTheHouse(Play play, BusinessMission03 m) =>
             play.When(() => m.missionBlip != null, () => Play.GoTo(m.RichMansLocations[m.RandomLocation]));
 
+        /// <summary>Disguise route: the bin man is killed and the player starts putting on his outfit.</summary>
+        private static Play StartTheDisguise(Play play, BusinessMission03 m) =>
+            play.When(() => m.GarbageWorker != null && m.TrashTruck != null, () => m.GarbageWorker.Kill())
+                .When(() => true, () => Play.GoTo(m.GarbageWorker.Position))
+                .When(() => play.Printed("Press ~INPUT_CONTEXT~ to put on disguise."), () => StandIn.Press(Control.Context));
+
         [Fact]
         public void Mission03DisguisedAsTheBinManTakesOutTheTrashAndSellsTheCar()
         {
             using (Play play = new Play(Play.Owned(), 0))
             {
                 BusinessMission03 m = play.StartBusinessMission<BusinessMission03>(Seed03);
-                play.When(() => m.GarbageWorker != null && m.TrashTruck != null, () => m.GarbageWorker.Kill())
-                    .When(() => true, () => Play.GoTo(m.GarbageWorker.Position))
-                    .When(() => play.Printed("Press ~INPUT_CONTEXT~ to put on disguise."), () => StandIn.Press(Control.Context))
+                StartTheDisguise(play, m)
                     .When(() => m.DisguiseActive, () => Play.Player.SetIntoVehicle(m.TrashTruck, VehicleSeat.Driver))
                     .When(() => play.Printed("Lose the Cops."), () => Play.GoTo(m.RichMansLocations[m.RandomLocation]))
                     .When(() => m.TrashBags.Count == 2, () => Play.GoTo(m.TrashBags[0].Trash.Position + new Vector3(6f, 0f, 0f)))
@@ -86,9 +90,7 @@ namespace TheGoochGarage.Tests
             using (Play play = new Play(Play.Owned(), 0))
             {
                 BusinessMission03 m = play.StartBusinessMission<BusinessMission03>(Seed03);
-                play.When(() => m.GarbageWorker != null && m.TrashTruck != null, () => m.GarbageWorker.Kill())
-                    .When(() => true, () => Play.GoTo(m.GarbageWorker.Position))
-                    .When(() => play.Printed("Press ~INPUT_CONTEXT~ to put on disguise."), () => StandIn.Press(Control.Context))
+                StartTheDisguise(play, m)
                     .When(() => Enumerable.Range(1, 4).Select(i => $"action_0{i}_male").Any(anim =>
                         Entities.IsEntityPlayingAnim(Play.Player, ChangeClothes, anim) && Entities.GetEntityAnimCurrentTime(Play.Player, ChangeClothes, anim) > 0.25f),
                         () => Play.Player.Task.ClearAll())
