@@ -221,16 +221,19 @@ namespace TheGoochGarage.Tests
                 .When(() => true, () => StandIn.Press(Control.Context))
                 .When(() => m.Radars[index].Hacked, () => { });
 
-        /// <summary>Every jammer hacked, the guards outside shot, in through the door, the guards inside shot.</summary>
-        private static void RaidTheLockup(Play play, BusinessMission05 m)
+        /// <summary>Every jammer hacked, the guards outside shot, in through the door, the guards inside shot.
+        /// Returns the lockup whose outside guards were shot.</summary>
+        private static int RaidTheLockup(Play play, BusinessMission05 m)
         {
+            int cleared = -1;
             for (int i = 0; i < 3; i++) HackJammer(play, m, i);
             play.When(() => m.MissionCase == 3, () => Play.GoTo(m.LockupPos[m.RandomLocation] + new Vector3(0f, -100f, 0f)))
                 .When(() => m.MissionCase == 4, () => Play.GoTo(m.LockupPos[m.RandomLocation] + new Vector3(0f, -30f, 0f)))
-                .When(() => m.MissionCase == 5, () => m.Guards.ToList().ForEach(g => g.Kill()))
+                .When(() => m.MissionCase == 5, () => { cleared = m.RandomLocation; m.Guards.ToList().ForEach(g => g.Kill()); })
                 .When(() => m.MissionCase == 6 && m.missionBlip != null, () => Play.GoTo(m.missionBlip.Position))
                 .When(() => m.MissionCase == 7, () => m.Guards.ToList().ForEach(g => g.Kill()));
             play.RunUntil(() => m.MissionCase == 8, 3000);
+            return cleared;
         }
 
         [Fact]
@@ -239,7 +242,8 @@ namespace TheGoochGarage.Tests
             using (Play play = new Play(Play.Owned(), 0))
             {
                 BusinessMission05 m = play.StartBusinessMission<BusinessMission05>(Seed05);
-                RaidTheLockup(play, m);
+                int cleared = RaidTheLockup(play, m);
+                Assert.Equal(cleared, m.RandomLocation);
                 Assert.Equal(3, Regex.Matches(play.Output.ToString(), Regex.Escape("[notification] You hacked a IAA Radar Jammer.")).Count);
                 Assert.Equal(VehicleLockStatus.CanBeBrokenInto, m.missionVehicle.LockStatus);
 

@@ -1368,9 +1368,6 @@ namespace TheGoochGarage.GarageBusiness.Missions
                     // Peds.CheckPedsList every UpdateStats tick.
                     if(Guards.Count == 0)
                     {
-                        // The index is drawn again after the outside guards are cleared. From here
-                        // on, case 6, EnterLockup, ExitLockup and the alarm all use the new value.
-                        RandomLocation = Maths.GetRandomIntInRange(0, 3);
                         Audios.TRIGGER_MUSIC_EVENT("MP_MC_CMH_ADV_SUSPENSE");
                         MissionCase = 6;
                     }
